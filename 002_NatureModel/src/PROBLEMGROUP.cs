@@ -1,0 +1,50 @@
+using System;
+
+namespace Nature.Model
+{
+	/// <summary>
+	/// Problem groups use the key Problemid, the same property name that PROBLEM uses for its own
+	/// key.
+	/// </summary>
+	public class PROBLEMGROUP
+	{
+        public PROBLEMGROUP()
+        {
+
+        }
+        public int Problemid
+		{
+			get { return problemid;  }
+			set { problemid = value; }
+		}
+		/// <summary>
+		/// The public name is Preamble, but the backing field is spelled preamle.
+		/// </summary>
+		public string Preamble
+		{
+			get { return preamle;  }
+			set { preamle = value; }
+		}
+		public string Problemhierarchy
+		{
+			get { return problemhierarchy;  }
+			set { problemhierarchy = value; }
+		}
+		public string Scripts
+		{
+			get { return scripts;  }
+			set { scripts = value; }
+		}
+		public DateTime Lastupdated
+		{
+			get { return lastupdated;  }
+			set { lastupdated = value; }
+		}
+
+		private int problemid ;
+		private string preamle = string.Empty;
+		private string problemhierarchy = string.Empty;
+		private string scripts = string.Empty;
+		private DateTime lastupdated;
+	}
+}

@@ -28,7 +28,7 @@ namespace Nature.DAL
             return data;
         }
 
-        public static string Join(string separator, List<int> value)
+        public static string Join<T>(string separator, List<T> value)
         {
             // Same output as the array overload; string concatenation in a loop grows in cost with
             // the length of the list.

@@ -12,7 +12,7 @@ namespace Nature.Model
         {
 
         }
-        public enum FEATURETYPE { TYPE_LIST, TYPE_NUMBER };
+        public enum FEATURETYPE { TYPE_LIST, TYPE_NUMBER, Enumeration = TYPE_LIST, Scalar = TYPE_NUMBER };
 
         /// <summary>
         /// Two features are equal when both FeatureID and Name match. A null or a non-FEATURE

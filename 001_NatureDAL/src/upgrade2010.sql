@@ -483,3 +483,156 @@ AS
     DELETE FROM PROBLEMSFEATURES WHERE SUBJECTID = @subjectid
     DELETE FROM SUBJECT WHERE SUBJECTID = @subjectid
 GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_course' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_course
+GO
+-- A course with its contents and their problem links and syllabus weights, and its links to
+-- subjects, feature partitions, groups and users.
+CREATE PROCEDURE sp_drop_course
+    @courseid int
+AS
+    DELETE FROM PROBLEMSCONTENTS WHERE CONTENTID IN (SELECT CONTENTID FROM CONTENT WHERE COURSEID = @courseid)
+    DELETE FROM SYLLABUS WHERE CONTENTID IN (SELECT CONTENTID FROM CONTENT WHERE COURSEID = @courseid)
+    DELETE FROM CONTENT WHERE COURSEID = @courseid
+    DELETE FROM COURSESSUBJECTS WHERE COURSEID = @courseid
+    DELETE FROM COURSESFEATUREPARTITIONS WHERE COURSEID = @courseid
+    DELETE FROM CoursesGroups WHERE CourseID = @courseid
+    DELETE FROM CoursesUsers WHERE CourseID = @courseid
+    DELETE FROM COURSE WHERE COURSEID = @courseid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_content' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_content
+GO
+-- A content with the contents under it, and their problem links and syllabus weights.
+CREATE PROCEDURE sp_drop_content
+    @contentid int
+AS
+    WITH tree (CONTENTID) AS (SELECT CONTENTID FROM CONTENT WHERE CONTENTID = @contentid
+        UNION ALL SELECT c.CONTENTID FROM CONTENT c INNER JOIN tree t ON c.PARENTCONTENTID = t.CONTENTID)
+    DELETE FROM PROBLEMSCONTENTS WHERE CONTENTID IN (SELECT CONTENTID FROM tree);
+    WITH tree (CONTENTID) AS (SELECT CONTENTID FROM CONTENT WHERE CONTENTID = @contentid
+        UNION ALL SELECT c.CONTENTID FROM CONTENT c INNER JOIN tree t ON c.PARENTCONTENTID = t.CONTENTID)
+    DELETE FROM SYLLABUS WHERE CONTENTID IN (SELECT CONTENTID FROM tree);
+    WITH tree (CONTENTID) AS (SELECT CONTENTID FROM CONTENT WHERE CONTENTID = @contentid
+        UNION ALL SELECT c.CONTENTID FROM CONTENT c INNER JOIN tree t ON c.PARENTCONTENTID = t.CONTENTID)
+    DELETE FROM CONTENT WHERE CONTENTID IN (SELECT CONTENTID FROM tree)
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_feature' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_feature
+GO
+-- A feature with its partitions, their course links, and the problems' values of it.
+CREATE PROCEDURE sp_drop_feature
+    @featureid int
+AS
+    DELETE FROM PROBLEMSFEATURES WHERE FEATUREID = @featureid
+    DELETE FROM COURSESFEATUREPARTITIONS WHERE FEATUREPARTITIONID IN (SELECT FEATUREPARTITIONID FROM FEATUREPARTITION WHERE FEATUREID = @featureid)
+    DELETE FROM FEATUREPARTITION WHERE FEATUREID = @featureid
+    DELETE FROM FEATURE WHERE FEATUREID = @featureid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_featurepartition' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_featurepartition
+GO
+-- A feature partition and its course links.
+CREATE PROCEDURE sp_drop_featurepartition
+    @featurepartitionid int
+AS
+    DELETE FROM COURSESFEATUREPARTITIONS WHERE FEATUREPARTITIONID = @featurepartitionid
+    DELETE FROM FEATUREPARTITION WHERE FEATUREPARTITIONID = @featurepartitionid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_course_featurepartition' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_course_featurepartition
+GO
+-- After a course loses a feature partition: the link goes, and so do the values of that feature
+-- held by the course's problems that lie in the partition's range.
+CREATE PROCEDURE sp_drop_course_featurepartition
+    @courseid int,
+    @featurepartitionid int
+AS
+    DELETE pf
+    FROM PROBLEMSFEATURES pf INNER JOIN FEATUREPARTITION fp ON fp.FEATUREID = pf.FEATUREID
+    WHERE fp.FEATUREPARTITIONID = @featurepartitionid AND pf.[VALUE] >= fp.MINIMUM AND pf.[VALUE] <= fp.MAXIMUM
+        AND pf.PROBLEMID IN (SELECT pc.PROBLEMID FROM PROBLEMSCONTENTS pc INNER JOIN CONTENT c ON c.CONTENTID = pc.CONTENTID WHERE c.COURSEID = @courseid)
+    DELETE FROM COURSESFEATUREPARTITIONS WHERE COURSEID = @courseid AND FEATUREPARTITIONID = @featurepartitionid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_problem' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_problem
+GO
+-- A problem with its content links, feature values, users' notes and markers' assignments.
+CREATE PROCEDURE sp_drop_problem
+    @problemid int
+AS
+    DELETE FROM PROBLEMSCONTENTS WHERE PROBLEMID = @problemid
+    DELETE FROM PROBLEMSFEATURES WHERE PROBLEMID = @problemid
+    DELETE FROM USERPROBLEM WHERE ProblemID = @problemid
+    DELETE FROM PaperTeacherProblem WHERE ProblemID = @problemid
+    DELETE FROM PROBLEM WHERE PROBLEMID = @problemid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_paper' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_paper
+GO
+-- A paper with its tests, students, settings, answer sheets and marking teachers.
+CREATE PROCEDURE sp_drop_paper
+    @paperid int
+AS
+    DELETE FROM TestStudent WHERE PaperID = @paperid
+    DELETE FROM TestArrange WHERE PaperID = @paperid
+    DELETE FROM TestSetting WHERE PaperID = @paperid
+    DELETE FROM ANSWERSHEET WHERE PAPERID = @paperid
+    DELETE FROM PaperPrintSetting WHERE PaperID = @paperid
+    DELETE FROM PaperTeacherStudent WHERE PaperID = @paperid
+    DELETE FROM PaperTeacherProblem WHERE PaperID = @paperid
+    DELETE FROM PaperTeacher WHERE PaperID = @paperid
+    DELETE FROM PAPER WHERE PAPERID = @paperid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_role' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_role
+GO
+-- A role with its rights and its links to users and groups.
+CREATE PROCEDURE sp_drop_role
+    @roleid int
+AS
+    DELETE FROM RolesRights WHERE RoleID = @roleid
+    DELETE FROM USERROLE WHERE ROLEID = @roleid
+    DELETE FROM GROUPROLE WHERE ROLEID = @roleid
+    DELETE FROM ROLEADMIN WHERE ROLEID = @roleid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_drop_user' AND xtype = 'P')
+    DROP PROCEDURE sp_drop_user
+GO
+-- A user with the rows that belong to the user: roles, groups, rights, courses, favourites and
+-- notes, text settings.
+CREATE PROCEDURE sp_drop_user
+    @userid int
+AS
+    DELETE FROM USERROLE WHERE USERID = @userid
+    DELETE FROM GROUPUSER WHERE USERID = @userid
+    DELETE FROM UsersRights WHERE UserID = @userid
+    DELETE FROM CoursesUsers WHERE UserID = @userid
+    DELETE FROM USERPROBLEM WHERE UserID = @userid
+    DELETE FROM USERFAVORITETYPE WHERE UserID = @userid
+    DELETE FROM UserTextSettings WHERE UserID = @userid
+    DELETE FROM USERINFO WHERE USERID = @userid
+GO
+
+IF EXISTS (SELECT * FROM sysobjects WHERE name = 'sp_Update_ProblemsContents' AND xtype = 'P')
+    DROP PROCEDURE sp_Update_ProblemsContents
+GO
+-- Links a problem to a content; a link that is already there is only marked as updated.
+CREATE PROCEDURE sp_Update_ProblemsContents
+    @PROBLEMID int,
+    @CONTENTID int
+AS
+    IF EXISTS (SELECT * FROM PROBLEMSCONTENTS WHERE PROBLEMID = @PROBLEMID AND CONTENTID = @CONTENTID)
+        UPDATE PROBLEMSCONTENTS SET LASTUPDATED = getdate() WHERE PROBLEMID = @PROBLEMID AND CONTENTID = @CONTENTID
+    ELSE
+        INSERT INTO PROBLEMSCONTENTS (PROBLEMID, CONTENTID) VALUES (@PROBLEMID, @CONTENTID)
+GO

@@ -502,7 +502,9 @@ namespace Stubs.Common
         {
             if (left == null || right == null) return null;
             if (left is string && right is string) return (string)left + (string)right;
-            if (left is long && right is long) return (long)left + (long)right;
+            long a, b;
+            if (long.TryParse(System.Convert.ToString(left, CultureInfo.InvariantCulture), out a)
+                && long.TryParse(System.Convert.ToString(right, CultureInfo.InvariantCulture), out b)) return a + b;
             return ToNumber(left) + ToNumber(right);
         }
 

@@ -270,8 +270,11 @@ namespace System.Data.SqlClient
                     stack.Push(((JoinTableReference)reference).SecondTableReference);
                 }
             }
-            return tables.FirstOrDefault(t => t.Alias != null && string.Equals(t.Alias.Value, name, StringComparison.OrdinalIgnoreCase))
-                ?? tables.FirstOrDefault(t => t.Alias == null && string.Equals(t.SchemaObject.BaseIdentifier.Value, name, StringComparison.OrdinalIgnoreCase));
+            // As in SQL Server: the reference with that alias, else the table's only reference,
+            // else its one reference without an alias.
+            NamedTableReference aliased = tables.FirstOrDefault(t => t.Alias != null && string.Equals(t.Alias.Value, name, StringComparison.OrdinalIgnoreCase));
+            List<NamedTableReference> named = tables.Where(t => string.Equals(t.SchemaObject.BaseIdentifier.Value, name, StringComparison.OrdinalIgnoreCase)).ToList();
+            return aliased ?? (named.Count == 1 ? named[0] : named.FirstOrDefault(t => t.Alias == null));
         }
 
         /// <summary>CREATE TABLE in SQLite's forms: an identity key becomes SQLite's autoincrement key, text compares without case.</summary>
@@ -381,11 +384,10 @@ namespace System.Data.SqlClient
             {
                 string name = node.FunctionName.Value.ToLowerInvariant();
                 if (name == "isnull") replaced[node.FunctionName.FirstTokenIndex] = "ifnull";
-                if ((name == "dateadd" || name == "datediff") && node.Parameters.Count > 0 && node.Parameters[0] is ColumnReferenceExpression)
+                // The date part of DATEADD is a bare word, which the SQLite function takes as text.
+                if (name == "dateadd" && node.Parameters.Count > 0 && !(node.Parameters[0] is StringLiteral))
                 {
-                    ScalarExpression part = node.Parameters[0];
-                    Remove(part.FirstTokenIndex, part.LastTokenIndex);
-                    replaced[part.FirstTokenIndex] = "'" + tokens[part.FirstTokenIndex].Text + "'";
+                    replaced[node.Parameters[0].FirstTokenIndex] = "'" + tokens[node.Parameters[0].FirstTokenIndex].Text + "'";
                 }
             }
 

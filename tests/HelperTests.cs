@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Linq;
 using Nature.DAL.Util;
 using Xunit;
 
@@ -62,6 +63,48 @@ namespace Nature.Tests
             Assert.Equal(201, Assert.Throws<SqlException>(() => db.ExecuteProcedure("sp_drop_subject")).Number);
             Assert.Throws<SqlException>(() => db.ExecuteNonQuery("insert into SUBJECT (DESCRIPTION) values ('no name')"));
             Assert.Equal(1, Convert.ToInt32(db.ExecuteScalar("select count(*) from SUBJECT")));
+        }
+    
+        [Fact]
+        public void J03_OracleHelperRunsOraclesFormsOnAHelperFromGetInstance()
+        {
+            TestDb.Fresh();
+            using (TestDb.Provider("System.Data.OracleClient"))
+            {
+                IDBHelper db = DBUtil.GetInstance();
+                Assert.IsType<OracleHelper>(db);
+                Assert.True(Math.Abs((DateTime.Parse(db.GetDBDateTime()) - DateTime.Now).TotalMinutes) < 1);
+
+                db.ExecuteNonQuery("CREATE TABLE ITEMS (ID NUMBER, NAME VARCHAR2(50), AT DATE, FLAG NUMBER(1), AMOUNT NUMBER, DATA BLOB)");
+                db.ExecuteNonQuery("INSERT INTO ITEMS VALUES (:id, :name, :at, :flag, :amount, :data)", db.MakeParameters(
+                    new[] { "id", "name", "at", "flag", "amount", "data" },
+                    new object[] { 1, "pen", new DateTime(2020, 1, 2, 3, 4, 5), true, 2.5, new byte[] { 7, 8 } }));
+                Assert.Equal(1, db.ExecuteNonQuery("INSERT INTO ITEMS (ID, NAME, AMOUNT) VALUES (:id, :name, :amount)",
+                    db.MakeInParam("id", 2L), db.MakeInParam("name", "ink"), db.MakeInParam("amount", 0.5m)));
+
+                DataTable table = db.Fill(new DataTable(), "SELECT " + db.PlusSign("NAME", "'!'") + " AS LOUD FROM ITEMS WHERE ID = :id", db.MakeParameters("id", 1));
+                Assert.Equal("pen!", table.Rows[0]["LOUD"]);
+                DataSet set = db.Fill(new DataSet(), "SELECT ID FROM ITEMS WHERE AT < SYSDATE OR AT IS NULL ORDER BY ID", "ITEMS");
+                Assert.Equal(new object[] { 1m, 2m }, set.Tables["ITEMS"].Rows.Cast<DataRow>().Select(r => r[0]));
+                using (IDataReader reader = db.ExecuteReader("SELECT AT, FLAG, AMOUNT, DATA FROM ITEMS WHERE ID = :id", db.MakeInParam("id", 1)))
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5), reader[0]);
+                    Assert.Equal(1m, reader[1]);
+                    Assert.Equal(2.5m, reader[2]);
+                    Assert.Equal(new byte[] { 7, 8 }, reader[3]);
+                }
+                Assert.Equal(3.0, Convert.ToDouble(db.ExecuteScalar("SELECT SUM(AMOUNT) FROM ITEMS")));
+
+                db.BeginTransaction();
+                db.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", db.MakeInParam("id", 3));
+                db.RollbackTransaction();
+                db.BeginTransaction();
+                db.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", db.MakeInParam("id", 4));
+                db.CommitTransaction();
+                Assert.Equal(new object[] { 1m, 2m, 4m }, DBUtil.GetInstance().Fill(new DataTable(), "SELECT ID FROM ITEMS ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0]));
+            }
+            Assert.IsType<SqlHelper>(DBUtil.GetInstance());
         }
     }
 }

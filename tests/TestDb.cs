@@ -1,3 +1,5 @@
+using System;
+using System.Configuration;
 using System.IO;
 using Nature.DAL;
 using Xunit;
@@ -19,6 +21,31 @@ namespace Nature.Tests
                 System.IO.File.Delete(File + suffix);
             }
             Assert.True(DBUpdater.UpgradeDatabase());
+        }
+
+        /// <summary>Names another provider for the Nature connection until the result is disposed.</summary>
+        public static IDisposable Provider(string providerName)
+        {
+            string before = SetProvider(providerName);
+            return new Restore(() => SetProvider(before));
+        }
+
+        private static string SetProvider(string providerName)
+        {
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            ConnectionStringSettings nature = config.ConnectionStrings.ConnectionStrings["Nature"];
+            string before = nature.ProviderName;
+            nature.ProviderName = providerName;
+            config.Save();
+            ConfigurationManager.RefreshSection("connectionStrings");
+            return before;
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action action;
+            public Restore(Action action) { this.action = action; }
+            public void Dispose() { action(); }
         }
     }
 }

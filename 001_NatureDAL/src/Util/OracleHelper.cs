@@ -34,6 +34,8 @@ namespace Nature.DAL.Util
             : this()
         {
             connection.ConnectionString = connectionString;
+            command = new OracleCommand(string.Empty, connection);
+            dataAdapter = new OracleDataAdapter(string.Empty, connection);
         }
 
         #endregion
@@ -257,8 +259,8 @@ namespace Nature.DAL.Util
         /// <param name="commandParameters">SQL参数数组</param>
         public void AttachAdapterParameters(IDataParameter[] commandParameters)
         {
-            // The adapter's SelectCommand is null right after construction until Open(string)
-            // builds a new adapter, and the cast in AttachParameters then throws.
+            // After the parameterless constructor the adapter's SelectCommand is null until
+            // Open(string) builds a new adapter, and the cast in AttachParameters then throws.
             this.AttachParameters(this.dataAdapter.SelectCommand, commandParameters);
         }
 
@@ -361,8 +363,8 @@ namespace Nature.DAL.Util
                 command.Transaction = transaction;
             }
             // CloseConnection means closing the reader closes the shared connection, including one
-            // an open transaction is using. Command is not given a connection here, so this
-            // overload needs a prior Open(string).
+            // an open transaction is using. This overload does not open the connection, so it
+            // needs a prior Open.
             OracleDataReader returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
             WriteLog(sqlQuery);
             return returnReader;
@@ -388,8 +390,9 @@ namespace Nature.DAL.Util
         /// <returns></returns>
         public IDataReader ExecuteReader(CommandType myCommandType, string sqlQuery, params DbParameter[] dbParameters)
         {
-            // This overload does not call Open. The caller must open the connection first, and the
-            // reader must be closed before other calls reuse the connection.
+            // Opens the connection if it is closed. The reader must be closed before other calls
+            // reuse the connection.
+            Open();
             command = new OracleCommand(sqlQuery, connection);
             command.CommandType = myCommandType;
             if (transaction != null)
@@ -658,19 +661,20 @@ namespace Nature.DAL.Util
         #region 事务
 
         /// <summary>
-        /// Needs an open connection. A second call while a transaction is active returns the
-        /// existing transaction instead of nesting a new one.
+        /// Opens the connection if it is closed. A second call while a transaction is active returns
+        /// the existing transaction instead of nesting a new one.
         /// </summary>
         public IDbTransaction BeginTransaction()
         {
             if (!InTransaction)
             {
                 InTransaction = true;
+                Open();
                 transaction = connection.BeginTransaction();
                 command.Transaction = transaction;
-                // Throws when the adapter's SelectCommand is null, as it is before Open(string)
-                // runs, and InTransaction is already true by then, so later calls run without a
-                // valid transaction.
+                // Throws when the adapter's SelectCommand is null, as it is after the parameterless
+                // constructor until Open(string) runs, and InTransaction is already true by then,
+                // so later calls run without a valid transaction.
                 dataAdapter.SelectCommand.Transaction = transaction;
             }
             return transaction;

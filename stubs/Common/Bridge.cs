@@ -68,11 +68,11 @@ namespace Stubs.Common
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
             if (Inner == null) throw new InvalidOperationException("BeginTransaction requires an open connection.");
-            Current = MakeTransaction(Inner.BeginTransaction());
+            Current = MakeTransaction();
             return Current;
         }
 
-        protected abstract BridgeTransaction MakeTransaction(SqliteTransaction inner);
+        protected abstract BridgeTransaction MakeTransaction();
 
         protected override DbCommand CreateDbCommand() { throw new NotSupportedException(); }
 
@@ -92,18 +92,31 @@ namespace Stubs.Common
         }
     }
 
+    /// <summary>
+    /// A transaction that takes SQLite's write lock at its first write, as a server's transaction
+    /// takes its locks: reads before then see what others have committed, and other connections
+    /// may write in the meantime.
+    /// </summary>
     public class BridgeTransaction : DbTransaction
     {
         private readonly BridgeConnection connection;
         private SqliteTransaction inner;
+        private bool completed;
 
-        protected internal BridgeTransaction(BridgeConnection connection, SqliteTransaction inner)
+        protected internal BridgeTransaction(BridgeConnection connection)
         {
             this.connection = connection;
-            this.inner = inner;
         }
 
-        internal SqliteTransaction Inner { get { return inner; } }
+        /// <summary>The SQLite transaction, once a write has begun it.</summary>
+        internal SqliteTransaction Started { get { return inner; } }
+
+        internal SqliteTransaction ForWrite()
+        {
+            if (inner == null) inner = connection.Inner.BeginTransaction();
+            return inner;
+        }
+
         protected override DbConnection DbConnection { get { return connection; } }
         public override IsolationLevel IsolationLevel { get { return IsolationLevel.ReadCommitted; } }
 
@@ -112,8 +125,11 @@ namespace Stubs.Common
 
         private void Finish(bool commit)
         {
-            if (inner == null) throw new InvalidOperationException("This transaction has completed; it is no longer usable.");
-            if (commit) inner.Commit(); else inner.Rollback();
+            if (completed) throw new InvalidOperationException("This transaction has completed; it is no longer usable.");
+            if (inner != null)
+            {
+                if (commit) inner.Commit(); else inner.Rollback();
+            }
             Discard();
         }
 
@@ -121,6 +137,7 @@ namespace Stubs.Common
         {
             if (inner != null) inner.Dispose();
             inner = null;
+            completed = true;
             if (connection.Current == this) connection.Current = null;
         }
     }
@@ -215,7 +232,7 @@ namespace Stubs.Common
         protected abstract BridgeDataReader MakeReader(Batch batch, BridgeConnection closeOnClose);
 
         /// <summary>Runs the command text on SQLite and collects its result sets.</summary>
-        protected abstract Batch Run(SqliteConnection connection, SqliteTransaction transaction);
+        protected abstract Batch Run(SqliteConnection connection, BridgeTransaction transaction);
 
         private Batch Execute()
         {
@@ -224,7 +241,7 @@ namespace Stubs.Common
                 throw new InvalidOperationException("ExecuteReader requires an open and available Connection.");
             try
             {
-                return Run(connection.Inner, connection.Current != null ? connection.Current.Inner : null);
+                return Run(connection.Inner, connection.Current);
             }
             catch (SqliteException ex)
             {

@@ -42,9 +42,9 @@ namespace System.Data.OracleClient
             return (OracleTransaction)BeginDbTransaction(IsolationLevel.ReadCommitted);
         }
 
-        protected override BridgeTransaction MakeTransaction(SqliteTransaction inner)
+        protected override BridgeTransaction MakeTransaction()
         {
-            return new OracleTransaction(this, inner);
+            return new OracleTransaction(this);
         }
 
         protected override void OnOpened(SqliteConnection inner)
@@ -60,7 +60,7 @@ namespace System.Data.OracleClient
 
     public sealed class OracleTransaction : BridgeTransaction
     {
-        internal OracleTransaction(OracleConnection connection, SqliteTransaction inner) : base(connection, inner) { }
+        internal OracleTransaction(OracleConnection connection) : base(connection) { }
     }
 
     public sealed class OracleParameter : BridgeParameter
@@ -105,7 +105,7 @@ namespace System.Data.OracleClient
             return new OracleDataReader(batch, closeOnClose);
         }
 
-        protected override Batch Run(SqliteConnection connection, SqliteTransaction transaction)
+        protected override Batch Run(SqliteConnection connection, BridgeTransaction transaction)
         {
             if (CommandType != CommandType.Text) throw new OracleException("The stand-in runs SQL text only.", 6550);
             // Parameter names are matched without case, as Oracle does; SYSDATE is the server clock.
@@ -115,7 +115,8 @@ namespace System.Data.OracleClient
             using (SqliteCommand command = connection.CreateCommand())
             {
                 command.CommandText = sql;
-                command.Transaction = transaction;
+                bool reads = sql.TrimStart().StartsWith("SELECT", StringComparison.OrdinalIgnoreCase);
+                command.Transaction = transaction == null ? null : reads ? transaction.Started : transaction.ForWrite();
                 foreach (BridgeParameter parameter in Parameters)
                 {
                     command.Parameters.AddWithValue(parameter.BindName, ResultSet.ToSqlite(parameter.Value));

@@ -17,9 +17,9 @@ namespace System.Data.SqlClient
             return (SqlTransaction)BeginDbTransaction(IsolationLevel.ReadCommitted);
         }
 
-        protected override BridgeTransaction MakeTransaction(SqliteTransaction inner)
+        protected override BridgeTransaction MakeTransaction()
         {
-            return new SqlTransaction(this, inner);
+            return new SqlTransaction(this);
         }
 
         protected override void OnOpened(SqliteConnection inner)
@@ -35,7 +35,7 @@ namespace System.Data.SqlClient
 
     public sealed class SqlTransaction : BridgeTransaction
     {
-        internal SqlTransaction(SqlConnection connection, SqliteTransaction inner) : base(connection, inner) { }
+        internal SqlTransaction(SqlConnection connection) : base(connection) { }
     }
 
     public sealed class SqlParameter : BridgeParameter
@@ -84,7 +84,7 @@ namespace System.Data.SqlClient
             return new SqlDataReader(batch, closeOnClose);
         }
 
-        protected override Batch Run(SqliteConnection connection, SqliteTransaction transaction)
+        protected override Batch Run(SqliteConnection connection, BridgeTransaction transaction)
         {
             return new TSqlEngine(connection, transaction).Execute(CommandText, CommandType, Parameters);
         }

@@ -16,11 +16,11 @@ namespace System.Data.SqlClient
     {
         private const string Procedures = "__procedures";
         private readonly SqliteConnection connection;
-        private readonly SqliteTransaction transaction;
+        private readonly BridgeTransaction transaction;
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly Batch batch = new Batch();
 
-        internal TSqlEngine(SqliteConnection connection, SqliteTransaction transaction)
+        internal TSqlEngine(SqliteConnection connection, BridgeTransaction transaction)
         {
             this.connection = connection;
             this.transaction = transaction;
@@ -141,7 +141,7 @@ namespace System.Data.SqlClient
 
         private object Scalar(string sql, Dictionary<string, object> bound)
         {
-            using (SqliteCommand command = Command(sql, bound))
+            using (SqliteCommand command = Command(sql, bound, false))
             {
                 object value = command.ExecuteScalar();
                 return value is DBNull ? null : value;
@@ -150,7 +150,7 @@ namespace System.Data.SqlClient
 
         private void Query(string sql, Dictionary<string, object> bound)
         {
-            using (SqliteCommand command = Command(sql, bound))
+            using (SqliteCommand command = Command(sql, bound, false))
             using (SqliteDataReader reader = command.ExecuteReader())
             {
                 batch.Sets.Add(ResultSet.Read(reader));
@@ -159,18 +159,18 @@ namespace System.Data.SqlClient
 
         private void Run(string sql, Dictionary<string, object> bound, bool counts)
         {
-            using (SqliteCommand command = Command(sql, bound))
+            using (SqliteCommand command = Command(sql, bound, true))
             {
                 int rows = command.ExecuteNonQuery();
                 if (counts) batch.Affected(rows);
             }
         }
 
-        private SqliteCommand Command(string sql, Dictionary<string, object> bound)
+        private SqliteCommand Command(string sql, Dictionary<string, object> bound, bool writes)
         {
             SqliteCommand command = connection.CreateCommand();
             command.CommandText = sql;
-            command.Transaction = transaction;
+            command.Transaction = transaction == null ? null : writes ? transaction.ForWrite() : transaction.Started;
             if (bound != null)
             {
                 foreach (KeyValuePair<string, object> pair in bound)

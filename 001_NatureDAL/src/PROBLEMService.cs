@@ -365,7 +365,7 @@ namespace Nature.DAL
             // one of them is supplied, neither filter applies.
             if (!string.IsNullOrEmpty(partitionIDs) && !string.IsNullOrEmpty(contentIDs))
             {
-                sql += " and pc.contentid in (" + SafeIntList(contentIDs) + ") and fp.featurepartitionid in (" + SafeIntList(partitionIDs) + ")";
+                sql += " and p.problemid in (select problemid from problemscontents where contentid in (" + SafeIntList(contentIDs) + ")) and fp.featurepartitionid in (" + SafeIntList(partitionIDs) + ")";
             }
             sql += " order by pfType.value,p.PROBLEMGROUPID";
             // The @favoriteID parameter is passed only when the SQL text references it, so the two

@@ -512,6 +512,7 @@ namespace Stubs.Common
             connection.CreateFunction<string, object>("len", s => s == null ? (object)null : (long)s.TrimEnd(' ').Length, true);
             connection.CreateFunction<object, object, object>("tsql_add", Add, true);
             connection.CreateFunction<string, object, object, object>("dateadd", DateAdd, true);
+            connection.CreateFunction<object, long>("isnumeric", v => v is long || v is double || (v is string && double.TryParse((string)v, NumberStyles.Any, CultureInfo.InvariantCulture, out _)) ? 1 : 0, true);
         }
 
         /// <summary>SQL Server's +: joins two strings, otherwise adds numbers; NULL gives NULL.</summary>

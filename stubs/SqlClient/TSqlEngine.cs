@@ -412,11 +412,16 @@ namespace System.Data.SqlClient
                     List<string> edits;
                     if (before.TryGetValue(i, out edits)) edits.ForEach(e => sb.Append(e));
                     string text;
-                    sb.Append(replaced.TryGetValue(i, out text) ? text : Token(tokens[i]));
+                    if (!replaced.TryGetValue(i, out text)) text = Token(tokens[i]);
+                    // T-SQL ends a number where a word starts ("2and"); SQLite needs a space there.
+                    if (text.Length > 0 && sb.Length > 0 && IsWord(sb[sb.Length - 1]) && IsWord(text[0])) sb.Append(' ');
+                    sb.Append(text);
                     if (after.TryGetValue(i, out edits)) edits.ForEach(e => sb.Append(e));
                 }
                 return sb.ToString();
             }
+
+            private static bool IsWord(char c) { return char.IsLetterOrDigit(c) || c == '_'; }
 
             private string Token(TSqlParserToken token)
             {

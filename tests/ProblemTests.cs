@@ -195,5 +195,95 @@ namespace Nature.Tests
             Assert.Equal(new[] { ids[3] }, PROBLEMService.GetMarkProblems(0, bank.Multiple.ToString(), bank.Content1.ToString(), "10", "0", marked).Select(p => p.Problemid));
             Assert.Equal(2.0, marked[ids[3]]);
         }
+    
+        [Fact]
+        public void J20_ProblemsAreCopiedAndMovedToAnotherCourse()
+        {
+            var bank = new ProblemBank();
+            int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
+            int a = bank.Problem(bank.Content1, 2, 5, "a", group), b = bank.Problem(bank.Content1, 1, 3, "b", group);
+            int c = bank.Problem(bank.Content2, 1, 4, "c");
+            PROBLEMGROUP g = PROBLEMGROUPService.GetProblemGroup(group);
+            g.Problemhierarchy = $"<PROBLEMS><PROBLEM ID=\"{b}\" /><PROBLEM ID=\"{a}\" /></PROBLEMS>";
+            PROBLEMGROUPService.ModifyProblemGroup(g);
+
+            int geometry = COURSEService.AddCourse(new COURSE { Name = "Geometry", KeySubjectID = bank.Math });
+            Cour_SubService.AddCourseSubjects(geometry, -1);
+            int target = CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = geometry }, Name = "Lines" });
+            int level = FEATURESetup.Scalar("Level", 7);
+            Course_FeaService.AddCourseFeaturePartitions(geometry, bank.Single, 1);
+            Course_FeaService.AddCourseFeaturePartitions(geometry, FEATUREPARTITIONService.AddFeaturePartition(new FEATUREPARTITION { Feature = new FEATURE { FeatureID = 2 }, Name = "any", Minimum = 0, Maximum = 100 }), 1);
+            Course_FeaService.AddCourseFeaturePartitions(geometry, FEATUREPARTITIONService.AddFeaturePartition(new FEATUREPARTITION { Feature = new FEATURE { FeatureID = level }, Name = "all", Minimum = 0, Maximum = 10 }), 1);
+
+            Assert.True(PROBLEMService.CopyProblems(a + "," + b, target));
+            List<int> copies = PROBLEMService.GetProblemIDsByContentID(target);
+            Assert.Equal(new[] { "a", "b" }, copies.Select(id => PROBLEMService.GetProblem(id).Details));
+            int copyA = copies[0], copyB = copies[1];
+            Assert.Equal((2f, 5f, 7f), (Pro_FeaService.GetValue(copyA, 1), Pro_FeaService.GetValue(copyA, 2), Pro_FeaService.GetValue(copyA, level)));
+            Assert.True(Course_FeaService.CheckCourseFeaturePartitionExist(geometry, bank.Multiple));
+            int newGroup = PROBLEMService.GetProblem(copyA).Problemgroupid;
+            Assert.NotEqual(group, newGroup);
+            Assert.Equal(newGroup, PROBLEMService.GetProblem(copyB).Problemgroupid);
+            Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{copyB}\" /><PROBLEM ID=\"{copyA}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(newGroup).Problemhierarchy);
+            Assert.Equal(new[] { a, b }, PROBLEMService.GetProblemIDsByContentID(bank.Content1));
+
+            Assert.True(PROBLEMService.MoveProblems(c + "," + a, target));
+            Assert.Equal(new[] { a, c, copyA, copyB }, PROBLEMService.GetProblemIDsByContentID(target).OrderBy(i => i));
+            Assert.Equal(new[] { c }, PROBLEMService.GetProblemIDsByContentID(bank.Content2));
+            Assert.Equal((1f, 4f, 7f), (Pro_FeaService.GetValue(c, 1), Pro_FeaService.GetValue(c, 2), Pro_FeaService.GetValue(c, level)));
+            int splitGroup = PROBLEMService.GetProblem(a).Problemgroupid;
+            Assert.NotEqual(group, splitGroup);
+            Assert.Equal(group, PROBLEMService.GetProblem(b).Problemgroupid);
+            Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{a}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(splitGroup).Problemhierarchy);
+        }
+
+        [Fact]
+        public void J21_ProblemContentLinksAndTotals()
+        {
+            var bank = new ProblemBank();
+            int empty = COURSEService.AddCourse(new COURSE { Name = "Empty" });
+            int sub = CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = bank.Course }, Name = "Subsets" });
+            COURSEService.ModifyCourseXml(bank.Course, $"<C><C ID=\"{bank.Content1}\"><C ID=\"{sub}\" /></C><C ID=\"{bank.Content2}\" /></C>");
+            int a = bank.Problem(bank.Content1, 1, 5), b = bank.Problem(bank.Content2, 1, 3);
+            Assert.True(Pro_ConService.AddProblemContents(a, sub));
+            Assert.True(Pro_ConService.AddProblemContents(a, sub));
+
+            Assert.Equal(3, Pro_ConService.GetAllProblemContents().Count);
+            Assert.Equal(sub, Pro_ConService.GetProblemContentsByProID(a).ContentID);
+            Assert.Null(Pro_ConService.GetProblemContentsByProID(999));
+            Assert.Equal(1, Pro_ConService.GetTotalproblemsByContentID(sub));
+            Assert.Equal(2, Pro_ConService.GetTotalproblemsByCourseID(bank.Course));
+            Assert.Equal(2, Pro_ConService.GetTotalproblemsByCourseIDs(bank.Course + "," + empty));
+            Assert.Equal(0, Pro_ConService.GetTotalproblemsByCourseIDs("x"));
+            var perContent = Pro_ConService.GetTotalproblems(a + "," + b);
+            Assert.Equal((1, 1, 1), (perContent[bank.Content1], perContent[sub], perContent[bank.Content2]));
+            Assert.Equal(3, Pro_ConService.GetTotalproblemValues(a + "," + b).Count);
+            Assert.True(Pro_ConService.CourseContainsProblems(bank.Course));
+            Assert.False(Pro_ConService.CourseContainsProblems(empty));
+            Assert.Equal(new[] { a }, Pro_ConService.GetExistedProblemsInContent(a + "," + b, bank.Content1));
+            Assert.Empty(Pro_ConService.GetExistedProblemsInContent("", bank.Content1));
+            Assert.Equal(new[] { empty }, Pro_ConService.GetNoProblemCourseIDs());
+
+            DataTable level1 = Pro_ConService.GetTotalProblemsByContentIDs(bank.Content1 + "," + bank.Content2, 1);
+            Assert.Equal(new[] { bank.Content2, sub }, level1.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["contentid"])));
+            Assert.Equal(3.0, Convert.ToDouble(level1.Rows[0]["TotalSum"]));
+            DataTable deep = Pro_ConService.GetTotalProblemsByContentIDs(bank.Content1.ToString(), 3);
+            Assert.Equal(new[] { sub }, deep.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["contentid"])));
+            DataTable stat = Pro_ConService.StatProblemCountByCourseIDs(bank.Course + "," + empty);
+            Assert.Equal(("Algebra", 2), ((string)stat.Rows[0]["name"], Convert.ToInt32(stat.Rows[0]["Count"])));
+            Assert.Equal(1, stat.Rows.Count);
+
+            Assert.True(Pro_ConService.DelProblemContents(a, sub));
+            Assert.False(Pro_ConService.DelProblemContents(a, sub));
+            Assert.Equal(bank.Content1, Pro_ConService.GetProblemContentsByProID(a).ContentID);
+        }
+    }
+
+    static class FEATURESetup
+    {
+        public static int Scalar(string name, float defaultValue)
+        {
+            return FEATUREService.AddFeature(new FEATURE { Name = name, Type = 1, Maximum = 10, DefaultValue = defaultValue, Featureformat = new FEATUREFORMAT() });
+        }
     }
 }

@@ -423,6 +423,13 @@ CREATE TABLE ROLEADMIN (
 )
 GO
 
+-- The roles the services name by id: 0 the administrators, -1 the ordinary users.
+IF NOT EXISTS (SELECT * FROM ROLEADMIN WHERE ROLEID = 0)
+    INSERT INTO ROLEADMIN (ROLEID, RoleName) VALUES (0, N'Administrator')
+IF NOT EXISTS (SELECT * FROM ROLEADMIN WHERE ROLEID = -1)
+    INSERT INTO ROLEADMIN (ROLEID, RoleName) VALUES (-1, N'User')
+GO
+
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'USERROLE' AND xtype = 'U')
 CREATE TABLE USERROLE (
     USERID int NOT NULL,

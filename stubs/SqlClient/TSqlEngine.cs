@@ -361,6 +361,19 @@ namespace System.Data.SqlClient
                 After(node.LastTokenIndex, " LIMIT " + limit);
             }
 
+            public override void Visit(BinaryQueryExpression node)
+            {
+                // SQLite takes no parentheses around the members of a UNION.
+                foreach (QueryExpression side in new[] { node.FirstQueryExpression, node.SecondQueryExpression })
+                {
+                    if (side is QueryParenthesisExpression)
+                    {
+                        replaced[side.FirstTokenIndex] = "";
+                        replaced[side.LastTokenIndex] = "";
+                    }
+                }
+            }
+
             public override void Visit(BinaryExpression node)
             {
                 if (node.BinaryExpressionType != BinaryExpressionType.Add) return;

@@ -237,12 +237,8 @@ GO
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'PAPER' AND xtype = 'U')
 CREATE TABLE PAPER (
     PAPERID int IDENTITY(1,1) PRIMARY KEY,
-    PAPERDESIGNID int NULL,
     PROBLEMS ntext NULL,
     DATEUSED datetime NULL,
-    DATESTARTED datetime NULL,
-    DATEENDED datetime NULL,
-    RANDOMTEST bit NULL,
     [NAME] nvarchar(200) NULL,
     [DESCRIPTION] nvarchar(500) NULL,
     PWD nvarchar(50) NULL,
@@ -253,6 +249,10 @@ CREATE TABLE PAPER (
     GradeType int NULL,
     AnswerType int NULL,
     AutoChange bit NULL,
+    PAPERDESIGNID int NULL,
+    DATESTARTED datetime NULL,
+    DATEENDED datetime NULL,
+    RANDOMTEST bit NULL,
     Created datetime NULL,
     CreateID int NULL
 )
@@ -299,7 +299,10 @@ CREATE TABLE TestArrange (
     TestArrangeName nvarchar(200) NULL,
     TestBeginTime datetime NULL,
     TestEndTime datetime NULL,
-    IsFreeTimeStart int NOT NULL DEFAULT 0
+    BeginTestFlag bit NOT NULL DEFAULT 0,
+    AlreadyTest bit NOT NULL DEFAULT 0,
+    IsFreeTimeStart int NOT NULL DEFAULT 0,
+    IsInRandomGroup int NOT NULL DEFAULT 0
 )
 GO
 
@@ -307,8 +310,8 @@ IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'TestSetting' AND xtype = '
 CREATE TABLE TestSetting (
     PaperID int NOT NULL,
     Status int NOT NULL DEFAULT 0,
-    IsInRandomGroup bit NOT NULL DEFAULT 0,
-    Settings ntext NULL
+    Settings ntext NULL,
+    IsInRandomGroup bit NOT NULL DEFAULT 0
 )
 GO
 
@@ -318,12 +321,12 @@ CREATE TABLE TestStudent (
     StudentUserID int NOT NULL,
     PaperID int NOT NULL,
     Position nvarchar(50) NULL,
-    CommitStatus int NOT NULL DEFAULT 0,
+    CommitStatus int NULL,
     CommitDate datetime NULL,
     LoginDate datetime NULL,
-    LoginTimes int NOT NULL DEFAULT 0,
+    LoginTimes int NULL,
     CurPosition nvarchar(50) NULL,
-    FinishedProblems int NOT NULL DEFAULT 0
+    FinishedProblems int NULL
 )
 GO
 
@@ -373,21 +376,22 @@ CREATE TABLE PracticeResult (
 GO
 
 -- PWD and Role are kept from older databases: DBUpdater reads them once to move users to the
--- Password column and to USERROLE.
+-- Password column and to USERROLE. Tables that services read with select * by position (USERINFO,
+-- PAPER, TestArrange, TestSetting, TestStudent) keep their columns in that order.
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'USERINFO' AND xtype = 'U')
 CREATE TABLE USERINFO (
     USERID int IDENTITY(1,1) PRIMARY KEY,
-    [NAME] nvarchar(100) NOT NULL,
-    UserCode nvarchar(100) NULL,
-    [Password] nvarchar(100) NULL,
-    PWD nvarchar(100) NULL,
-    CHINESENAME nvarchar(100) NULL,
-    DefaultSubjectID int NULL,
     COURSEID int NULL,
+    [NAME] nvarchar(100) NOT NULL,
+    PWD nvarchar(100) NULL,
     [Role] int NULL,
+    CHINESENAME nvarchar(100) NULL,
     LASTUPDATED datetime NOT NULL DEFAULT getdate(),
+    UserCode nvarchar(100) NULL,
     Created datetime NULL,
-    CreateID int NULL
+    CreateID int NULL,
+    [Password] nvarchar(100) NULL,
+    DefaultSubjectID int NULL
 )
 GO
 

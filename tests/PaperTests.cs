@@ -207,5 +207,221 @@ namespace Nature.Tests
             Assert.Equal(new[] { "Quiz--soon" }, TestArrangeService.GetTestArrangeByStudentID(8).Select(a => a.TestArrangeName));
             Assert.Empty(TestArrangeService.GetTestArrangeByStudentID(9));
         }
+    
+        /// <summary>Users 1 to 5; users with right 71 (to sit tests) are 1, 2 and 3 by role and 4 by group 1.</summary>
+        private static int[] Students()
+        {
+            int[] users = Enumerable.Range(1, 5).Select(i => User("stu" + i)).ToArray();
+            RolesRightsService.AddRolePermission(3, 71);
+            foreach (int user in users.Take(3)) USERROLEService.AddUserRole(user, 3);
+            DBUtil.GetInstance().ExecuteNonQuery("insert into GROUPINFO (NAME) values ('Class 1')");
+            foreach (int user in new[] { users[1], users[3], users[4] })
+            {
+                DBUtil.GetInstance().ExecuteNonQuery("insert into GROUPUSER (GROUPID,USERID) values (1,@u)", DBUtil.GetInstance().MakeInParam("u", user));
+            }
+            GROUPROLEService.AddGroupRole(2, 3);
+            DBUtil.GetInstance().ExecuteNonQuery("insert into GROUPUSER (GROUPID,USERID) values (2,@u)", DBUtil.GetInstance().MakeInParam("u", users[3]));
+            return users;
+        }
+
+        [Fact]
+        public void J37_StudentsOfATest()
+        {
+            TestDb.Fresh();
+            int[] users = Students();
+            int paper = Paper(Design(-1, "d"), "Quiz");
+            TestArrangeService.AddArrange(paper, "Room 1", DateTime.Now, DateTime.Now.AddHours(1), 0, 1);
+            int room = TestArrangeService.GetTestArrangeId(paper);
+
+            int count;
+            Assert.Equal(users.Take(4), TestPaperStudentsService.GetAddStudentListByPaperID(paper, 0, 10, out count).Select(u => u.UserID));
+            Assert.Equal(4, count);
+            Assert.Equal(new[] { users[2], users[3] }, TestPaperStudentsService.GetAddStudentListByPaperID(paper, 2, 2, out count).Select(u => u.UserID));
+            Assert.Equal(new[] { users[3] }, TestPaperStudentsService.GetAddStudentListByPaperID(paper, 1, 1, 5, out count).Select(u => u.UserID));
+            Assert.Equal(2, count);
+            Assert.Equal(new[] { "stu3" }, TestPaperStudentsService.GetAddStudentListByPaperID(paper, "STU3", 0, 5, out count).Select(u => u.Name));
+            Assert.Equal(1, count);
+
+            Assert.True(TestPaperStudentsService.InsertToTestStudent(room, users[0], paper));
+            Assert.True(TestPaperStudentsService.InsertToTestStudent(room, users[1], paper));
+            Assert.Equal(new[] { users[2], users[3] }, TestPaperStudentsService.GetAddStudentListByPaperID(paper, 0, 10, out count).Select(u => u.UserID));
+            Assert.Equal(new[] { users[1] }, TestPaperStudentsService.GetAddStudentListByPaperID(paper, "1,x").Select(u => u.UserID));
+            Assert.Equal(new[] { users[1] }, TestPaperStudentsService.GetAddStudentlimitList("1", paper).Select(u => u.USERID));
+            Assert.Equal(new[] { users[0], users[1] }, TestPaperStudentsService.GetAddAllStudenlimittList(paper).Select(u => u.USERID));
+            Assert.Equal(new[] { (room, users[0]), (room, users[1]) }, TestPaperStudentsService.GetTestStudentInfo(paper).Select(t => (t.TestArrangeID, t.StudentUserID)));
+            Assert.Equal(new[] { users[3] }, TestPaperStudentsService.IsExist("STU4").Select(u => u.UserID));
+
+            Assert.Equal(2, TestPaperStudentsService.GetStudentCount(room));
+            Assert.True(TestPaperStudentsService.UpdateStudentPosition(users[0], "10.0.0.5", room));
+            Assert.Equal((1, 2), (TestPaperStudentsService.GetStudentCount(room), TestPaperStudentsService.GetStudentTotalCount(room)));
+            List<UserStudentsInfo> seated = TestPaperStudentsService.GetArrangeStudents(room);
+            Assert.Equal(new[] { ("stu1", "STU1", "10.0.0.5"), ("stu2", "STU2", "") }, seated.Select(u => (u.NAME, u.CHINESENAME, u.Position)));
+            Assert.Equal(new[] { "10.0.0.5", "" }, TestPaperStudentsService.SelectTestStudentInfo(room).Select(t => t.Position));
+            Assert.True(TestPaperStudentsService.UpdateStudentPosition(room));
+            Assert.Equal(2, TestPaperStudentsService.GetStudentCount(room));
+
+            UserStudentsInfo login = TestPaperStudentsService.GetLoginOrTrueStudent(users[1], paper).Single();
+            Assert.Equal(("stu2", "Class 1", room, "Room 1"), (login.NAME, login.Groupname, login.TestarrangeId.Value, login.TestArrangeAame));
+            Assert.Equal(0, TestPaperStudentsService.GetLoginOrTrueStudent(users[4], paper).Single().TestarrangeId.Value);
+
+            Assert.True(TestPaperStudentsService.DeleteStudent(room, users[0]));
+            Assert.False(TestPaperStudentsService.DeleteStudent(room, users[0]));
+            Assert.Equal(1, TestPaperStudentsService.GetStudentTotalCount(room));
+        }
+
+        [Fact]
+        public void J38_TestSettings()
+        {
+            TestDb.Fresh();
+            int paper = Paper(Design(-1, "d"), "Quiz");
+            Assert.False(TestSettingService.IsExistSetting(paper));
+            Assert.Null(TestSettingService.GetTestSettingInfo(paper));
+            Assert.True(TestSettingService.InsertTestSettingInfo(paper, "<s1/>"));
+            Assert.True(TestSettingService.IsExistSetting(paper));
+            Assert.Equal("<s1/>", TestSettingService.GetTestSettingInfo(paper));
+            Assert.True(TestSettingService.UpdateTestSettingInfo(paper, "<s2/>"));
+            Assert.False(TestSettingService.UpdateTestSettingInfo(999, "<s2/>"));
+            TestSetting read = TestSettingService.GetTestSetting(paper);
+            Assert.Equal((0, false, "<s2/>"), (read.Status, read.IsInRandomGroup, read.settings));
+            Assert.Null(TestSettingService.GetTestSetting(999));
+            Assert.True(TestSettingService.UpdateTestSetting(paper, 2, true, "<s3/>"));
+            Assert.True(TestSettingService.UpdateTestSetting(paper, -1, false, "<s4/>"));
+            read = TestSettingService.GetTestSetting(paper);
+            Assert.Equal((2, false, "<s4/>"), (read.Status, read.IsInRandomGroup, read.settings));
+            Assert.True(TestSettingService.InsertTestSetting(paper + 1, 1, true, "x"));
+            Assert.True(TestSettingService.GetTestSetting(paper + 1).IsInRandomGroup);
+
+            PAPER limits = TestSettingService.SelectIsExist(paper);
+            Assert.Equal((true, false), (limits.FixedTime, limits.AutoChange));
+            Assert.Null(TestSettingService.SelectIsExist(999));
+            Assert.Equal("1,2", TestSettingService.GetProblemsInfo(paper));
+            Assert.Null(TestSettingService.GetProblemsInfo(999));
+            Assert.True(TestSettingService.SetRandomTest_(paper, true));
+            Assert.True(Convert.ToBoolean(Scalar("select RANDOMTEST from PAPER where PAPERID=@p", "p", paper)));
+        }
+
+        [Fact]
+        public void J39_ExamControlCountsLoginsAndCommits()
+        {
+            TestDb.Fresh();
+            TestPaperStudentsService.InsertToTestStudent(1, 8, 3);
+            Assert.Equal(DBNull.Value, Scalar("select LoginTimes from TestStudent"));
+            Assert.True(ExamControlService.UpdateStudentLoginInfo(1, 8, "10.0.0.9"));
+            Assert.Equal(1, Scalar("select LoginTimes from TestStudent"));
+            Assert.True(ExamControlService.UpdateStudentLoginInfo(1, 8, "10.0.0.10"));
+            Assert.Equal((2, "10.0.0.10"), ((int)Scalar("select LoginTimes from TestStudent"), (string)Scalar("select CurPosition from TestStudent")));
+            Assert.True(Math.Abs(((DateTime)Scalar("select LoginDate from TestStudent") - DateTime.Now).TotalMinutes) < 1);
+            Assert.False(ExamControlService.UpdateStudentLoginInfo(2, 8, "x"));
+            Assert.True(ExamControlService.UpdateStudentFinishedProblems(1, 8, 7));
+            Assert.Equal(7, Scalar("select FinishedProblems from TestStudent"));
+            Assert.True(ExamControlService.UpdateStudentCommitInfo(1, 8, 1));
+            Assert.Equal(1, Scalar("select CommitStatus from TestStudent"));
+            Assert.IsType<DateTime>(Scalar("select CommitDate from TestStudent"));
+        }
+
+        [Fact]
+        public void J40_AnswerSheets()
+        {
+            TestDb.Fresh();
+            AnswerSheetService.AddAnswerSheet(new Answersheet { PaperID = 3, StudentId = "8", StudentName = "stu8", Results = "A,B" });
+            Answersheet sheet = AnswerSheetService.GetAnswerSheet(3, "8");
+            Assert.Equal(("stu8", "A,B", false, 0.0, ""), (sheet.StudentName, sheet.Results, sheet.Scored, sheet.Score, sheet.Notes));
+            Assert.Null(AnswerSheetService.GetAnswerSheet(3, "9"));
+            sheet.Score = 87.5;
+            sheet.Scored = true;
+            sheet.Passed = true;
+            sheet.Notes = "good";
+            Assert.True(AnswerSheetService.ModifyAnswerSheet(sheet));
+            sheet = AnswerSheetService.GetAnswerSheet(3, "8");
+            Assert.Equal((87.5, true, true, "good"), (sheet.Score, sheet.Scored, sheet.Passed, sheet.Notes));
+            sheet.Notes = "";
+            AnswerSheetService.ModifyAnswerSheet(sheet);
+            Assert.Equal(DBNull.Value, Scalar("select NOTES from ANSWERSHEET"));
+            Assert.True(AnswerSheetService.DeleteAnswerSheet(3, "8"));
+            Assert.False(AnswerSheetService.DeleteAnswerSheet(3, "8"));
+        }
+
+        [Fact]
+        public void J41_MarkingTeachers()
+        {
+            TestDb.Fresh();
+            int[] users = Students();
+            int teacher = users[0], other = users[1];
+            int paper = Paper(Design(-1, "d"), "Quiz");
+            Assert.Equal(users.Take(4), BatchVolumeSetService.GetSingleTeachBatchSet(71).Select(u => u.UserID).OrderBy(i => i));
+            Assert.Equal("stu1", BatchVolumeSetService.GetSingleTeachBatchSet(71).First(u => u.UserID == teacher).Name);
+
+            Assert.True(BatchVolumeSetService.SaveTeacher(paper, teacher));
+            Assert.True(BatchVolumeSetService.SaveTeacher(paper, teacher));
+            Assert.Equal(new[] { (teacher, -1, -1) }, BatchVolumeSetService.GetBatcTeacherList(paper).Select(u => (u.UserID, u.ProblemId, u.StudentUserId)));
+            Assert.Equal(new[] { teacher }, BatchVolumeSetService.GetTeacher(paper).Select(t => t.TeacherUserID));
+            Assert.Equal(-1, BatchVolumeSetService.IsAllStudents(teacher, paper));
+            Assert.Equal(-1, BatchVolumeSetService.IsAllProblems(teacher, paper));
+            Assert.Equal(-1, BatchVolumeSetService.IsAllProblems(teacher));
+            Assert.Equal(0, BatchVolumeSetService.IsAllStudents(other, paper));
+
+            Assert.True(BatchVolumeSetService.DeleteStudentByTeacher(paper, teacher));
+            Assert.True(BatchVolumeSetService.DeleteProblemsByTeacher(paper, teacher));
+            Assert.Equal((0, 0), (BatchVolumeSetService.IsAllStudents(teacher, paper), BatchVolumeSetService.IsAllProblems(teacher)));
+            Assert.True(BatchVolumeSetService.AddBatcTeacher(paper, teacher, users[2]));
+            Assert.True(BatchVolumeSetService.AddBatcTeacher(paper, teacher, users[3]));
+            Assert.True(BatchVolumeSetService.AddProblemBatcTeacher(paper, teacher, 100));
+            Assert.True(BatchVolumeSetService.InsertIntoPaperTeacher(paper, other));
+            Assert.True(BatchVolumeSetService.AddBatcTeacher(paper, other, users[2]));
+            Assert.Equal(new[] { users[2], users[3] }, BatchVolumeSetService.GetTeacherAreStu(paper, teacher).Select(s => s.StudentUserID));
+            Assert.Equal(new[] { 100 }, BatchVolumeSetService.GetTeacherAreProblem(teacher, paper).Select(p => p.ProblemID));
+            Assert.Equal(new[] { teacher, other }, BatchVolumeSetService.GetPaperAreTeacher(paper).Select(t => t.TeacherUserID).OrderBy(i => i));
+            Assert.Equal(3, BatchVolumeSetService.GetTeacherStudentByStudentUserID(paper).Count);
+            Assert.Single(BatchVolumeSetService.GetTeacherProblemByProblemID(paper));
+            Assert.Equal((2, 1), (BatchVolumeSetService.GetStudentByTeacheruserid(teacher, paper), BatchVolumeSetService.GetProblemByTeacheruserid(teacher, paper)));
+            Assert.Equal(new[] { teacher, other }, BatchVolumeSetService.GetStudentList(users[2]).Select(s => s.TeacherUserID));
+            Assert.Equal(new[] { "stu1" }, BatchVolumeSetService.GetTeacherByProblemID(paper, 100).Select(u => u.Name));
+            Assert.Equal(("stu1", "STU2"), (BatchVolumeSetService.GetTeacherName(teacher).Name, BatchVolumeSetService.GetStudentName(other).ChineseName));
+
+            TestArrangeService.AddArrange(paper, "Room", DateTime.Now, DateTime.Now, 0, 1);
+            int room = TestArrangeService.GetTestArrangeId(paper);
+            TestPaperStudentsService.InsertToTestStudent(room, users[2], paper);
+            Assert.Equal(new[] { "stu3" }, BatchVolumeSetService.GetUserinfoBytestArrange(paper, room).Select(u => u.Name));
+            Assert.Equal(1, BatchVolumeSetService.GetStudentNumber(paper));
+
+            Assert.True(BatchVolumeSetService.DeleteBystudentid(users[2], other));
+            Assert.True(BatchVolumeSetService.DeleteBystudentid(users[3]));
+            Assert.True(BatchVolumeSetService.DeleteByProblemid(100));
+            Assert.Equal(1, BatchVolumeSetService.GetStudentByTeacheruserid(teacher, paper));
+            Assert.True(BatchVolumeSetService.DeleteTeacherByPaperId(paper));
+            Assert.False(BatchVolumeSetService.DeleteProblemisTeacherPaperId(paper));
+            Assert.True(BatchVolumeSetService.DeleteBatcTeachers(teacher, paper));
+            Assert.Equal(new[] { other }, BatchVolumeSetService.GetTeacher(paper).Select(t => t.TeacherUserID));
+        }
+
+        [Fact]
+        public void J42_PaperAnalysis()
+        {
+            TestDb.Fresh();
+            int ann = User("ann"), bob = User("bob");
+            TestPaperStudentsService.InsertToTestStudent(1, ann, 3);
+            TestPaperStudentsService.InsertToTestStudent(1, bob, 3);
+            Assert.Equal(new[] { ("ann", "ANN"), ("bob", "BOB") }, PaperAnalyseService.GetAnswerCount(1).Select(s => (s.UserName, s.ChineseName)));
+            AnswerSheetService.AddAnswerSheet(new Answersheet { PaperID = 3, StudentId = "ann", StudentName = "ANN", Results = "A" });
+            AnswerSheetService.AddAnswerSheet(new Answersheet { PaperID = 3, StudentId = "bob", StudentName = "BOB", Results = "B" });
+            Assert.Equal(new[] { "A", "B" }, PaperAnalyseService.GetAnswerNumberCout(3).Select(a => a.Results));
+            Assert.Equal("BOB", PaperAnalyseService.GetAnswer(3, "bob").StudentName);
+            Assert.Equal("ANN", PaperAnalyseService.GetUserName("ann").ChineseName);
+
+            int course = COURSEService.AddCourse(new COURSE { Name = "Algebra" });
+            int top = CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = course }, Name = "Sets" });
+            int sub = CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = course }, Name = "Subsets" });
+            COURSEService.ModifyCourseXml(course, $"<C><C ID=\"{top}\"><C ID=\"{sub}\" /></C></C>");
+            Pro_ConService.AddProblemContents(100, sub);
+            Pro_ConService.AddProblemContents(100, top);
+            Assert.Equal((top, "Sets"), (PaperAnalyseService.GetContentName(100).ContentID, PaperAnalyseService.GetContentName(100).Name));
+
+            Pro_FeaService.SaveProblemFeature(100, 3, -1, 0.5);
+            Pro_FeaService.SaveProblemFeature(100, 4, -1, 0.25);
+            Pro_FeaService.SaveProblemFeature(200, 3, -1, 0.75);
+            Pro_FeaService.SaveProblemFeature(200, 4, -1, 0);
+            List<PROBLEMSFEATURES> features = PaperAnalyseService.GetFeaturebyProblemids("100, x,200");
+            Assert.Equal(new[] { (100, 0.5f, 0.25f), (200, 0.75f, 0f) }, features.Select(f => (f.ProblemID, f.Difficulty, f.Division)));
+        }
     }
 }

@@ -21,11 +21,6 @@ namespace Nature.Tests
             return CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = course }, Name = name, ParentContentId = parent });
         }
 
-        private static object Scalar(string sql)
-        {
-            return DBUtil.GetInstance().ExecuteScalar(sql);
-        }
-
         [Fact]
         public void J04_LoggerAppendsTimedLines()
         {
@@ -135,8 +130,8 @@ namespace Nature.Tests
 
             Assert.True(CONTENTService.DelContent(a));
             Assert.Equal(new[] { b }, CONTENTService.GetIDsByCouID(gone));
-            Assert.Equal(2, Convert.ToInt32(Scalar("select count(*) from PROBLEMSCONTENTS")));
-            Assert.Equal(2, Convert.ToInt32(Scalar("select count(*) from SYLLABUS")));
+            Assert.Equal(2, Convert.ToInt32(TestDb.Scalar("select count(*) from PROBLEMSCONTENTS")));
+            Assert.Equal(2, Convert.ToInt32(TestDb.Scalar("select count(*) from SYLLABUS")));
 
             Cour_SubService.AddCourseSubjects(gone, -1);
             CourseGroupService.AddCourseGroup(1, gone);
@@ -144,8 +139,8 @@ namespace Nature.Tests
             Assert.True(COURSEService.DelCourse(gone));
             Assert.Equal(new[] { "Kept" }, COURSEService.GetAllCourses().Select(c => c.Name));
             Assert.Equal(new[] { keptContent }, CONTENTService.GetAllContents().Select(c => c.ContentID));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from PROBLEMSCONTENTS")));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from SYLLABUS")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from PROBLEMSCONTENTS")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from SYLLABUS")));
             Assert.Empty(Cour_SubService.GetSubjectIDs(gone));
             Assert.Empty(CourseGroupService.GetAllCourseGroups());
             Assert.Empty(CoursesUserService.GetCoursesUsers());

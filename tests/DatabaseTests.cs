@@ -20,16 +20,9 @@ namespace Nature.Tests
             "sp_drop_subject", "sp_drop_course", "sp_drop_content", "sp_drop_feature", "sp_drop_featurepartition",
             "sp_drop_course_featurepartition", "sp_drop_problem", "sp_drop_paper", "sp_drop_role", "sp_drop_user", "sp_Update_ProblemsContents" };
 
-        private static object Scalar(string sql, params object[] nameValues)
-        {
-            IDBHelper db = DBUtil.GetInstance();
-            var parameters = Enumerable.Range(0, nameValues.Length / 2).Select(i => db.MakeInParam((string)nameValues[2 * i], nameValues[2 * i + 1])).ToArray();
-            return db.ExecuteScalar(sql, parameters);
-        }
-
         private static string Version()
         {
-            return (string)Scalar("select value from SystemConfig where ItemName='DBVersion'");
+            return (string)TestDb.Scalar("select value from SystemConfig where ItemName='DBVersion'");
         }
 
         [Fact]
@@ -39,11 +32,11 @@ namespace Nature.Tests
             Assert.Equal("1.0.9", Version());
             foreach (string table in Tables)
             {
-                Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from sysobjects where xtype='U' and name=@name", "name", table)));
+                Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from sysobjects where xtype='U' and name=@name", "name", table)));
             }
             foreach (string procedure in Procedures)
             {
-                Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from sysobjects where xtype='P' and name=@name", "name", procedure)));
+                Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from sysobjects where xtype='P' and name=@name", "name", procedure)));
             }
         }
 
@@ -54,19 +47,19 @@ namespace Nature.Tests
             TextSettingsService.AddTextSettings(3, "kept", "text");
             Assert.True(DBUpdater.UpgradeDatabase());
             Assert.Single(TextSettingsService.GetTextSetingsListByUserID(3));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from SystemConfig")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from SystemConfig")));
         }
 
         [Fact]
         public void J01_ADatabaseAt107RunsTheScriptAgainAndForgetsTextSettings()
         {
             TestDb.Fresh();
-            Scalar("update SystemConfig set value='1.0.7' where ItemName='DBVersion'");
+            TestDb.Scalar("update SystemConfig set value='1.0.7' where ItemName='DBVersion'");
             TextSettingsService.AddTextSettings(3, "old", "text");
             int subject = SUBJECTService.AddSubject(new Nature.Model.SUBJECT { Name = "kept" });
             Assert.True(DBUpdater.UpgradeDatabase());
             Assert.Equal("1.0.9", Version());
-            Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from UserTextSettings")));
+            Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from UserTextSettings")));
             Assert.Equal("kept", SUBJECTService.GetSubject(subject).Name);
         }
 
@@ -74,20 +67,20 @@ namespace Nature.Tests
         public void J01_OlderDataIsMovedToTheCurrentForms()
         {
             TestDb.Fresh();
-            Scalar("delete from SystemConfig");
-            Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('alice','616263',0)");
-            Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('bob','78797a',2)");
-            int course = Convert.ToInt32(Scalar("insert into COURSE (NAME,CONTENTHIERARCHY) values ('Algebra',@xml) select @@identity",
+            TestDb.Scalar("delete from SystemConfig");
+            TestDb.Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('alice','616263',0)");
+            TestDb.Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('bob','78797a',2)");
+            int course = Convert.ToInt32(TestDb.Scalar("insert into COURSE (NAME,CONTENTHIERARCHY) values ('Algebra',@xml) select @@identity",
                 "xml", "<COURSE><CONTENT ID=\"1\"><CONTENT ID=\"2\" /></CONTENT><CONTENT ID=\"3\" /></COURSE>"));
             foreach (string name in new[] { "a", "a1", "b" })
             {
-                Scalar("insert into CONTENT (COURSEID,NAME) values (@c,@n)", "c", course, "n", name);
+                TestDb.Scalar("insert into CONTENT (COURSEID,NAME) values (@c,@n)", "c", course, "n", name);
             }
-            Scalar("insert into CoursePermission (CourseID,UserID,[Role]) values (@c,2,1)", "c", course);
-            Scalar("insert into PROBLEM (DETAILS) values ('1+1')");
-            int feature = Convert.ToInt32(Scalar("insert into FEATURE (NAME,TYPE) values ('score',1) select @@identity"));
-            Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0,0.5)", "f", feature);
-            Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,1)", "f", feature);
+            TestDb.Scalar("insert into CoursePermission (CourseID,UserID,[Role]) values (@c,2,1)", "c", course);
+            TestDb.Scalar("insert into PROBLEM (DETAILS) values ('1+1')");
+            int feature = Convert.ToInt32(TestDb.Scalar("insert into FEATURE (NAME,TYPE) values ('score',1) select @@identity"));
+            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0,0.5)", "f", feature);
+            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,1)", "f", feature);
 
             Assert.True(DBUpdater.UpgradeDatabase());
 
@@ -97,15 +90,15 @@ namespace Nature.Tests
             Assert.Equal("bob", USERService.GetUser(2).UserCode);
             Assert.Contains(2, USERROLEService.GetRolessByUserID(2));
             Assert.Contains(0, USERROLEService.GetRolessByUserID(1));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from CoursesUsers where CourseID=@c and UserID=2 and Role=1", "c", course)));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from CoursesUsers where CourseID=-1 and UserID=1 and Role=0")));
-            Assert.Equal("Algebra", Scalar("select CourseCode from COURSE"));
-            Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from PROBLEM where ProblemCode is null")));
-            Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from FEATURE where FeatureCode is null")));
-            Assert.True(Convert.ToDouble(Scalar("select max(MINIMUM) from FEATUREPARTITION where FEATUREID=@f", "f", feature)) > 0.5);
-            Assert.Equal(1, Convert.ToInt32(Scalar("select PARENTCONTENTID from CONTENT where CONTENTID=2")));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select [LEVEL] from CONTENT where CONTENTID=2")));
-            Assert.Equal(0, Convert.ToInt32(Scalar("select [LEVEL] from CONTENT where CONTENTID=3")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from CoursesUsers where CourseID=@c and UserID=2 and Role=1", "c", course)));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from CoursesUsers where CourseID=-1 and UserID=1 and Role=0")));
+            Assert.Equal("Algebra", TestDb.Scalar("select CourseCode from COURSE"));
+            Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from PROBLEM where ProblemCode is null")));
+            Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from FEATURE where FeatureCode is null")));
+            Assert.True(Convert.ToDouble(TestDb.Scalar("select max(MINIMUM) from FEATUREPARTITION where FEATUREID=@f", "f", feature)) > 0.5);
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select PARENTCONTENTID from CONTENT where CONTENTID=2")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=2")));
+            Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=3")));
         }
     }
 }

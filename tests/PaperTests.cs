@@ -26,12 +26,6 @@ namespace Nature.Tests
             return USERService.AddUser(new USERINFO { Name = name, Password = "pw", ChineseName = name.ToUpperInvariant() });
         }
 
-        private static object Scalar(string sql, params object[] nameValues)
-        {
-            IDBHelper db = DBUtil.GetInstance();
-            return db.ExecuteScalar(sql, Enumerable.Range(0, nameValues.Length / 2).Select(i => db.MakeInParam((string)nameValues[2 * i], nameValues[2 * i + 1])).ToArray());
-        }
-
         [Fact]
         public void J33_PaperDesigns()
         {
@@ -89,7 +83,7 @@ namespace Nature.Tests
             Assert.Null(PAPERService.GetPaper(paper));
             foreach (string table in new[] { "TestArrange", "TestStudent", "TestSetting", "PaperPrintSetting", "PaperTeacher", "PaperTeacherProblem", "PaperTeacherStudent", "ANSWERSHEET" })
             {
-                Assert.Equal(0, Convert.ToInt32(Scalar("select count(*) from " + table)));
+                Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from " + table)));
             }
         }
 
@@ -137,7 +131,7 @@ namespace Nature.Tests
             Assert.Equal("a4", PaperPrintSettingService.GetPaperPrintSetting(4));
             Assert.True(PaperPrintSettingService.SavePaperPrintSetting(4, "a3"));
             Assert.Equal("a3", PaperPrintSettingService.GetPaperPrintSetting(4));
-            Assert.Equal(1, Convert.ToInt32(Scalar("select count(*) from PaperPrintSetting")));
+            Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select count(*) from PaperPrintSetting")));
 
             Assert.True(PaperPrintSettingService.IsOnlyName("wide"));
             Assert.True(PaperPrintSettingService.AddTemplate("wide", "w"));
@@ -297,7 +291,7 @@ namespace Nature.Tests
             Assert.Equal("1,2", TestSettingService.GetProblemsInfo(paper));
             Assert.Null(TestSettingService.GetProblemsInfo(999));
             Assert.True(TestSettingService.SetRandomTest_(paper, true));
-            Assert.True(Convert.ToBoolean(Scalar("select RANDOMTEST from PAPER where PAPERID=@p", "p", paper)));
+            Assert.True(Convert.ToBoolean(TestDb.Scalar("select RANDOMTEST from PAPER where PAPERID=@p", "p", paper)));
         }
 
         [Fact]
@@ -305,18 +299,18 @@ namespace Nature.Tests
         {
             TestDb.Fresh();
             TestPaperStudentsService.InsertToTestStudent(1, 8, 3);
-            Assert.Equal(DBNull.Value, Scalar("select LoginTimes from TestStudent"));
+            Assert.Equal(DBNull.Value, TestDb.Scalar("select LoginTimes from TestStudent"));
             Assert.True(ExamControlService.UpdateStudentLoginInfo(1, 8, "10.0.0.9"));
-            Assert.Equal(1, Scalar("select LoginTimes from TestStudent"));
+            Assert.Equal(1, TestDb.Scalar("select LoginTimes from TestStudent"));
             Assert.True(ExamControlService.UpdateStudentLoginInfo(1, 8, "10.0.0.10"));
-            Assert.Equal((2, "10.0.0.10"), ((int)Scalar("select LoginTimes from TestStudent"), (string)Scalar("select CurPosition from TestStudent")));
-            Assert.True(Math.Abs(((DateTime)Scalar("select LoginDate from TestStudent") - DateTime.Now).TotalMinutes) < 1);
+            Assert.Equal((2, "10.0.0.10"), ((int)TestDb.Scalar("select LoginTimes from TestStudent"), (string)TestDb.Scalar("select CurPosition from TestStudent")));
+            Assert.True(Math.Abs(((DateTime)TestDb.Scalar("select LoginDate from TestStudent") - DateTime.Now).TotalMinutes) < 1);
             Assert.False(ExamControlService.UpdateStudentLoginInfo(2, 8, "x"));
             Assert.True(ExamControlService.UpdateStudentFinishedProblems(1, 8, 7));
-            Assert.Equal(7, Scalar("select FinishedProblems from TestStudent"));
+            Assert.Equal(7, TestDb.Scalar("select FinishedProblems from TestStudent"));
             Assert.True(ExamControlService.UpdateStudentCommitInfo(1, 8, 1));
-            Assert.Equal(1, Scalar("select CommitStatus from TestStudent"));
-            Assert.IsType<DateTime>(Scalar("select CommitDate from TestStudent"));
+            Assert.Equal(1, TestDb.Scalar("select CommitStatus from TestStudent"));
+            Assert.IsType<DateTime>(TestDb.Scalar("select CommitDate from TestStudent"));
         }
 
         [Fact]
@@ -336,7 +330,7 @@ namespace Nature.Tests
             Assert.Equal((87.5, true, true, "good"), (sheet.Score, sheet.Scored, sheet.Passed, sheet.Notes));
             sheet.Notes = "";
             AnswerSheetService.ModifyAnswerSheet(sheet);
-            Assert.Equal(DBNull.Value, Scalar("select NOTES from ANSWERSHEET"));
+            Assert.Equal(DBNull.Value, TestDb.Scalar("select NOTES from ANSWERSHEET"));
             Assert.True(AnswerSheetService.DeleteAnswerSheet(3, "8"));
             Assert.False(AnswerSheetService.DeleteAnswerSheet(3, "8"));
         }

@@ -37,11 +37,6 @@ namespace Nature.Tests
             Pro_FeaService.SaveProblemFeature(id, 2, -1, mark);
             return id;
         }
-
-        public static object Scalar(string sql)
-        {
-            return DBUtil.GetInstance().ExecuteScalar(sql);
-        }
     }
 
     public class ProblemTests
@@ -210,7 +205,7 @@ namespace Nature.Tests
             int geometry = COURSEService.AddCourse(new COURSE { Name = "Geometry", KeySubjectID = bank.Math });
             Cour_SubService.AddCourseSubjects(geometry, -1);
             int target = CONTENTService.AddContent(new CONTENT { Course = new COURSE { CourseID = geometry }, Name = "Lines" });
-            int level = FEATURESetup.Scalar("Level", 7);
+            int level = FEATUREService.AddFeature(new FEATURE { Name = "Level", Type = 1, Maximum = 10, DefaultValue = 7, Featureformat = new FEATUREFORMAT() });
             Course_FeaService.AddCourseFeaturePartitions(geometry, bank.Single, 1);
             Course_FeaService.AddCourseFeaturePartitions(geometry, FEATUREPARTITIONService.AddFeaturePartition(new FEATUREPARTITION { Feature = new FEATURE { FeatureID = 2 }, Name = "any", Minimum = 0, Maximum = 100 }), 1);
             Course_FeaService.AddCourseFeaturePartitions(geometry, FEATUREPARTITIONService.AddFeaturePartition(new FEATUREPARTITION { Feature = new FEATURE { FeatureID = level }, Name = "all", Minimum = 0, Maximum = 10 }), 1);
@@ -276,14 +271,6 @@ namespace Nature.Tests
             Assert.True(Pro_ConService.DelProblemContents(a, sub));
             Assert.False(Pro_ConService.DelProblemContents(a, sub));
             Assert.Equal(bank.Content1, Pro_ConService.GetProblemContentsByProID(a).ContentID);
-        }
-    }
-
-    static class FEATURESetup
-    {
-        public static int Scalar(string name, float defaultValue)
-        {
-            return FEATUREService.AddFeature(new FEATURE { Name = name, Type = 1, Maximum = 10, DefaultValue = defaultValue, Featureformat = new FEATUREFORMAT() });
         }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using Nature.DAL;
+using Nature.DAL.Util;
 using Xunit;
 
 // Every test works on the one database file that the Nature connection names, so none run in parallel.
@@ -21,6 +23,13 @@ namespace Nature.Tests
                 System.IO.File.Delete(File + suffix);
             }
             Assert.True(DBUpdater.UpgradeDatabase());
+        }
+
+        /// <summary>A scalar through the helper a caller gets, with parameters given as name, value, name, value.</summary>
+        public static object Scalar(string sql, params object[] nameValues)
+        {
+            IDBHelper db = DBUtil.GetInstance();
+            return db.ExecuteScalar(sql, Enumerable.Range(0, nameValues.Length / 2).Select(i => db.MakeInParam((string)nameValues[2 * i], nameValues[2 * i + 1])).ToArray());
         }
 
         /// <summary>Names another provider for the Nature connection until the result is disposed.</summary>

@@ -16,11 +16,6 @@ namespace Nature.Tests
             return USERService.AddUser(new USERINFO { Name = name, Password = password, ChineseName = chinese ?? name.ToUpperInvariant(), UserCode = name + "-code" });
         }
 
-        private static void Run(string sql)
-        {
-            DBUtil.GetInstance().ExecuteNonQuery(sql);
-        }
-
         [Fact]
         public void J23_UsersAreAddedFoundModifiedAndDropped()
         {
@@ -28,9 +23,9 @@ namespace Nature.Tests
             int math = SUBJECTService.AddSubject(new SUBJECT { Name = "Math" });
             int algebra = COURSEService.AddCourse(new COURSE { Name = "Algebra" });
             int ann = User("ann"), bob = User("bob"), cat = User("cat");
-            Run($"insert into GROUPINFO (NAME) values ('Class 1')");
-            Run($"insert into GROUPUSER (GROUPID,USERID) values (1,{ann})");
-            Run($"insert into GROUPUSER (GROUPID,USERID) values (1,{bob})");
+            TestDb.Scalar($"insert into GROUPINFO (NAME) values ('Class 1')");
+            TestDb.Scalar($"insert into GROUPUSER (GROUPID,USERID) values (1,{ann})");
+            TestDb.Scalar($"insert into GROUPUSER (GROUPID,USERID) values (1,{bob})");
 
             USERINFO read = USERService.GetUser(ann);
             Assert.Equal(("ann", "ANN", "ann-code", 0), (read.Name, read.ChineseName, read.UserCode, read.DefaultSubjectID));
@@ -79,7 +74,7 @@ namespace Nature.Tests
             Assert.False(USERService.IsInExaming(bob));
             int arrange = Convert.ToInt32(DBUtil.GetInstance().ExecuteScalar("insert into TestArrange (PaperID,TestBeginTime,TestEndTime) values (1,@b,@e) select @@identity",
                 DBUtil.GetInstance().MakeInParam("b", DateTime.Now.AddMinutes(20)), DBUtil.GetInstance().MakeInParam("e", DateTime.Now.AddMinutes(80))));
-            Run($"insert into TestStudent (TestArrangeID,StudentUserID,PaperID) values ({arrange},{bob},1)");
+            TestDb.Scalar($"insert into TestStudent (TestArrangeID,StudentUserID,PaperID) values ({arrange},{bob},1)");
             Assert.True(USERService.IsInExaming(bob));
 
             Assert.True(USERService.DelUser(bob));
@@ -118,7 +113,7 @@ namespace Nature.Tests
             var ids = Enumerable.Range(0, 6).Select(i => User("user" + i, chinese: i % 2 == 0 ? "even" : "odd")).ToArray();
             foreach (int id in ids.Take(5))
             {
-                Run($"insert into GROUPUSER (GROUPID,USERID) values ({(id == ids[4] ? 2 : 1)},{id})");
+                TestDb.Scalar($"insert into GROUPUSER (GROUPID,USERID) values ({(id == ids[4] ? 2 : 1)},{id})");
             }
             int count;
             Assert.Equal(new[] { ids[0], ids[1] }, USERService.GetUsersByGroupIDs("1", null, 0, 2, out count).Select(u => u.UserID));
@@ -170,7 +165,7 @@ namespace Nature.Tests
             Assert.Equal(6, USERROLEService.GetUserRole(1, 6).RoleID);
             Assert.Null(USERROLEService.GetUserRole(2, 6));
             Assert.Equal(new[] { 5, 6 }, USERROLEService.GetRolessByUserID(1));
-            Run("insert into GROUPUSER (GROUPID,USERID) values (3,2)");
+            TestDb.Scalar("insert into GROUPUSER (GROUPID,USERID) values (3,2)");
             GROUPROLEService.AddGroupRole(3, 7);
             GROUPROLEService.AddGroupRole(3, 5);
             Assert.Equal(new[] { 5, 7 }, USERROLEService.GetRoles(2).OrderBy(i => i));
@@ -193,8 +188,8 @@ namespace Nature.Tests
             Assert.Null(GROUPROLEService.GetGrouRole(2, 5));
             Assert.Equal(new[] { 5, 6 }, GROUPROLEService.GetGroupRoleByGroupID(1));
             Assert.Equal(new[] { 1, 2 }, GROUPROLEService.GetGroupRoleByRoleID(6));
-            Run("insert into GROUPUSER (GROUPID,USERID) values (1,9)");
-            Run("insert into GROUPUSER (GROUPID,USERID) values (2,9)");
+            TestDb.Scalar("insert into GROUPUSER (GROUPID,USERID) values (1,9)");
+            TestDb.Scalar("insert into GROUPUSER (GROUPID,USERID) values (2,9)");
             Assert.Equal(new[] { 5, 6 }, GROUPROLEService.GetRoleIDsByUserID(9).OrderBy(i => i));
             Assert.Equal(new[] { 1, 2 }, GROUPROLEService.GetCommonGroupIDbyRoleID("5,6,x").OrderBy(i => i));
             Assert.Equal(new[] { 5, 6, 6 }, GROUPROLEService.GetCommonRoleIDbyGroupIDs("1, 2").OrderBy(i => i));
@@ -246,7 +241,7 @@ namespace Nature.Tests
         {
             TestDb.Fresh();
             int ann = User("ann"), bob = User("bob");
-            Run($"insert into GROUPUSER (GROUPID,USERID) values (1,{bob})");
+            TestDb.Scalar($"insert into GROUPUSER (GROUPID,USERID) values (1,{bob})");
             DateTime day = new DateTime(2024, 3, 1, 9, 0, 0);
             Assert.True(USERLOGService.WriteUserLog(ann, day, "10.0.0.1", "login", "ok", "p=1"));
             Assert.True(USERLOGService.WriteUserLog(bob, day.AddHours(1), "10.0.0.2", "login", "ok", ""));

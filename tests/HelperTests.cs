@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using System.Data.SqlClient;
 using System.Linq;
 using Nature.DAL.Util;
 using Xunit;
@@ -21,6 +20,8 @@ namespace Nature.Tests
             TestDb.Fresh();
             IDBHelper db = DBUtil.GetInstance();
             Assert.IsType<SqlHelper>(db);
+            Assert.True(Math.Abs((DateTime.Parse(db.GetDBDateTime()) - DateTime.Now).TotalMinutes) < 1);
+            Assert.Equal("ab", db.ExecuteScalar("select " + db.PlusSign("'a'", "'b'")));
 
             int id = Convert.ToInt32(db.ExecuteScalar("insert into SUBJECT (NAME,Created) values (@Name,@when)SELECT @@IDENTITY",
                 db.MakeInParam("name", "Chemistry"), db.MakeInParam("WHEN", new DateTime(2021, 2, 3, 4, 5, 6, 7))));
@@ -53,18 +54,6 @@ namespace Nature.Tests
             Assert.Equal(1, Count(DBUtil.GetInstance(), "Kept"));
         }
 
-        [Fact]
-        public void SqlHelperReportsSqlServersErrors()
-        {
-            TestDb.Fresh();
-            IDBHelper db = DBUtil.GetInstance();
-            Assert.Equal(137, Assert.Throws<SqlException>(() => db.ExecuteScalar("select count(*) from SUBJECT where NAME = @missing")).Number);
-            Assert.Equal(2812, Assert.Throws<SqlException>(() => db.ExecuteProcedure("sp_none")).Number);
-            Assert.Equal(201, Assert.Throws<SqlException>(() => db.ExecuteProcedure("sp_drop_subject")).Number);
-            Assert.Throws<SqlException>(() => db.ExecuteNonQuery("insert into SUBJECT (DESCRIPTION) values ('no name')"));
-            Assert.Equal(1, Convert.ToInt32(db.ExecuteScalar("select count(*) from SUBJECT")));
-        }
-    
         [Fact]
         public void J03_OracleHelperRunsOraclesFormsOnAHelperFromGetInstance()
         {

@@ -193,8 +193,8 @@ namespace Nature.DAL
         }
         /// <summary>
         /// For type-1 features, sets each partition's minimum to just above the largest maximum
-        /// that lies at or below it, so adjacent ranges do not share a boundary value. It returns false
-        /// when no row is updated.
+        /// that lies at or below it, so adjacent ranges do not share a boundary value. It returns
+        /// false when no row is updated.
         /// </summary>
         private static bool RefreshFeaturepartition()
         {

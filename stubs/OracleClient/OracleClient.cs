@@ -12,13 +12,13 @@ namespace System.Data.OracleClient
     /// <summary>The Oracle types OracleHelper names for its parameters.</summary>
     public enum OracleType
     {
-        Blob = 2,
-        Byte = 3,
-        DateTime = 6,
-        Double = 30,
-        Int32 = 28,
-        Number = 13,
-        VarChar = 22
+        Blob,
+        Byte,
+        DateTime,
+        Double,
+        Int32,
+        Number,
+        VarChar
     }
 
     public sealed class OracleClientFactory : DbProviderFactory
@@ -26,16 +26,11 @@ namespace System.Data.OracleClient
         public static readonly OracleClientFactory Instance = new OracleClientFactory();
 
         private OracleClientFactory() { }
-
-        public override DbCommand CreateCommand() { return new OracleCommand(); }
-        public override DbConnection CreateConnection() { return new OracleConnection(); }
-        public override DbDataAdapter CreateDataAdapter() { return new OracleDataAdapter(); }
     }
 
     public sealed class OracleConnection : BridgeConnection
     {
         public OracleConnection() { }
-        public OracleConnection(string connectionString) : base(connectionString) { }
 
         public new OracleTransaction BeginTransaction()
         {
@@ -54,7 +49,7 @@ namespace System.Data.OracleClient
 
         protected internal override Exception Error(string message, int number)
         {
-            return new OracleException(message, number);
+            return new OracleException(message);
         }
     }
 
@@ -65,8 +60,6 @@ namespace System.Data.OracleClient
 
     public sealed class OracleParameter : BridgeParameter
     {
-        public OracleParameter() { }
-
         public OracleParameter(string name, OracleType oracleType)
         {
             ParameterName = name;
@@ -107,7 +100,7 @@ namespace System.Data.OracleClient
 
         protected override Batch Run(SqliteConnection connection, BridgeTransaction transaction)
         {
-            if (CommandType != CommandType.Text) throw new OracleException("The stand-in runs SQL text only.", 6550);
+            if (CommandType != CommandType.Text) throw new OracleException("The stand-in runs SQL text only.");
             // Parameter names are matched without case, as Oracle does; SYSDATE is the server clock.
             string sql = Words.Replace(CommandText, m => m.Value.StartsWith("'") ? m.Value
                 : m.Groups[1].Success ? ":" + m.Groups[1].Value.ToLowerInvariant() : "getdate()");
@@ -154,11 +147,6 @@ namespace System.Data.OracleClient
 
     public sealed class OracleException : DbException
     {
-        internal OracleException(string message, int code) : base(message)
-        {
-            Code = code;
-        }
-
-        public int Code { get; private set; }
+        internal OracleException(string message) : base(message) { }
     }
 }

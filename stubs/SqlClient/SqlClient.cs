@@ -9,7 +9,6 @@ namespace System.Data.SqlClient
 {
     public sealed class SqlConnection : BridgeConnection
     {
-        public SqlConnection() { }
         public SqlConnection(string connectionString) : base(connectionString) { }
 
         public new SqlTransaction BeginTransaction()
@@ -40,43 +39,21 @@ namespace System.Data.SqlClient
 
     public sealed class SqlParameter : BridgeParameter
     {
-        public SqlParameter() { }
-
         public SqlParameter(string parameterName, object value)
         {
             ParameterName = parameterName;
             Value = value;
         }
 
-        public SqlParameter(string parameterName, SqlDbType dbType)
-        {
-            ParameterName = parameterName;
-            SqlDbType = dbType;
-        }
-
-        public SqlParameter(string parameterName, SqlDbType dbType, int size) : this(parameterName, dbType)
-        {
-            Size = size;
-        }
-
-        public SqlDbType SqlDbType { get; set; } = SqlDbType.NVarChar;
-
         internal override string BindName { get { return "@" + BridgeParameterCollection.Bare(ParameterName); } }
     }
 
     public sealed class SqlCommand : BridgeCommand
     {
-        public SqlCommand() { }
-
         public SqlCommand(string cmdText, SqlConnection connection)
         {
             CommandText = cmdText;
             Connection = connection;
-        }
-
-        public new SqlDataReader ExecuteReader(CommandBehavior behavior)
-        {
-            return (SqlDataReader)ExecuteDbDataReader(behavior);
         }
 
         protected override BridgeDataReader MakeReader(Batch batch, BridgeConnection closeOnClose)
@@ -97,17 +74,9 @@ namespace System.Data.SqlClient
 
     public sealed class SqlDataAdapter : DbDataAdapter
     {
-        public SqlDataAdapter() { }
-
         public SqlDataAdapter(SqlCommand selectCommand)
         {
             SelectCommand = selectCommand;
-        }
-
-        public new SqlCommand SelectCommand
-        {
-            get { return (SqlCommand)base.SelectCommand; }
-            set { base.SelectCommand = value; }
         }
     }
 

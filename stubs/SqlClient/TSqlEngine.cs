@@ -1,6 +1,6 @@
 // Part of the System.Data.SqlClient stand-in: runs a T-SQL batch on SQLite with SQL Server's meaning.
-// ScriptDom parses the batch into statements; IF branches, variables and stored procedures run
-// here, and every other statement is rewritten into SQLite's forms and handed to SQLite.
+// ScriptDom parses the batch into statements; IF branches and stored procedures run here, and every
+// other statement is rewritten into SQLite's forms and handed to SQLite.
 using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
@@ -70,7 +70,6 @@ namespace System.Data.SqlClient
                 string variable = parameter.VariableName.Value;
                 int given = parameters.IndexOf(variable);
                 if (given >= 0) variables[variable] = parameters[given].Value;
-                else if (parameter.Value != null) variables[variable] = Evaluate(parameter.Value, null);
                 else throw new SqlException("Procedure or function '" + name + "' expects parameter '" + variable + "', which was not supplied.", 201);
             }
             foreach (TSqlStatement statement in procedure.StatementList.Statements)
@@ -84,7 +83,7 @@ namespace System.Data.SqlClient
             switch (statement)
             {
                 case IfStatement test:
-                    if (Convert.ToInt64(Evaluate(test.Predicate, parameters, "CASE WHEN {0} THEN 1 ELSE 0 END")) == 1)
+                    if (Convert.ToInt64(Evaluate(test.Predicate, parameters)) == 1)
                         Exec(test.ThenStatement, parameters);
                     else if (test.ElseStatement != null)
                         Exec(test.ElseStatement, parameters);
@@ -105,16 +104,7 @@ namespace System.Data.SqlClient
                 case CreateTableStatement table:
                     Run(CreateTable(table), null, false);
                     break;
-                case DeclareVariableStatement declare:
-                    foreach (DeclareVariableElement element in declare.Declarations)
-                        variables[element.VariableName.Value] = element.Value == null ? null : Evaluate(element.Value, parameters);
-                    break;
-                case SetVariableStatement set:
-                    variables[set.Variable.Name] = Evaluate(set.Expression, parameters);
-                    break;
-                case PredicateSetStatement _:
                 case SetIdentityInsertStatement _:
-                case PrintStatement _:
                     break;
                 case SelectStatement select:
                     Query(Translate(select, parameters, out var bound), bound);
@@ -132,10 +122,11 @@ namespace System.Data.SqlClient
             }
         }
 
-        private object Evaluate(TSqlFragment expression, DbParameterCollection parameters, string form = "{0}")
+        /// <summary>Whether an IF predicate holds: 1 or 0.</summary>
+        private object Evaluate(BooleanExpression predicate, DbParameterCollection parameters)
         {
             var bound = new Dictionary<string, object>();
-            string sql = "SELECT " + string.Format(form, Translate(expression, parameters, bound));
+            string sql = "SELECT CASE WHEN " + Translate(predicate, parameters, bound) + " THEN 1 ELSE 0 END";
             return Scalar(sql, bound);
         }
 
@@ -179,7 +170,7 @@ namespace System.Data.SqlClient
             return command;
         }
 
-        /// <summary>The value of a variable the statement names: a local or procedure variable, else a parameter.</summary>
+        /// <summary>The value of a variable the statement names: a procedure's parameter, else the command's.</summary>
         private object Bind(string variable, DbParameterCollection parameters)
         {
             object value;

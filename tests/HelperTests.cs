@@ -38,6 +38,8 @@ namespace Nature.Tests
             DataTable table = db.Fill(new DataTable(), "select NAME, len(NAME) as L from SUBJECT where NAME = @name", db.MakeInParam("name", "CHEMISTRY"));
             Assert.Equal(typeof(int), table.Columns["L"].DataType);
             Assert.Equal(9, table.Rows[0]["L"]);
+            Assert.Equal(100.0, db.ExecuteScalar("select MAXIMUM from FEATURE where FEATUREID=2"));
+            Assert.Equal(true, db.ExecuteScalar("insert into PAPERDESIGN (TEMPLATE) values (1) select TEMPLATE from PAPERDESIGN"));
             Assert.Equal(2, db.ExecuteNonQuery("update SUBJECT set DESCRIPTION = 'x' where SUBJECTID in (-1, @id)", db.MakeInParam("id", id)));
 
             db.ExecuteProcedure("sp_drop_subject", db.MakeInParam("subjectid", id));

@@ -1,6 +1,8 @@
 -- The question-bank schema. DBUpdater runs it batch by batch, split at lines that hold only GO.
 -- Every table is made only when it is missing, so the script can run again on a database that
--- has it; each procedure is dropped and made anew.
+-- has it; each procedure is dropped and made anew. Tables that services read with select * by
+-- position (USERINFO, PAPER, TestArrange, TestSetting, TestStudent, the PaperTeacher tables) keep
+-- their columns in that order.
 
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'SystemConfig' AND xtype = 'U')
 CREATE TABLE SystemConfig (
@@ -376,8 +378,7 @@ CREATE TABLE PracticeResult (
 GO
 
 -- PWD and Role are kept from older databases: DBUpdater reads them once to move users to the
--- Password column and to USERROLE. Tables that services read with select * by position (USERINFO,
--- PAPER, TestArrange, TestSetting, TestStudent) keep their columns in that order.
+-- Password column and to USERROLE.
 IF NOT EXISTS (SELECT * FROM sysobjects WHERE name = 'USERINFO' AND xtype = 'U')
 CREATE TABLE USERINFO (
     USERID int IDENTITY(1,1) PRIMARY KEY,

@@ -203,11 +203,9 @@ namespace System.Data.SqlClient
         private string UpdateFrom(UpdateSpecification update, DbParameterCollection parameters, out Dictionary<string, object> bound)
         {
             bound = new Dictionary<string, object>();
-            var target = (NamedTableReference)update.Target;
-            string from = Translate(update.FromClause, parameters, bound);
-            string where = update.WhereClause == null ? null : Translate(update.WhereClause.SearchCondition, parameters, bound);
-            NamedTableReference source = FindSource(update.FromClause, target);
-            string table = source == null ? Name(target) : source.SchemaObject.BaseIdentifier.Value;
+            string from, where;
+            NamedTableReference source;
+            string target = Target(update.Target, update.FromClause, update.WhereClause, parameters, bound, out from, out where, out source);
             string match = source == null ? where : Join(where, "\"" + Name(source) + "\".rowid = __target.rowid");
             var sets = new List<string>();
             foreach (AssignmentSetClause set in update.SetClauses.Cast<AssignmentSetClause>())
@@ -215,19 +213,32 @@ namespace System.Data.SqlClient
                 string column = set.Column.MultiPartIdentifier.Identifiers.Last().Value;
                 sets.Add("\"" + column + "\" = (SELECT " + Translate(set.NewValue, parameters, bound) + " " + from + Where(match) + ")");
             }
-            return "UPDATE \"" + table + "\"" + (source == null ? "" : " AS __target") + " SET " + string.Join(", ", sets) + Filter(source, from, where);
+            return "UPDATE " + target + " SET " + string.Join(", ", sets) + Filter(source, from, where);
         }
 
         /// <summary>DELETE t FROM ...: removes the target rows that the FROM rows match.</summary>
         private string DeleteFrom(DeleteSpecification delete, DbParameterCollection parameters, out Dictionary<string, object> bound)
         {
             bound = new Dictionary<string, object>();
-            var target = (NamedTableReference)delete.Target;
-            string from = Translate(delete.FromClause, parameters, bound);
-            string where = delete.WhereClause == null ? null : Translate(delete.WhereClause.SearchCondition, parameters, bound);
-            NamedTableReference source = FindSource(delete.FromClause, target);
+            string from, where;
+            NamedTableReference source;
+            string target = Target(delete.Target, delete.FromClause, delete.WhereClause, parameters, bound, out from, out where, out source);
+            return "DELETE FROM " + target + Filter(source, from, where);
+        }
+
+        /// <summary>
+        /// What UPDATE and DELETE with a FROM clause share: the FROM and WHERE texts, the FROM table
+        /// the target names (null when it names none), and the target table as SQLite's statement names it.
+        /// </summary>
+        private string Target(TableReference targetReference, FromClause fromClause, WhereClause whereClause, DbParameterCollection parameters,
+            Dictionary<string, object> bound, out string from, out string where, out NamedTableReference source)
+        {
+            var target = (NamedTableReference)targetReference;
+            from = Translate(fromClause, parameters, bound);
+            where = whereClause == null ? null : Translate(whereClause.SearchCondition, parameters, bound);
+            source = FindSource(fromClause, target);
             string table = source == null ? Name(target) : source.SchemaObject.BaseIdentifier.Value;
-            return "DELETE FROM \"" + table + "\"" + (source == null ? "" : " AS __target") + Filter(source, from, where);
+            return "\"" + table + "\"" + (source == null ? "" : " AS __target");
         }
 
         private static string Filter(NamedTableReference source, string from, string where)

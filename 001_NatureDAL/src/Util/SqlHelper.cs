@@ -113,6 +113,19 @@ namespace Nature.DAL.Util
             }
         }
 
+        /// <summary>Runs work on a new command and then closes the connection, unless a transaction holds it.</summary>
+        private T Run<T>(CommandType myCommandType, string sqlQuery, DbParameter[] dbParameters, Func<SqlCommand, T> work)
+        {
+            try
+            {
+                return work(MakeCommand(myCommandType, sqlQuery, dbParameters));
+            }
+            finally
+            {
+                Done();
+            }
+        }
+
         public IDataReader ExecuteReader(string sqlQuery, params DbParameter[] dbParameters)
         {
             return ExecuteReader(CommandType.Text, sqlQuery, dbParameters);
@@ -140,14 +153,7 @@ namespace Nature.DAL.Util
 
         public int ExecuteNonQuery(CommandType myCommandType, string sqlQuery, params DbParameter[] dbParameters)
         {
-            try
-            {
-                return MakeCommand(myCommandType, sqlQuery, dbParameters).ExecuteNonQuery();
-            }
-            finally
-            {
-                Done();
-            }
+            return Run(myCommandType, sqlQuery, dbParameters, command => command.ExecuteNonQuery());
         }
 
         public object ExecuteScalar(string sqlQuery, params DbParameter[] dbParameters)
@@ -157,14 +163,7 @@ namespace Nature.DAL.Util
 
         public object ExecuteScalar(CommandType myCommandType, string sqlQuery, params DbParameter[] dbParameters)
         {
-            try
-            {
-                return MakeCommand(myCommandType, sqlQuery, dbParameters).ExecuteScalar();
-            }
-            finally
-            {
-                Done();
-            }
+            return Run(myCommandType, sqlQuery, dbParameters, command => command.ExecuteScalar());
         }
 
         public DataTable Fill(DataTable dataTable, string sqlQuery, params DbParameter[] dbParameters)
@@ -174,28 +173,14 @@ namespace Nature.DAL.Util
 
         public DataTable Fill(DataTable dataTable, CommandType myCommandType, string sqlQuery, params DbParameter[] dbParameters)
         {
-            try
-            {
-                new SqlDataAdapter(MakeCommand(myCommandType, sqlQuery, dbParameters)).Fill(dataTable);
-                return dataTable;
-            }
-            finally
-            {
-                Done();
-            }
+            Run(myCommandType, sqlQuery, dbParameters, command => new SqlDataAdapter(command).Fill(dataTable));
+            return dataTable;
         }
 
         public DataSet Fill(DataSet dataSet, string sqlQuery, string tableName, params DbParameter[] dbParameters)
         {
-            try
-            {
-                new SqlDataAdapter(MakeCommand(CommandType.Text, sqlQuery, dbParameters)).Fill(dataSet, tableName);
-                return dataSet;
-            }
-            finally
-            {
-                Done();
-            }
+            Run(CommandType.Text, sqlQuery, dbParameters, command => new SqlDataAdapter(command).Fill(dataSet, tableName));
+            return dataSet;
         }
 
         public int ExecuteProcedure(string procedureName, params DbParameter[] dbParameters)

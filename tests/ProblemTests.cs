@@ -29,6 +29,14 @@ namespace Nature.Tests
             Course_FeaService.AddCourseFeaturePartitions(Course, Multiple, 1);
         }
 
+        /// <summary>A problem group whose hierarchy lists the problems in the given order.</summary>
+        public static void Hierarchy(int group, params int[] problems)
+        {
+            PROBLEMGROUP g = PROBLEMGROUPService.GetProblemGroup(group);
+            g.Problemhierarchy = "<PROBLEMS>" + string.Concat(problems.Select(p => $"<PROBLEM ID=\"{p}\" />")) + "</PROBLEMS>";
+            PROBLEMGROUPService.ModifyProblemGroup(g);
+        }
+
         public int Problem(int content, int type, double mark, string details = "p", int group = 0, int creator = 0)
         {
             int id = PROBLEMService.AddProblem(new PROBLEM { Details = details, Problemgroupid = group, CreateID = creator });
@@ -66,9 +74,7 @@ namespace Nature.Tests
             int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
             int a = bank.Problem(bank.Content1, 1, 5, "a", group), b = bank.Problem(bank.Content1, 2, 3, "b", group);
             int c = bank.Problem(bank.Content2, 1, 2, "c");
-            PROBLEMGROUP g = PROBLEMGROUPService.GetProblemGroup(group);
-            g.Problemhierarchy = $"<PROBLEMS><PROBLEM ID=\"{a}\" /><PROBLEM ID=\"{b}\" /></PROBLEMS>";
-            PROBLEMGROUPService.ModifyProblemGroup(g);
+            ProblemBank.Hierarchy(group, a, b);
 
             PROBLEM read = PROBLEMService.GetProblem(a);
             Assert.Equal(("a", group), (read.Details, read.Problemgroupid));
@@ -109,9 +115,7 @@ namespace Nature.Tests
             var bank = new ProblemBank();
             int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
             int a = bank.Problem(bank.Content1, 1, 5, "a", group), b = bank.Problem(bank.Content1, 1, 5, "b", group);
-            PROBLEMGROUP g = PROBLEMGROUPService.GetProblemGroup(group);
-            g.Problemhierarchy = $"<PROBLEMS><PROBLEM ID=\"{a}\" /><PROBLEM ID=\"{b}\" /></PROBLEMS>";
-            PROBLEMGROUPService.ModifyProblemGroup(g);
+            ProblemBank.Hierarchy(group, a, b);
             Assert.True(PROBLEMService.DelProblem(a));
             Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{b}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(group).Problemhierarchy);
             Assert.True(PROBLEMService.DelProblem(b));
@@ -198,9 +202,7 @@ namespace Nature.Tests
             int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
             int a = bank.Problem(bank.Content1, 2, 5, "a", group), b = bank.Problem(bank.Content1, 1, 3, "b", group);
             int c = bank.Problem(bank.Content2, 1, 4, "c");
-            PROBLEMGROUP g = PROBLEMGROUPService.GetProblemGroup(group);
-            g.Problemhierarchy = $"<PROBLEMS><PROBLEM ID=\"{b}\" /><PROBLEM ID=\"{a}\" /></PROBLEMS>";
-            PROBLEMGROUPService.ModifyProblemGroup(g);
+            ProblemBank.Hierarchy(group, b, a);
 
             int geometry = COURSEService.AddCourse(new COURSE { Name = "Geometry", KeySubjectID = bank.Math });
             Cour_SubService.AddCourseSubjects(geometry, -1);

@@ -81,6 +81,8 @@ namespace Nature.Tests
             int feature = Convert.ToInt32(TestDb.Scalar("insert into FEATURE (NAME,TYPE) values ('score',1) select @@identity"));
             TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0,0.5)", "f", feature);
             TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,1)", "f", feature);
+            int point = Convert.ToInt32(TestDb.Scalar("insert into FEATURE (NAME,TYPE) values ('point',1) select @@identity"));
+            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,0.5)", "f", point);
 
             Assert.True(DBUpdater.UpgradeDatabase());
 
@@ -96,6 +98,7 @@ namespace Nature.Tests
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from PROBLEM where ProblemCode is null")));
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from FEATURE where FeatureCode is null")));
             Assert.True(Convert.ToDouble(TestDb.Scalar("select max(MINIMUM) from FEATUREPARTITION where FEATUREID=@f", "f", feature)) > 0.5);
+            Assert.Equal(0.5, TestDb.Scalar("select MINIMUM from FEATUREPARTITION where FEATUREID=@f", "f", point));
             Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select PARENTCONTENTID from CONTENT where CONTENTID=2")));
             Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=2")));
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=3")));

@@ -126,6 +126,7 @@ namespace Nature.Tests
             Assert.Equal(2f, FEATUREPARTITIONService.GetMaximumValueByFeatureID(level));
             Assert.False(FEATUREPARTITIONService.GetHaspartitions(level));
             Assert.False(FEATUREPARTITIONService.CheckFeaturepartitionByFeaID(level));
+            Assert.Equal(0, FEATUREPARTITIONService.GetFeaturePartitionNumber());
             int low = Partition(level, "low", 2, 5), high = Partition(level, "high", 5.5f, 9.5f);
             Assert.Equal(9.5f, FEATUREPARTITIONService.GetMaximumValueByFeatureID(level));
             Assert.Equal(-1f, FEATUREPARTITIONService.GetMaximumValueByFeatureID(999));

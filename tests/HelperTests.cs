@@ -92,8 +92,10 @@ namespace Nature.Tests
                 db.RollbackTransaction();
                 db.BeginTransaction();
                 db.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", db.MakeInParam("id", 4));
+                db.ExecuteReader("SELECT ID FROM ITEMS").Close();
+                db.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", db.MakeInParam("id", 5));
                 db.CommitTransaction();
-                Assert.Equal(new object[] { 1m, 2m, 4m }, DBUtil.GetInstance().Fill(new DataTable(), "SELECT ID FROM ITEMS ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0]));
+                Assert.Equal(new object[] { 1m, 2m, 4m, 5m }, DBUtil.GetInstance().Fill(new DataTable(), "SELECT ID FROM ITEMS ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0]));
             }
             Assert.IsType<SqlHelper>(DBUtil.GetInstance());
         }

@@ -107,6 +107,7 @@ namespace Nature.Tests
             Assert.Equal(4, page.Value);
             Assert.Equal(new[] { p2, p1 }, Query("0", "", null, null, null, 2, 2).Key.Select(p => p.PaperID));
             Assert.Equal("m", Query("0", "0", null, null, null, 3, 2).Key.Single().PaperDesign.Name);
+            Assert.Equal(new[] { p1 }, Query(math.ToString(), "0", null, null, null, 2, 2).Key.Select(p => p.PaperID));
             page = Query(art.ToString(), "0", null, null, null, 0, 10);
             Assert.Equal(new[] { p3 }, page.Key.Select(p => p.PaperID));
             Assert.Equal(1, page.Value);
@@ -153,9 +154,10 @@ namespace Nature.Tests
             int paper = Paper(design, "Final", used: new DateTime(2024, 6, 1));
             int admin = User("admin");
             DateTime begin = new DateTime(2024, 6, 1, 9, 0, 0);
-            TestArrangeService.AddArrange(paper, "Morning", begin, begin.AddHours(2), 0, admin);
-            TestArrangeService.AddArrange(paper, "Afternoon", begin.AddHours(4), begin.AddHours(6), 1, admin);
-            int morning = TestArrangeService.GetArrangeNameList(paper)[0].TestArrangeID, afternoon = TestArrangeService.GetTestArrangeId(paper);
+            Assert.Equal(0, TestArrangeService.GetTestArrangeId(paper));
+            int morning = TestArrangeService.AddArrange(paper, "Morning", begin, begin.AddHours(2), 0, admin);
+            int afternoon = TestArrangeService.AddArrange(paper, "Afternoon", begin.AddHours(4), begin.AddHours(6), 1, admin);
+            Assert.Equal((morning, afternoon), (TestArrangeService.GetArrangeNameList(paper)[0].TestArrangeID, TestArrangeService.GetTestArrangeId(paper)));
             TestPaperStudentsService.InsertToTestStudent(morning, 11, paper);
             TestPaperStudentsService.InsertToTestStudent(morning, 12, paper);
 

@@ -47,8 +47,10 @@ namespace Nature.Tests
 
             Assert.Equal(2, Pro_FeaService.GetProblemsCount(1, bank.Single, content, bank.Math));
             Assert.Equal(7.0, Pro_FeaService.GetValuesByFeaID(1, bank.Multiple, content, bank.Math));
-            Assert.Equal(bank.Ids[0] + "," + bank.Ids[1], Pro_FeaService.GetProblemsDic(string.Join(",", bank.Ids), bank.Math, 1)[bank.Single.ToString()]);
             Assert.Equal(0, Pro_FeaService.GetProblemsCount(bank.Score, bank.Low, "x", bank.Math));
+            int markOne = FEATUREPARTITIONService.AddFeaturePartition(new FEATUREPARTITION { Feature = new FEATURE { FeatureID = 2 }, Name = "one", Minimum = 1, Maximum = 1 });
+            var byType = Pro_FeaService.GetProblemsDic(string.Join(",", bank.Ids), bank.Math, 1);
+            Assert.Equal((bank.Ids[0] + "," + bank.Ids[1], null), (byType[bank.Single.ToString()], byType[markOne.ToString()]));
         }
 
         [Fact]

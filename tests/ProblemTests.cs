@@ -57,7 +57,7 @@ namespace Nature.Tests
             int other = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = null });
             Assert.Equal(new[] { "Read this", "" }, PROBLEMGROUPService.GetAllProblemGroups().Select(g => g.Preamble));
             PROBLEMGROUP read = PROBLEMGROUPService.GetProblemGroup(group);
-            Assert.Equal(("Read this", "<PROBLEMS />"), (read.Preamble, read.Problemhierarchy));
+            Assert.Equal(("Read this", "<PROBLEMS />", "s"), (read.Preamble, read.Problemhierarchy, read.Scripts));
             Assert.Null(PROBLEMGROUPService.GetProblemGroup(999));
             read.Preamble = "Read that";
             Assert.True(PROBLEMGROUPService.ModifyProblemGroup(read));
@@ -113,11 +113,11 @@ namespace Nature.Tests
         public void DroppingTheLastProblemsOfAGroupDropsTheGroup()
         {
             var bank = new ProblemBank();
-            int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
+            int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story", Scripts = "gs" });
             int a = bank.Problem(bank.Content1, 1, 5, "a", group), b = bank.Problem(bank.Content1, 1, 5, "b", group);
             ProblemBank.Hierarchy(group, a, b);
             Assert.True(PROBLEMService.DelProblem(a));
-            Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{b}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(group).Problemhierarchy);
+            Assert.Equal(($"<PROBLEMS><PROBLEM ID=\"{b}\" /></PROBLEMS>", "gs"), (PROBLEMGROUPService.GetProblemGroup(group).Problemhierarchy, PROBLEMGROUPService.GetProblemGroup(group).Scripts));
             Assert.True(PROBLEMService.DelProblem(b));
             Assert.Null(PROBLEMGROUPService.GetProblemGroup(group));
         }
@@ -191,6 +191,7 @@ namespace Nature.Tests
             var marked = new Dictionary<int, double>();
             Assert.Equal(new[] { ids[0], ids[3] }, PROBLEMService.GetMarkProblems(5, null, null, "10", "0", marked).Select(p => p.Problemid));
             Assert.Equal(new[] { ids[0], ids[1], ids[3] }, PROBLEMService.GetMarkProblems(0, null, null, "10", "0", marked).Select(p => p.Problemid));
+            Assert.Equal(new[] { ids[3] }, PROBLEMService.GetMarkProblems(0, null, null, "2", "2", marked).Select(p => p.Problemid));
             Assert.Equal(new[] { ids[3] }, PROBLEMService.GetMarkProblems(0, bank.Multiple.ToString(), bank.Content1.ToString(), "10", "0", marked).Select(p => p.Problemid));
             Assert.Equal(2.0, marked[ids[3]]);
         }
@@ -199,7 +200,7 @@ namespace Nature.Tests
         public void J20_ProblemsAreCopiedAndMovedToAnotherCourse()
         {
             var bank = new ProblemBank();
-            int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story" });
+            int group = PROBLEMGROUPService.AddProblemGroup(new PROBLEMGROUP { Preamble = "story", Scripts = "gs" });
             int a = bank.Problem(bank.Content1, 2, 5, "a", group), b = bank.Problem(bank.Content1, 1, 3, "b", group);
             int c = bank.Problem(bank.Content2, 1, 4, "c");
             ProblemBank.Hierarchy(group, b, a);
@@ -221,7 +222,7 @@ namespace Nature.Tests
             int newGroup = PROBLEMService.GetProblem(copyA).Problemgroupid;
             Assert.NotEqual(group, newGroup);
             Assert.Equal(newGroup, PROBLEMService.GetProblem(copyB).Problemgroupid);
-            Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{copyB}\" /><PROBLEM ID=\"{copyA}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(newGroup).Problemhierarchy);
+            Assert.Equal(($"<PROBLEMS><PROBLEM ID=\"{copyB}\" /><PROBLEM ID=\"{copyA}\" /></PROBLEMS>", "gs"), (PROBLEMGROUPService.GetProblemGroup(newGroup).Problemhierarchy, PROBLEMGROUPService.GetProblemGroup(newGroup).Scripts));
             Assert.Equal(new[] { a, b }, PROBLEMService.GetProblemIDsByContentID(bank.Content1));
 
             Assert.True(PROBLEMService.MoveProblems(c + "," + a, target));
@@ -231,7 +232,7 @@ namespace Nature.Tests
             int splitGroup = PROBLEMService.GetProblem(a).Problemgroupid;
             Assert.NotEqual(group, splitGroup);
             Assert.Equal(group, PROBLEMService.GetProblem(b).Problemgroupid);
-            Assert.Equal($"<PROBLEMS><PROBLEM ID=\"{a}\" /></PROBLEMS>", PROBLEMGROUPService.GetProblemGroup(splitGroup).Problemhierarchy);
+            Assert.Equal(($"<PROBLEMS><PROBLEM ID=\"{a}\" /></PROBLEMS>", "gs"), (PROBLEMGROUPService.GetProblemGroup(splitGroup).Problemhierarchy, PROBLEMGROUPService.GetProblemGroup(splitGroup).Scripts));
         }
 
         [Fact]

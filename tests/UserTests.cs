@@ -42,6 +42,10 @@ namespace Nature.Tests
             Assert.True(USERService.ModifyUser(read));
             Assert.Equal(("Anne", math), (USERService.GetUser(ann).ChineseName, USERService.GetUser(ann).DefaultSubjectID));
             Assert.True(USERService.checkUser("ann", "pw"));
+            USERINFO unnamed = USERService.GetUser(bob);
+            (unnamed.ChineseName, unnamed.Password) = (null, null);
+            Assert.True(USERService.ModifyUser(unnamed));
+            Assert.Equal("", USERService.GetUser(bob).ChineseName);
             Assert.True(USERService.ModifyUserInfo(bob, "Robert", math, algebra));
             Assert.Equal(("Robert", algebra), (USERService.GetUser(bob).ChineseName, USERService.GetUser(bob).DefaultCourseID));
             Assert.True(USERService.ModifyBulkUsersDefaultSubjectCourse(new List<int> { ann, cat }, 0, algebra));
@@ -307,6 +311,9 @@ namespace Nature.Tests
             Assert.Equal((0, 2), (USERPROBLEMService.GetproblemCountByMarkID(7), USERPROBLEMService.GetproblemCountByMarkID(8)));
             Assert.True(USERPROBLEMService.CencelFavoriteType(0, 1, "300"));
             Assert.Equal("", USERPROBLEMService.ProblemUnMarked(1, 300));
+            Assert.True(USERPROBLEMService.SetDescription(1, 400, 2, "unmarked"));
+            Assert.Equal((0, 2), (USERPROBLEMService.GetAnswerByID(1, 300).FavoriteID, USERPROBLEMService.GetAnswerByID(1, 400).Point));
+            Assert.Equal(new[] { 8, 8, 0, 0 }, USERPROBLEMService.GetAllUserProblems().Select(p => p.FavoriteID));
             Assert.True(USERPROBLEMService.DelUserPermission(1, 300));
             Assert.False(USERPROBLEMService.DelUserPermission(1, 300));
         }

@@ -192,8 +192,8 @@ namespace Nature.DAL
             return result;
         }
         /// <summary>
-        /// For type-1 features, sets each partition's minimum to just above the largest maximum
-        /// that lies at or below it, so adjacent ranges do not share a boundary value. It returns
+        /// For type-1 features, sets each partition's minimum to just above the largest maximum of
+        /// another partition at or below it, so adjacent ranges do not share a boundary value. It returns
         /// false when no row is updated.
         /// </summary>
         private static bool RefreshFeaturepartition()
@@ -207,7 +207,7 @@ namespace Nature.DAL
             sb.AppendLine("update featurepartition set minimum =fp2.maximum+0.000000000000001");
             sb.AppendLine("from featurepartition fp1,");
             sb.AppendLine("(select fp1.featurepartitionid,max(fp2.maximum) as maximum from featurepartition fp1,featurepartition fp2,feature f");
-            sb.AppendLine(" where fp1.featureid=fp2.featureid and fp1.featureid=f.featureid and f.type=1 and fp1.minimum-fp2.maximum>=0 ");
+            sb.AppendLine(" where fp1.featureid=fp2.featureid and fp1.featureid=f.featureid and f.type=1 and fp1.minimum-fp2.maximum>=0 and fp1.featurepartitionid<>fp2.featurepartitionid ");
             sb.AppendLine("group by fp1.featureid,fp1.featurepartitionid) as FP2");
             sb.AppendLine("where fp1.featurepartitionid=fp2.featurepartitionid");
             int updateResult = dbHelper.ExecuteNonQuery(sb.ToString());

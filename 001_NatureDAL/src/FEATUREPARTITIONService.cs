@@ -305,10 +305,10 @@ namespace Nature.DAL
         public static int GetFeaturePartitionNumber()
         {
             // This yields one more than the highest existing id, for example 41 when the highest
-            // is 40. On an empty table max() is NULL, and Convert.ToInt32 turns it into 0.
+            // is 40. On an empty table max() is NULL, which DB2Value turns into 0.
             string sql = "select max(FEATUREPARTITIONID)+1 from FEATUREPARTITION";
             IDBHelper dbHelp = DBUtil.GetInstance();
-            int num = Convert.ToInt32(dbHelp.ExecuteScalar(sql));
+            int num = Convert.ToInt32(DBUtil.DB2Value(dbHelp.ExecuteScalar(sql), 0));
             return num;
         }
 

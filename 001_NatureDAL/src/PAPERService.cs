@@ -246,10 +246,9 @@ namespace Nature.DAL
                 sqlText = "SELECT top " + limit + "  P.PAPERID,P.[NAME],P.DATEUSED,D.SUBJECTID ," +
                     "P.[DESCRIPTION],P.PAPERDESIGNID,P.CreateID FROM PAPER P,PAPERDESIGN D";
 
-                // The subquery reads only PAPER, not PAPERDESIGN, yet it uses the same filter
-                // text. Because SUBJECTID is unqualified, a subject filter makes the subquery
-                // resolve it against PAPER alone.
-                sqlText += " WHERE  P.PAPERDESIGNID=D.PAPERDESIGNID  and P.PAPERID not in (select top " + start + " PAPERID from PAPER P WHERE  1=1 " + strWhere
+                // The subquery joins PAPERDESIGN as the outer query does, so the filter text,
+                // SUBJECTID included, reads the subquery's own rows.
+                sqlText += " WHERE  P.PAPERDESIGNID=D.PAPERDESIGNID  and P.PAPERID not in (select top " + start + " P.PAPERID from PAPER P,PAPERDESIGN D WHERE  P.PAPERDESIGNID=D.PAPERDESIGNID " + strWhere
                     + " order by  P.PAPERID desc ) " + strWhere;
 
                 sqlText += " order by  P.PAPERID desc ";

@@ -45,12 +45,11 @@ namespace Nature.DAL
         }
 
         /// <summary>
-        /// Returns null when no row matches. SCRIPTS is not selected here, so Scripts keeps its
-        /// default on the returned object.
+        /// Returns null when no row matches.
         /// </summary>
         public static PROBLEMGROUP GetProblemGroup(int problemgroupid)
         {
-            string strSql = "select PROBLEMGROUPID ,PREAMBLE , PROBLEMHIERARCHY from PROBLEMGROUP where PROBLEMGROUPID=@PROBLEMGROUPID";
+            string strSql = "select PROBLEMGROUPID ,PREAMBLE , PROBLEMHIERARCHY ,SCRIPTS from PROBLEMGROUP where PROBLEMGROUPID=@PROBLEMGROUPID";
 
             IDBHelper db = DBUtil.GetInstance();
 
@@ -62,6 +61,7 @@ namespace Nature.DAL
                     group.Problemid = Convert.ToInt32(dr[0]);
                     group.Preamble = DBUtil.DB2Value(dr[1], "").ToString();
                     group.Problemhierarchy = DBUtil.DB2Value(dr[2], "").ToString();
+                    group.Scripts = DBUtil.DB2Value(dr[3], "").ToString();
 
                     dr.Close();
                     dr.Dispose();

@@ -345,12 +345,12 @@ namespace Nature.DAL
 
             feature1.Clear();
             List<PROBLEM> problems = new List<PROBLEM>();
-            string sql = "select top  " + SafeIntList(limit) + "  p.PROBLEMID,p.PROBLEMGROUPID,p.DETAILS,p.SCRIPTS,p.LASTUPDATED,p.CreateID,pfType.value as TYPE from Problem p ";
-            sql += " inner join problemsfeatures pfType on pfType.problemid=p.problemid and pfType.featureid=1 and pfType.SubjectID=-1";
+            string select = "select top  " + SafeIntList(limit) + "  p.PROBLEMID,p.PROBLEMGROUPID,p.DETAILS,p.SCRIPTS,p.LASTUPDATED,p.CreateID,pfType.value as TYPE from Problem p ";
+            string sql = " inner join problemsfeatures pfType on pfType.problemid=p.problemid and pfType.featureid=1 and pfType.SubjectID=-1";
             sql += " inner join featurepartition fp on fp.featureid=pfType.featureid and fp.minimum=pfType.value";
-            // The skip subquery takes the top `start` ids from a select over Problem, without the
-            // joins or order of the outer query.
-            sql += " inner join UserProblem ua on ua.problemid = p.problemid where p.PROBLEMID not in (select top " + SafeIntList(start) + " p.PROBLEMID from Problem) ";
+            // The skip subquery takes the top `start` ids of the same joins, filters and order as
+            // the outer query, so a page begins after the first `start` rows.
+            sql += " inner join UserProblem ua on ua.problemid = p.problemid where 1=1 ";
             if (favoriteID != 0)
             {
                 sql += " and ua.FavoriteID = @favoriteID ";
@@ -367,7 +367,8 @@ namespace Nature.DAL
             {
                 sql += " and p.problemid in (select problemid from problemscontents where contentid in (" + SafeIntList(contentIDs) + ")) and fp.featurepartitionid in (" + SafeIntList(partitionIDs) + ")";
             }
-            sql += " order by pfType.value,p.PROBLEMGROUPID";
+            string order = " order by pfType.value,p.PROBLEMGROUPID,p.PROBLEMID";
+            sql = select + sql + " and p.PROBLEMID not in (select top " + SafeIntList(start) + " p.PROBLEMID from Problem p " + sql + order + ")" + order;
             // The @favoriteID parameter is passed only when the SQL text references it, so the two
             // branches must stay paired with the ones above.
             if (favoriteID != 0)

@@ -473,7 +473,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             string strSql = "if (select type from feature where featureid =@feaID)=0 ";//离散型
             strSql += " Select fp.FeaturePartitionID,p.ProblemID from FeaturePartition fp, PROBLEMSFEATURES p";
             strSql += " where (p.SubjectID= @subID OR p.SUBJECTID=-1) and";
-            strSql += " (p.value = fp.MINIMUM AND p.value = fp.MAXIMUM) and";
+            strSql += " (p.value = fp.MINIMUM AND p.value = fp.MAXIMUM) and fp.FeatureID = p.FeatureID and";
             strSql += " p.FeatureID in (Select FeatureID From Feature Where FeatureID=@feaID) and";
             strSql += " p.PROBLEMID IN (" + problems + ")";
             strSql += " else";

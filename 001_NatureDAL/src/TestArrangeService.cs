@@ -259,15 +259,15 @@ namespace Nature.DAL
         /// <returns></returns>
         public static int GetTestArrangeId(int paperid)
         {
-            // max() over no rows yields DBNull, and Convert.ToInt32 turns it into 0, which matches
-            // the value returned for no row.
+            // max() over no rows yields DBNull, and DB2Value turns it into 0, which matches the
+            // value returned for no row.
             string sql = "select max(testarrangeid) as testarrangeid from testarrange where paperid=@paperid";
             IDBHelper helper = DBUtil.GetInstance();
             using (IDataReader dr = helper.ExecuteReader(sql, helper.MakeInParam("PaperID", paperid)))
             {
                 if (dr.Read())
                 {
-                    int number = Convert.ToInt32(dr[0]);
+                    int number = Convert.ToInt32(DBUtil.DB2Value(dr[0], 0));
                     dr.Close();
                     dr.Dispose();
                     return number;
@@ -316,7 +316,7 @@ namespace Nature.DAL
         /// <returns></returns>
         public static int AddArrange(int paperid, string arrangenname, DateTime startime, DateTime endtime, int IsFreeTimeStart, int adminuserid)
         {
-            string sql = "insert into testarrange(paperid,testarrangename,isfreetimestart,testbegintime,testendtime,adminuserid) values(@paperid,@testarrangename,@isfreetimestart,@testbegintime,@testendtime,@adminuserid) ";
+            string sql = "insert into testarrange(paperid,testarrangename,isfreetimestart,testbegintime,testendtime,adminuserid) values(@paperid,@testarrangename,@isfreetimestart,@testbegintime,@testendtime,@adminuserid) select @@IDENTITY";
             IDBHelper helper = DBUtil.GetInstance();
             DbParameter[] parms = new DbParameter[] { 
                 helper.MakeInParam("paperid",paperid),
@@ -326,8 +326,7 @@ namespace Nature.DAL
                 helper.MakeInParam("testendtime",endtime),
                 helper.MakeInParam("adminuserid",adminuserid)
             };
-            // A plain insert returns no result set, so ExecuteScalar gives null here and
-            // Convert.ToInt32 returns 0. The returned value is not the new session ID.
+            // The new arrangement's ID.
             int count = Convert.ToInt32(helper.ExecuteScalar(sql, parms));
             return count;
         }

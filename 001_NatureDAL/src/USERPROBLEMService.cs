@@ -27,9 +27,8 @@ namespace Nature.DAL
                 USERPROBLEM obj = new USERPROBLEM();
                 obj.UserID = Convert.ToInt32(dr["UserID"]);
                 obj.ProblemID = Convert.ToInt32(dr["ProblemID"]);
-                // Convert.ToInt32 throws on DBNull, so this assumes FavoriteID is never null in
-                // stored rows, even though the setters can write a null through Zero2DB.
-                obj.FavoriteID = Convert.ToInt32(dr["FavoriteID"]);
+                // The setters write a null FavoriteID through Zero2DB; it reads back as 0.
+                obj.FavoriteID = Convert.ToInt32(DBUtil.DB2Value(dr["FavoriteID"], 0));
                 // A null Point maps to -1, so callers can tell an unscored row apart from a score
                 // of 0.
                 obj.Point = Convert.ToInt32(DBUtil.DB2Value(dr["Point"], -1));
@@ -59,7 +58,7 @@ namespace Nature.DAL
                     USERPROBLEM obj = new USERPROBLEM();
                     obj.UserID = Convert.ToInt32(dr["UserID"]);
                     obj.ProblemID = Convert.ToInt32(dr["ProblemID"]);
-                    obj.FavoriteID = Convert.ToInt32(dr["FavoriteID"]);
+                    obj.FavoriteID = Convert.ToInt32(DBUtil.DB2Value(dr["FavoriteID"], 0));
                     obj.Point = Convert.ToInt32(DBUtil.DB2Value(dr["Point"], -1));
                     obj.Description = DBUtil.DB2Value(dr["Description"], "").ToString();
                     obj.LastUpdated = Convert.ToDateTime(dr["LastUpdated"]);

@@ -418,7 +418,7 @@ namespace Nature.DAL
                 dbUtil.MakeInParam("userid", users.UserID),
                 dbUtil.MakeInParam("name",users.Name),
                  dbUtil.MakeInParam("usercode", users.UserCode),
-                dbUtil.MakeInParam("chinesename",users.ChineseName),
+                dbUtil.MakeInParam("chinesename",DBUtil.Null2DB(users.ChineseName)),
                 dbUtil.MakeInParam("defaultSubjectID",DBUtil.Zero2DB(users.DefaultSubjectID)),
                 dbUtil.MakeInParam("defaultCourseID",DBUtil.Zero2DB(users.DefaultCourseID))
             };

@@ -362,10 +362,10 @@ namespace Nature.DAL.Util
             {
                 command.Transaction = transaction;
             }
-            // CloseConnection means closing the reader closes the shared connection, including one
-            // an open transaction is using. This overload does not open the connection, so it
-            // needs a prior Open.
-            OracleDataReader returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
+            // Outside a transaction, closing the reader closes the connection; inside one, the
+            // connection stays open for the transaction. This overload does not open the
+            // connection, so it needs a prior Open.
+            OracleDataReader returnReader = command.ExecuteReader(InTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             WriteLog(sqlQuery);
             return returnReader;
         }
@@ -410,7 +410,7 @@ namespace Nature.DAL.Util
                     }
                 }
             }
-            OracleDataReader returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
+            OracleDataReader returnReader = command.ExecuteReader(InTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             // The reader may still be open when the parameters are cleared; the values have
             // already been sent when the command ran.
             command.Parameters.Clear();

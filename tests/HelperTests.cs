@@ -41,6 +41,9 @@ namespace Nature.Tests
             Assert.Equal(100.0, db.ExecuteScalar("select MAXIMUM from FEATURE where FEATUREID=2"));
             Assert.Equal(true, db.ExecuteScalar("insert into PAPERDESIGN (TEMPLATE) values (1) select TEMPLATE from PAPERDESIGN"));
             Assert.Equal(2, db.ExecuteNonQuery("update SUBJECT set DESCRIPTION = 'x' where SUBJECTID in (-1, @id)", db.MakeInParam("id", id)));
+            DbParameter[] again = { db.MakeInParam("id", 41) };
+            db.ExecuteReader("select @id", again).Close();
+            Assert.Equal(42, db.ExecuteScalar("select @id + 1", again));
 
             db.ExecuteProcedure("sp_drop_subject", db.MakeInParam("subjectid", id));
             Assert.Equal(0, Count(db, "Chemistry"));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Nature.DAL;
 using Nature.DAL.Util;
@@ -95,7 +96,7 @@ namespace Nature.Tests
             int mathDesign = Design(math, "m"), artDesign = Design(art, "a");
             int p1 = Paper(mathDesign, "Algebra test", "3", new DateTime(2024, 1, 10));
             int p2 = Paper(mathDesign, "Geometry test", "1,3,5", new DateTime(2024, 2, 10));
-            int p3 = Paper(artDesign, "Colour quiz", "5,7", new DateTime(2024, 3, 10));
+            int p3 = Paper(artDesign, "Colour quiz", "5,7", new DateTime(2024, 3, 31));
             int p4 = Paper(mathDesign, "Algebra final", "13", new DateTime(2024, 4, 10));
 
             KeyValuePair<List<PAPER>, int> Query(string subject, string course, string from, string to, string name, int start, int limit)
@@ -115,7 +116,7 @@ namespace Nature.Tests
             Assert.Equal(new[] { p2, p1 }, page.Key.Select(p => p.PaperID));
             Assert.Equal(2, page.Value);
             Assert.Equal(new[] { p3, p2 }, Query("0", "5,9", null, null, null, 0, 10).Key.Select(p => p.PaperID));
-            page = Query("0", "0", "2024-02-01", "2024-03-31", null, 0, 10);
+            page = Query("0", "0", new DateTime(2024, 2, 1).ToString(CultureInfo.InvariantCulture), "2024-03-31", null, 0, 10);
             Assert.Equal(new[] { p3, p2 }, page.Key.Select(p => p.PaperID));
             Assert.Equal(2, page.Value);
             page = Query("0", "0", null, null, "algebra", 1, 10);

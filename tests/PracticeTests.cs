@@ -86,7 +86,7 @@ namespace Nature.Tests
             Assert.Equal(new[] { ids[3] }, Query(0, 0, 0, "0", null, null, null, "10", "0").Key.Select(p => p.PracticeID));
             Assert.Equal(new[] { ids[0] }, Query(0, 2, 0, null, null, null, null, "10", "0").Key.Select(p => p.PracticeID));
             Assert.Equal(new[] { ids[1], ids[0] }, Query(0, 0, 3, null, null, null, null, "10", "0").Key.Select(p => p.PracticeID));
-            page = Query(0, 0, 0, null, null, "2024-05-02", "2024-05-04", "10", "0");
+            page = Query(0, 0, 0, null, null, "2024-05-02T08:00:00", "2024-05-04", "10", "0");
             Assert.Equal(new[] { ids[2], ids[1] }, page.Key.Select(p => p.PracticeID));
             Assert.Equal(2, page.Value);
             Assert.Equal("Maps 3", Query(7, 0, 0, null, null, null, null, "1", "0").Key.Single().PracticeTitle);

@@ -159,8 +159,15 @@ namespace Stubs.Common
 
         /// <summary>The name the parameter is bound under in the SQLite statement.</summary>
         internal abstract string BindName { get; }
+
+        /// <summary>The collection that holds the parameter; as with the real clients, one at a time.</summary>
+        internal BridgeParameterCollection Owner;
     }
 
+    /// <summary>
+    /// A command's parameters. As in the real clients, a parameter belongs to one collection at a
+    /// time: adding one that a collection holds throws until Clear or Remove frees it.
+    /// </summary>
     public class BridgeParameterCollection : DbParameterCollection
     {
         private readonly List<DbParameter> items = new List<DbParameter>();
@@ -168,9 +175,9 @@ namespace Stubs.Common
         public override int Count { get { return items.Count; } }
         public override object SyncRoot { get { return items; } }
 
-        public override int Add(object value) { items.Add((DbParameter)value); return items.Count - 1; }
+        public override int Add(object value) { items.Add(Claim(value)); return items.Count - 1; }
         public override void AddRange(Array values) { foreach (object value in values) Add(value); }
-        public override void Clear() { items.Clear(); }
+        public override void Clear() { items.ForEach(Free); items.Clear(); }
         public override bool Contains(object value) { return items.Contains((DbParameter)value); }
         public override bool Contains(string value) { return IndexOf(value) >= 0; }
         public override void CopyTo(Array array, int index) { ((ICollection)items).CopyTo(array, index); }
@@ -180,14 +187,25 @@ namespace Stubs.Common
         {
             return items.FindIndex(p => Bare(p.ParameterName) == Bare(parameterName));
         }
-        public override void Insert(int index, object value) { items.Insert(index, (DbParameter)value); }
-        public override void Remove(object value) { items.Remove((DbParameter)value); }
-        public override void RemoveAt(int index) { items.RemoveAt(index); }
+        public override void Insert(int index, object value) { items.Insert(index, Claim(value)); }
+        public override void Remove(object value) { if (items.Remove((DbParameter)value)) Free((DbParameter)value); }
+        public override void RemoveAt(int index) { Free(items[index]); items.RemoveAt(index); }
         public override void RemoveAt(string parameterName) { RemoveAt(IndexOf(parameterName)); }
         protected override DbParameter GetParameter(int index) { return items[index]; }
         protected override DbParameter GetParameter(string parameterName) { return items[IndexOf(parameterName)]; }
-        protected override void SetParameter(int index, DbParameter value) { items[index] = value; }
-        protected override void SetParameter(string parameterName, DbParameter value) { items[IndexOf(parameterName)] = value; }
+        protected override void SetParameter(int index, DbParameter value) { Free(items[index]); items[index] = Claim(value); }
+        protected override void SetParameter(string parameterName, DbParameter value) { SetParameter(IndexOf(parameterName), value); }
+
+        private DbParameter Claim(object value)
+        {
+            var parameter = (BridgeParameter)value;
+            if (parameter.Owner != null)
+                throw new ArgumentException("The " + value.GetType().Name + " is already contained by another " + value.GetType().Name + "Collection.");
+            parameter.Owner = this;
+            return parameter;
+        }
+
+        private static void Free(DbParameter parameter) { ((BridgeParameter)parameter).Owner = null; }
 
         /// <summary>A parameter name without its prefix, in lower case.</summary>
         internal static string Bare(string name)
@@ -504,6 +522,7 @@ namespace Stubs.Common
     internal static class Functions
     {
         internal const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+        internal const string DateCollation = "TSQL_DATETIME";
 
         public static void Register(SqliteConnection connection)
         {
@@ -512,6 +531,7 @@ namespace Stubs.Common
             connection.CreateFunction<string, object>("len", s => s == null ? (object)null : (long)s.TrimEnd(' ').Length, true);
             connection.CreateFunction<object, object, object>("tsql_add", Add, true);
             connection.CreateFunction<string, object, object, object>("dateadd", DateAdd, true);
+            connection.CreateCollation(DateCollation, CompareDates);
             connection.CreateFunction<object, long>("isnumeric", v => v is long || v is double || (v is string && double.TryParse((string)v, NumberStyles.Any, CultureInfo.InvariantCulture, out _)) ? 1 : 0, true);
         }
 
@@ -524,6 +544,19 @@ namespace Stubs.Common
             if (long.TryParse(System.Convert.ToString(left, CultureInfo.InvariantCulture), out a)
                 && long.TryParse(System.Convert.ToString(right, CultureInfo.InvariantCulture), out b)) return a + b;
             return ToNumber(left) + ToNumber(right);
+        }
+
+        /// <summary>
+        /// SQL Server reads text compared with a datetime as a date, month before day as in
+        /// us_english: stored dates and text such as "2024-03-31", "03/31/2024 00:00:00" or
+        /// "2024-03-31T09:30:00" compare by the moment they name.
+        /// </summary>
+        private static int CompareDates(string left, string right)
+        {
+            DateTime a, b;
+            if (DateTime.TryParse(left, CultureInfo.InvariantCulture, DateTimeStyles.None, out a)
+                && DateTime.TryParse(right, CultureInfo.InvariantCulture, DateTimeStyles.None, out b)) return a.CompareTo(b);
+            return string.CompareOrdinal(left, right);
         }
 
         private static double ToNumber(object value)

@@ -279,7 +279,10 @@ namespace System.Data.SqlClient
             return aliased ?? (named.Count == 1 ? named[0] : named.FirstOrDefault(t => t.Alias == null));
         }
 
-        /// <summary>CREATE TABLE in SQLite's forms: an identity key becomes SQLite's autoincrement key, text compares without case.</summary>
+        /// <summary>
+        /// CREATE TABLE in SQLite's forms: an identity key becomes SQLite's autoincrement key, text
+        /// compares without case, and a date column compares text with it as dates.
+        /// </summary>
         private string CreateTable(CreateTableStatement table)
         {
             var parts = new List<string>();
@@ -300,6 +303,10 @@ namespace System.Data.SqlClient
                     case SqlDataTypeOption.Char: case SqlDataTypeOption.NChar: case SqlDataTypeOption.VarChar:
                     case SqlDataTypeOption.NVarChar: case SqlDataTypeOption.Text: case SqlDataTypeOption.NText:
                         sb.Append(" COLLATE NOCASE");
+                        break;
+                    case SqlDataTypeOption.DateTime: case SqlDataTypeOption.SmallDateTime:
+                    case SqlDataTypeOption.DateTime2: case SqlDataTypeOption.Date:
+                        sb.Append(" COLLATE " + Functions.DateCollation);
                         break;
                 }
                 foreach (ConstraintDefinition constraint in column.Constraints)

@@ -86,43 +86,42 @@ namespace Nature.DAL.Util
             return connection;
         }
 
-        private SqlCommand MakeCommand(CommandType myCommandType, string sqlQuery, DbParameter[] dbParameters)
+        /// <summary>
+        /// Runs work on a new command that holds the parameters. Afterwards the command lets go of
+        /// them, since a parameter belongs to one command at a time, and the connection is closed
+        /// unless a transaction holds it or, with keepOpen, the work has handed out a reader that
+        /// closes it.
+        /// </summary>
+        private T Run<T>(CommandType myCommandType, string sqlQuery, DbParameter[] dbParameters, Func<SqlCommand, T> work, bool keepOpen = false)
         {
-            Open();
             SqlCommand command = new SqlCommand(sqlQuery, connection);
-            command.CommandType = myCommandType;
-            command.Transaction = transaction;
-            if (dbParameters != null)
-            {
-                foreach (DbParameter parameter in dbParameters)
-                {
-                    if (parameter != null)
-                    {
-                        command.Parameters.Add(parameter);
-                    }
-                }
-            }
-            return command;
-        }
-
-        private void Done()
-        {
-            if (!InTransaction)
-            {
-                connection.Close();
-            }
-        }
-
-        /// <summary>Runs work on a new command and then closes the connection, unless a transaction holds it.</summary>
-        private T Run<T>(CommandType myCommandType, string sqlQuery, DbParameter[] dbParameters, Func<SqlCommand, T> work)
-        {
+            bool handedOut = false;
             try
             {
-                return work(MakeCommand(myCommandType, sqlQuery, dbParameters));
+                Open();
+                command.CommandType = myCommandType;
+                command.Transaction = transaction;
+                if (dbParameters != null)
+                {
+                    foreach (DbParameter parameter in dbParameters)
+                    {
+                        if (parameter != null)
+                        {
+                            command.Parameters.Add(parameter);
+                        }
+                    }
+                }
+                T result = work(command);
+                handedOut = keepOpen;
+                return result;
             }
             finally
             {
-                Done();
+                command.Parameters.Clear();
+                if (!InTransaction && !handedOut)
+                {
+                    connection.Close();
+                }
             }
         }
 
@@ -134,16 +133,7 @@ namespace Nature.DAL.Util
         /// <summary>Closing the reader closes the connection, unless a transaction holds it.</summary>
         public IDataReader ExecuteReader(CommandType myCommandType, string sqlQuery, params DbParameter[] dbParameters)
         {
-            SqlCommand command = MakeCommand(myCommandType, sqlQuery, dbParameters);
-            try
-            {
-                return command.ExecuteReader(InTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                Done();
-                throw;
-            }
+            return Run(myCommandType, sqlQuery, dbParameters, command => (IDataReader)command.ExecuteReader(InTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection), true);
         }
 
         public int ExecuteNonQuery(string sqlQuery, params DbParameter[] dbParameters)

@@ -193,7 +193,7 @@ namespace Stubs.Common
         public override void RemoveAt(string parameterName) { RemoveAt(IndexOf(parameterName)); }
         protected override DbParameter GetParameter(int index) { return items[index]; }
         protected override DbParameter GetParameter(string parameterName) { return items[IndexOf(parameterName)]; }
-        protected override void SetParameter(int index, DbParameter value) { Free(items[index]); items[index] = Claim(value); }
+        protected override void SetParameter(int index, DbParameter value) { DbParameter old = items[index]; items[index] = Claim(value); Free(old); }
         protected override void SetParameter(string parameterName, DbParameter value) { SetParameter(IndexOf(parameterName), value); }
 
         private DbParameter Claim(object value)

@@ -272,12 +272,15 @@ namespace Nature.Tests
             Assert.Equal(("Inverses", b, 1, "Algebra"), (read.Name, read.ParentContentId, read.Level, read.Course.Name));
             Assert.Null(CONTENTService.GetContentByID(999));
             Assert.Equal(b + "," + b1, CONTENTService.GetContentByID(a.ToString(), course));
+            Assert.Equal(a + "," + b + "," + b1, CONTENTService.GetContentByID("", course));
+            Assert.Empty(CONTENTService.GetContentsByCouID(""));
             Assert.Equal(course, CONTENTService.GetCourseID(a));
             Assert.Equal(-1, CONTENTService.GetCourseID(999));
             Assert.Equal(new[] { a, b, b1 }, CONTENTService.GetIDsByCouID(course));
             Assert.Equal("Maps", CONTENTService.GetContentName(b, course));
             Assert.Null(CONTENTService.GetContentName(b, course + 1));
             Assert.Equal("Sets", CONTENTService.GetContentName(a));
+            Assert.Null(CONTENTService.GetContentName(999));
             Pro_ConService.AddProblemContents(100, b1);
             Pro_ConService.AddProblemContents(100, b);
             Assert.Equal("Algebra\\Maps\\Inverses\\", CONTENTService.GetConIdNameByproID(100));
@@ -316,6 +319,9 @@ namespace Nature.Tests
             Assert.True(SYSLLABUSService.DelSyllabusBySubID(s1));
             Assert.True(SYSLLABUSService.DelSyllabusByConID(a));
             Assert.Empty(SYSLLABUSService.GetAllSyllabus());
+            SYSLLABUSService.AddSyllabus(Weight(a, -1, 1));
+            SYSLLABUSService.AddSyllabus(Weight(a, s1, 2));
+            Assert.Equal("2", SYSLLABUSService.GetTime(s1, a));
         }
     }
 }

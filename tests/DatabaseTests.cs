@@ -70,6 +70,7 @@ namespace Nature.Tests
             TestDb.Scalar("delete from SystemConfig");
             TestDb.Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('alice','616263',0)");
             TestDb.Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('bob','78797a',2)");
+            TestDb.Scalar("insert into USERINFO (NAME,PWD,[Role]) values ('carol','6364',null)");
             int course = Convert.ToInt32(TestDb.Scalar("insert into COURSE (NAME,CONTENTHIERARCHY) values ('Algebra',@xml) select @@identity",
                 "xml", "<COURSE><CONTENT ID=\"1\"><CONTENT ID=\"2\" /></CONTENT><CONTENT ID=\"3\" /></COURSE>"));
             foreach (string name in new[] { "a", "a1", "b" })
@@ -79,8 +80,8 @@ namespace Nature.Tests
             TestDb.Scalar("insert into CoursePermission (CourseID,UserID,[Role]) values (@c,2,1)", "c", course);
             TestDb.Scalar("insert into PROBLEM (DETAILS) values ('1+1')");
             int feature = Convert.ToInt32(TestDb.Scalar("insert into FEATURE (NAME,TYPE) values ('score',1) select @@identity"));
-            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0,0.5)", "f", feature);
-            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,1)", "f", feature);
+            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0,20)", "f", feature);
+            TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,20,40)", "f", feature);
             int point = Convert.ToInt32(TestDb.Scalar("insert into FEATURE (NAME,TYPE) values ('point',1) select @@identity"));
             TestDb.Scalar("insert into FEATUREPARTITION (FEATUREID,MINIMUM,MAXIMUM) values (@f,0.5,0.5)", "f", point);
 
@@ -97,11 +98,25 @@ namespace Nature.Tests
             Assert.Equal("Algebra", TestDb.Scalar("select CourseCode from COURSE"));
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from PROBLEM where ProblemCode is null")));
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select count(*) from FEATURE where FeatureCode is null")));
-            Assert.True(Convert.ToDouble(TestDb.Scalar("select max(MINIMUM) from FEATUREPARTITION where FEATUREID=@f", "f", feature)) > 0.5);
+            Assert.True(Convert.ToDouble(TestDb.Scalar("select max(MINIMUM) from FEATUREPARTITION where FEATUREID=@f", "f", feature)) > 20);
             Assert.Equal(0.5, TestDb.Scalar("select MINIMUM from FEATUREPARTITION where FEATUREID=@f", "f", point));
             Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select PARENTCONTENTID from CONTENT where CONTENTID=2")));
             Assert.Equal(1, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=2")));
             Assert.Equal(0, Convert.ToInt32(TestDb.Scalar("select [LEVEL] from CONTENT where CONTENTID=3")));
+        }
+
+        [Fact]
+        public void J01_AFailingScriptIsNotRecordedAndRunsAgain()
+        {
+            TestDb.Fresh();
+            TestDb.Scalar("delete from SystemConfig");
+            TestDb.Scalar("drop table ROLEADMIN");
+            TestDb.Scalar("create table ROLEADMIN (ROLEID int)");
+            Assert.False(DBUpdater.UpgradeDatabase());
+            Assert.Null(Version());
+            TestDb.Scalar("drop table ROLEADMIN");
+            Assert.True(DBUpdater.UpgradeDatabase());
+            Assert.Equal("1.0.9", Version());
         }
     }
 }

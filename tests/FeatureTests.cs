@@ -39,7 +39,7 @@ namespace Nature.Tests
             Assert.False(FEATUREService.CheckFeatureExist(level));
 
             FEATURE read = FEATUREService.GetFeature(level);
-            Assert.Equal(("Level", 1f, 10f, 0.5f, "decimal"), (read.Name, read.Minimum, read.Maximum, read.ValueIncrement, read.Featureformat.Name));
+            Assert.Equal(("Level", 1.4f, 9.6f, 0.5f, "decimal"), (read.Name, read.Minimum, read.Maximum, read.ValueIncrement, read.Featureformat.Name));
             Assert.Null(FEATUREService.GetFeature(999));
             Assert.Equal("Colour", FEATUREService.GetFatureName(colour));
             Assert.Null(FEATUREService.GetFatureName(999));
@@ -151,6 +151,7 @@ namespace Nature.Tests
             int algebra = COURSEService.AddCourse(new COURSE { Name = "Algebra" });
             Course_FeaService.AddCourseFeaturePartitions(algebra, high, 1);
             Assert.Equal(new[] { "high" }, FEATUREPARTITIONService.GetCommonFeaturePartiton(level, algebra + ",x").Select(p => p.Name));
+            Assert.Empty(FEATUREPARTITIONService.GetCommonFeaturePartiton(level, ""));
             Assert.Equal(new[] { "high" }, FEATUREPARTITIONService.GetFeaturePartitionInfos(algebra, level).Select(p => p.Name));
             Assert.Empty(FEATUREPARTITIONService.GetFeaturePartitionInfos(algebra, colour));
             Assert.Equal(new[] { low, high }, FEATUREPARTITIONService.GetNumericPartID());
@@ -224,6 +225,7 @@ namespace Nature.Tests
             Assert.True(Course_FeaService.CheckCourseFeaturePartitionExist(algebra, red));
             Assert.False(Course_FeaService.CheckCourseFeaturePartitionExist(geometry, low));
             Assert.Equal(new[] { high, red }, Course_FeaService.GetFeaturePartitionIDs(low + ",x", algebra));
+            Assert.Equal(new[] { low, high, red }, Course_FeaService.GetFeaturePartitionIDs("", algebra));
             Assert.Equal(new[] { red }, Course_FeaService.GetFeaturePartitionIDsByFeatureType(algebra, 0));
 
             Assert.True(Course_FeaService.checkPartitionByCouID(algebra, 1));

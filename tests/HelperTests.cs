@@ -99,6 +99,17 @@ namespace Nature.Tests
                 db.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", db.MakeInParam("id", 5));
                 db.CommitTransaction();
                 Assert.Equal(new object[] { 1m, 2m, 4m, 5m }, DBUtil.GetInstance().Fill(new DataTable(), "SELECT ID FROM ITEMS ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0]));
+
+                OracleHelper fresh = new OracleHelper();
+                Assert.Equal(4, fresh.Fill(new DataTable(), "SELECT ID FROM ITEMS").Rows.Count);
+                fresh.BeginTransaction();
+                fresh.ExecuteNonQuery("INSERT INTO ITEMS (ID) VALUES (:id)", fresh.MakeInParam("id", 6));
+                fresh.CommitTransaction();
+                using (IDataReader reader = new OracleHelper().ExecuteReader("SELECT COUNT(*) FROM ITEMS"))
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(5, Convert.ToInt32(reader[0]));
+                }
             }
             Assert.IsType<SqlHelper>(DBUtil.GetInstance());
         }

@@ -47,6 +47,9 @@ namespace Nature.Tests
             int paper = Paper(plain, "Midterm");
             Assert.Equal(plain, PAPERDESIGNService.GetpaperDesignBypaperID(paper).PaperDesignID);
             Assert.Null(PAPERDESIGNService.GetpaperDesignBypaperID(999));
+            int bare = Convert.ToInt32(TestDb.Scalar("insert into PAPERDESIGN (NAME) values ('Bare') select @@identity"));
+            PAPERDESIGN unset = PAPERDESIGNService.GetpaperDesignBypaperID(Paper(bare, "Bare"));
+            Assert.Equal(("Bare", 0, 0f), (unset.Name, unset.TimeAllocated, unset.Score));
             Assert.True(PAPERDESIGNService.ModifyTimeAllocated(paper, 120));
             Assert.Equal(120, PAPERDESIGNService.GetPaperDesign(plain).TimeAllocated);
             Assert.True(PAPERDESIGNService.DelPaperDesign(general));
@@ -162,8 +165,10 @@ namespace Nature.Tests
             TestPaperStudentsService.InsertToTestStudent(morning, 11, paper);
             TestPaperStudentsService.InsertToTestStudent(morning, 12, paper);
 
+            int night = TestArrangeService.AddArrange(paper, "Night", begin.AddHours(12), begin.AddHours(13), 0, 0);
             List<TestArrange> arranges = new TestArrangeService().GetTestArrange(paper);
-            Assert.Equal(new[] { ("Morning", "ADMIN(admin)", 2), ("Afternoon", "ADMIN(admin)", 0) }, arranges.Select(a => (a.TestArrangeName, a.AdminUserName, a.Studentcount)));
+            Assert.Equal(new[] { ("Morning", "ADMIN(admin)", 2), ("Afternoon", "ADMIN(admin)", 0), ("Night", "()", 0) }, arranges.Select(a => (a.TestArrangeName, a.AdminUserName, a.Studentcount)));
+            TestArrangeService.DeleteArrange(night);
             TestArrange read = TestArrangeService.GetTestArrangeByID(afternoon);
             Assert.Equal((begin.AddHours(4), 1, false), (read.TestBeginTime, read.IsFreeTimeStart, read.AlreadyTest));
             Assert.Null(TestArrangeService.GetTestArrangeByID(999));
@@ -253,7 +258,7 @@ namespace Nature.Tests
             Assert.Equal((1, 2), (TestPaperStudentsService.GetStudentCount(room), TestPaperStudentsService.GetStudentTotalCount(room)));
             List<UserStudentsInfo> seated = TestPaperStudentsService.GetArrangeStudents(room);
             Assert.Equal(new[] { ("stu1", "STU1", "10.0.0.5"), ("stu2", "STU2", "") }, seated.Select(u => (u.NAME, u.CHINESENAME, u.Position)));
-            Assert.Equal(new[] { "10.0.0.5", "" }, TestPaperStudentsService.SelectTestStudentInfo(room).Select(t => t.Position));
+            Assert.Equal(new[] { "10.0.0.5", "000.000.000.000" }, TestPaperStudentsService.SelectTestStudentInfo(room).Select(t => t.Position));
             Assert.True(TestPaperStudentsService.UpdateStudentPosition(room));
             Assert.Equal(2, TestPaperStudentsService.GetStudentCount(room));
 
@@ -320,7 +325,7 @@ namespace Nature.Tests
         public void J40_AnswerSheets()
         {
             TestDb.Fresh();
-            AnswerSheetService.AddAnswerSheet(new Answersheet { PaperID = 3, StudentId = "8", StudentName = "stu8", Results = "A,B" });
+            Assert.Equal(1, AnswerSheetService.AddAnswerSheet(new Answersheet { PaperID = 3, StudentId = "8", StudentName = "stu8", Results = "A,B" }));
             Answersheet sheet = AnswerSheetService.GetAnswerSheet(3, "8");
             Assert.Equal(("stu8", "A,B", false, 0.0, ""), (sheet.StudentName, sheet.Results, sheet.Scored, sheet.Score, sheet.Notes));
             Assert.Null(AnswerSheetService.GetAnswerSheet(3, "9"));
@@ -416,9 +421,10 @@ namespace Nature.Tests
             Pro_FeaService.SaveProblemFeature(100, 3, -1, 0.5);
             Pro_FeaService.SaveProblemFeature(100, 4, -1, 0.25);
             Pro_FeaService.SaveProblemFeature(200, 3, -1, 0.75);
-            Pro_FeaService.SaveProblemFeature(200, 4, -1, 0);
-            List<PROBLEMSFEATURES> features = PaperAnalyseService.GetFeaturebyProblemids("100, x,200");
-            Assert.Equal(new[] { (100, 0.5f, 0.25f), (200, 0.75f, 0f) }, features.Select(f => (f.ProblemID, f.Difficulty, f.Division)));
+            Pro_FeaService.SaveProblemFeature(300, 3, -1, 0.75);
+            List<PROBLEMSFEATURES> features = PaperAnalyseService.GetFeaturebyProblemids("100, x,300");
+            Assert.Equal(new[] { (100, 0.5f, 0.25f), (300, 0.75f, 0f) }, features.Select(f => (f.ProblemID, f.Difficulty, f.Division)));
+            Assert.Empty(PaperAnalyseService.GetFeaturebyProblemids(""));
         }
     }
 }

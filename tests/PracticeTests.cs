@@ -57,6 +57,7 @@ namespace Nature.Tests
             Assert.Equal(35, PracticeService.GetTimes());
             Assert.Equal(35, PracticeService.GetTotalDuring(first, 1));
             Assert.Equal(25, PracticeService.GetTotalDuring(first, 2));
+            Assert.Equal(0, PracticeService.GetTotalDuring(first, 3));
             Assert.Equal(new DateTime(2024, 5, 3, 9, 0, 0).ToString(), PracticeService.GetLastDated());
 
             Assert.True(PracticeService.DelPractice(first + ",x"));

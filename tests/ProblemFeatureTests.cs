@@ -65,6 +65,9 @@ namespace Nature.Tests
             Assert.False(Pro_FeaService.checkProblemSensitive(bank.Math, ids[1]));
             var features = Pro_FeaService.GetProblemFeatures(0, ids[0]);
             Assert.Equal((1.0, 1.0, 0.0, 0.25, 0.75), (features[1], features[2], features[bank.Score], features[3], features[4]));
+            Pro_FeaService.SaveProblemFeature(ids[0], bank.Score, bank.Math, 5);
+            Assert.Equal(5.0, Pro_FeaService.GetProblemFeatures(bank.Math, ids[0])[bank.Score]);
+            Pro_FeaService.DelProblemFeature(ids[0], bank.Score, bank.Math);
             PROBLEMSFEATURES difficulty = Pro_FeaService.GetProblemFeatures(bank.Math, ids[0], 3);
             Assert.Equal((0.25f, bank.Math), (difficulty.Value, difficulty.SubjectID));
             Assert.Null(Pro_FeaService.GetProblemFeatures(bank.Math, ids[1], 3));
@@ -78,7 +81,7 @@ namespace Nature.Tests
             Assert.Equal(0.0, Pro_FeaService.GetTotalValues(bank.Content2));
             Assert.Equal(10.0, Pro_FeaService.GetTotalValuesByCourseID(bank.Course));
             DataTable totals = Pro_FeaService.GetTotalByFeatureID(bank.Score, bank.Content1.ToString(), bank.Math);
-            Assert.Equal(new[] { (bank.Low, 2, 3.0), (bank.High, 3, 9.0) }, totals.Rows.Cast<DataRow>().Select(r => (Convert.ToInt32(r[0]), Convert.ToInt32(r["TotalCount"]), Convert.ToDouble(r["TotalSum"]))));
+            Assert.Equal(new[] { (bank.Low, 2, 3.0), (bank.High, 2, 7.0) }, totals.Rows.Cast<DataRow>().Select(r => (Convert.ToInt32(r[0]), Convert.ToInt32(r["TotalCount"]), Convert.ToDouble(r["TotalSum"]))));
             Assert.Equal(2, Pro_FeaService.HasProblemByPartitionID(bank.Single, bank.Course));
             Assert.Equal(2, Pro_FeaService.HasProblemByPartitionID(bank.Multiple));
             Assert.Equal(0, Pro_FeaService.HasProblemByPartitionID(bank.Low));
@@ -90,7 +93,7 @@ namespace Nature.Tests
             Assert.Equal((65f, 65f, 60f), (Pro_FeaService.GetValue(ids[2], bank.Score), Pro_FeaService.GetValue(ids[3], bank.Score), Pro_FeaService.GetValue(ids[1], bank.Score)));
             DataTable perCourse = Pro_FeaService.StatProblemCountByCourseIDs(bank.Course.ToString(), bank.Math);
             Assert.Equal(2, perCourse.Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["FeaturePartitionID"]) == bank.Low).Select(r => Convert.ToInt32(r["Count"])).Single());
-            Assert.Equal(3, Pro_FeaService.StatProblemCountByCourseIDs(bank.Course.ToString(), 0).Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["FeaturePartitionID"]) == bank.High).Select(r => Convert.ToInt32(r["Count"])).Single());
+            Assert.Equal(2, Pro_FeaService.StatProblemCountByCourseIDs(bank.Course.ToString(), 0).Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["FeaturePartitionID"]) == bank.High).Select(r => Convert.ToInt32(r["Count"])).Single());
             DataTable perPaper = Pro_FeaService.StatFPProblemCountByCourseIDs(bank.Course.ToString(), 0);
             Assert.Equal(new[] { (1, bank.Single, 2), (1, bank.Multiple, 2) }, perPaper.Rows.Cast<DataRow>().Take(2).Select(r => (Convert.ToInt32(r[0]), Convert.ToInt32(r[1]), Convert.ToInt32(r["Count"]))));
         }

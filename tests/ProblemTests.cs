@@ -188,6 +188,7 @@ namespace Nature.Tests
             USERPROBLEMService.SetFavoriteType(9, ids[3], 5);
             USERPROBLEMService.SetFavoriteType(9, ids[0], 5);
             USERPROBLEMService.SetFavoriteType(9, ids[1], 6);
+            USERPROBLEMService.SetFavoriteType(8, ids[0], 6);
             var marked = new Dictionary<int, double>();
             Assert.Equal(new[] { ids[0], ids[3] }, PROBLEMService.GetMarkProblems(5, null, null, "10", "0", marked).Select(p => p.Problemid));
             Assert.Equal(new[] { ids[0], ids[1], ids[3] }, PROBLEMService.GetMarkProblems(0, null, null, "10", "0", marked).Select(p => p.Problemid));

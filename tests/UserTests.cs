@@ -67,6 +67,7 @@ namespace Nature.Tests
             CoursesUserService.AddCourseUser(cat, -1);
             Assert.Equal(new[] { "bob", "cat" }, USERService.GetAccreditUser(algebra).Select(u => u.Name));
             Assert.Equal(new[] { "cat" }, USERService.GetUnAccreditUser(bob.ToString(), "1").Select(u => u.Name));
+            Assert.Equal(new[] { "ann", "bob", "cat" }, USERService.GetUnAccreditUser("", "").Select(u => u.Name));
             Assert.Equal(new[] { "ann" }, USERService.GetUnAccreditUserByuserName(ann + "," + bob, "Anne", "1").Select(u => u.Name));
             Assert.Equal(new[] { "ann", "bob" }, USERService.GetUnAccreditUserByuserName(ann + "," + bob + "," + cat, null, "root").Select(u => u.Name));
 
@@ -197,6 +198,8 @@ namespace Nature.Tests
             Assert.Equal(new[] { 5, 6 }, GROUPROLEService.GetRoleIDsByUserID(9).OrderBy(i => i));
             Assert.Equal(new[] { 1, 2 }, GROUPROLEService.GetCommonGroupIDbyRoleID("5,6,x").OrderBy(i => i));
             Assert.Equal(new[] { 5, 6, 6 }, GROUPROLEService.GetCommonRoleIDbyGroupIDs("1, 2").OrderBy(i => i));
+            Assert.Empty(GROUPROLEService.GetCommonGroupIDbyRoleID(""));
+            Assert.Empty(GROUPROLEService.GetCommonRoleIDbyGroupIDs(null));
             Assert.True(GROUPROLEService.DelGroupRole(1, 5));
             Assert.False(GROUPROLEService.DelGroupRole(1, 5));
             Assert.True(GROUPROLEService.DelGroupRoleByRoleID(6));

@@ -69,7 +69,7 @@ namespace Nature.DAL
         /// </summary>
         public static int AddAnswerSheet(Answersheet answersheet)
         {
-            string commandText = "INSERT INTO [ANSWERSHEET]([STUDENTID], [PAPERID], [STUDENTNAME], [DATESUBMITTED], [RESULTS], [VALID], [SCORE], [SCORED], [PASSED], [NOTES], [LASTUPDATED])" + "VALUES(@STUDENTID, @PAPERID, @STUDENTNAME, getdate(), @RESULTS, 1, 0, 0, 0, null, getdate())";
+            string commandText = "INSERT INTO [ANSWERSHEET]([STUDENTID], [PAPERID], [STUDENTNAME], [DATESUBMITTED], [RESULTS], [VALID], [SCORE], [SCORED], [PASSED], [NOTES], [LASTUPDATED])" + "VALUES(@STUDENTID, @PAPERID, @STUDENTNAME, getdate(), @RESULTS, 1, 0, 0, 0, null, getdate()) select @@IDENTITY";
 
             IDBHelper helper = DBUtil.GetInstance();
 
@@ -79,8 +79,7 @@ namespace Nature.DAL
                                        helper.MakeInParam("RESULTS", answersheet.Results)
             };
 
-            // The insert selects no identity value, so whatever ExecuteScalar returns here decides
-            // the returned id.
+            // The new sheet's ID.
             int newid = Convert.ToInt32(helper.ExecuteScalar(commandText, dbParams));
             return newid;
         }

@@ -229,8 +229,8 @@ namespace Nature.DAL
         /// </summary>
         public static List<CONTENT> GetContentsByCouID(string couIDs)
         {
-            // ToIdList keeps only parsable integers. If none parse, the list is empty and the
-            // query text reads "in ()".
+            // ToIdList keeps only parsable integers. If none parse, no course matches and the list
+            // comes back empty.
             string commandText = "select CONTENTID,NAME,DESCRIPTION, LASTUPDATED,PARENTCONTENTID,LEVEL,COURSEID  from CONTENT where courseid  in (" + ToIdList(couIDs) + ") and parentcontentid = 0";
 
             int courseId = 0;
@@ -311,7 +311,8 @@ namespace Nature.DAL
 
             object o_name = helper.ExecuteScalar(commandText, helper.MakeInParam("contentid", contentid));
 
-            return o_name.ToString();
+            // null when no topic has this id, as in the two-argument lookup.
+            return o_name == null ? null : o_name.ToString();
         }
         public static int AddContent(CONTENT content)//插入各个主题信息 。
         {
@@ -376,8 +377,8 @@ namespace Nature.DAL
 
         /// <summary>
         /// Splits on commas, trims each part and keeps only those that parse as integers, rejoining
-        /// them in canonical form; for example " 4, x,07" becomes "4,7" and null becomes an empty
-        /// string.
+        /// them in canonical form; for example " 4, x,07" becomes "4,7", and a list with no integer,
+        /// null included, becomes DALUtil.NoIDs.
         /// </summary>
         private static string ToIdList(string ids)
         {
@@ -393,7 +394,7 @@ namespace Nature.DAL
                 }
             }
 
-            return string.Join(",", parts.ToArray());
+            return parts.Count > 0 ? string.Join(",", parts.ToArray()) : DALUtil.NoIDs;
         }
         #endregion
 

@@ -323,8 +323,7 @@ namespace Nature.DAL
             System.Data.IDataReader dr = db.ExecuteReader(sql, db.MakeInParam("COURSEID", courseid));
             try
             {
-                // Returns null for an unknown id. LASTUPDATED must not be NULL, because
-                // Convert.ToDateTime throws on DBNull.
+                // Returns null for an unknown id.
                 if (dr.Read())
                 {
                     COURSE course = new COURSE();
@@ -334,8 +333,8 @@ namespace Nature.DAL
                     course.Name = dr[3].ToString();
                     course.Description = DBUtil.DB2Value(dr[4], "").ToString();
                     // LASTUPDATED is set by ModifyCourse but not by AddCourse, so a newly added
-                    // course row may hold NULL here.
-                    course.Lastupdated = Convert.ToDateTime(dr[5]);
+                    // course row may hold NULL here, read as DateTime.MinValue.
+                    course.Lastupdated = Convert.ToDateTime(DBUtil.DB2Value(dr[5], DateTime.MinValue));
                     course.KeySubjectID = Convert.ToInt32(dr[6]);
                     dr.Close();
                     dr.Dispose();

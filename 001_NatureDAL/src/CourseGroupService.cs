@@ -78,9 +78,8 @@ namespace Nature.DAL
             DataTable dt = new DataTable();
             IDBHelper dBHelper = DBUtil.GetInstance();
            
-            cmdText = "Select c.COURSEID,c.SUBJECTSENSITIVE,c.NAME,c.DESCRIPTION,c.KEYSUBJECTID from Course c,CoursesGroups cg ";
-            // The "or cg.Courseid = -1" branch can duplicate courses: a group with both a -1 row
-            // and a row for course 5 returns course 5 twice.
+            cmdText = "Select distinct c.COURSEID,c.SUBJECTSENSITIVE,c.NAME,c.DESCRIPTION,c.KEYSUBJECTID from Course c,CoursesGroups cg ";
+            // distinct keeps a course once when the group has both a -1 row and a row for it.
             cmdText += " where (c.Courseid = cg.Courseid or cg.Courseid = -1) and cg.GroupID = @groupID";
             
             dBHelper.Fill(dt, cmdText, dBHelper.MakeParameters("groupID", groupID));

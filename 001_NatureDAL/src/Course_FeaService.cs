@@ -233,8 +233,8 @@ namespace Nature.DAL
             // Only values that parse as int reach this concatenated list, rejoined in invariant
             // digits, so the text spliced into the SQL is digits and commas only. For example, "3,
             // x,7" becomes "3,7". When nothing in the input parses, including a null or empty
-            // string, the parentheses are left empty.
-            string sql = "select featurepartitionid from COURSESFEATUREPARTITIONS where featurepartitionid not in (" + string.Join(",", ids) + ") and courseid = @courseid and featurepartitionid not in (select featurepartitionid from featurepartition";
+            // string, DALUtil.NoIDs leaves out no partition.
+            string sql = "select featurepartitionid from COURSESFEATUREPARTITIONS where featurepartitionid not in (" + (ids.Count > 0 ? string.Join(",", ids) : DALUtil.NoIDs) + ") and courseid = @courseid and featurepartitionid not in (select featurepartitionid from featurepartition";
             sql +=" where featureid in (select featureid from feature where [system]=1 and type = 1))";
             List<int> dic = new List<int>();
             IDBHelper dbHelper = DBUtil.GetInstance();

@@ -9,6 +9,12 @@ namespace Nature.DAL
     /// </summary>
     public class DALUtil
     {
+        /// <summary>
+        /// Stands in for an id list that holds no id: a subquery with no rows, so "in (...)" matches
+        /// nothing and "not in (...)" everything, where an empty "in ()" would not parse.
+        /// </summary>
+        public const string NoIDs = "select null where 1=0";
+
         public static string Join(int[] value)
         {
             return Join(",", value);

@@ -22,8 +22,9 @@ namespace Nature.DAL
         private const string CODE_DB_VERSION_1_0_7 = "1.0.7";
 
         /// <summary>
-        /// Returns false only when an exception escapes the switch; the bool results of the Refresh
-        /// and version-write steps are ignored, so true does not mean every step succeeded.
+        /// Returns false when the schema script fails or an exception escapes the switch; the bool
+        /// results of the Refresh and version-write steps are ignored, so true does not mean every
+        /// data step succeeded.
         /// </summary>
         public static bool UpgradeDatabase()
         {
@@ -32,15 +33,18 @@ namespace Nature.DAL
                 string vesion = string.Empty;
                 
                 string sql_Version = "select value from SystemConfig where ItemName=@itemname";
-                // Any failure reading the version, such as a missing table or a null scalar whose
-                // ToString throws, leaves vesion empty, which is then handled as the oldest
-                // schema.
+                // A missing SystemConfig table or DBVersion row leaves vesion empty, which is then
+                // handled as the oldest schema. Any other failure reading the version ends the
+                // upgrade with false.
+                IDBHelper dbHelper = DBUtil.GetInstance();
                 try
                 {
-                    IDBHelper dbHelper = DBUtil.GetInstance();
-                    vesion = dbHelper.ExecuteScalar(sql_Version, dbHelper.MakeInParam("itemname","DBVersion")).ToString();
+                    vesion = Convert.ToString(dbHelper.ExecuteScalar(sql_Version, dbHelper.MakeInParam("itemname","DBVersion")));
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    if (Convert.ToInt32(dbHelper.ExecuteScalar("select count(*) from sysobjects where name='SystemConfig' and xtype='U'")) > 0) throw;
+                }
                 // A version not listed here, including any newer than CODE_DB_VERSION, falls
                 // through with no action and the method still returns true.
                 switch(vesion)
@@ -48,11 +52,11 @@ namespace Nature.DAL
                     case CODE_DB_VERSION:
                         break;
                     // The empty case runs the full migration; the data steps run after the schema
-                    // script, and the version row is inserted last, so a run that throws before
-                    // that point is retried from the start on the next call.
+                    // script, and the version row is inserted last, so a run that throws or whose
+                    // script fails before that point is retried from the start on the next call.
                     case "":
                         string sql = DALResource.upgrade2010;
-                        ExecutingSQL(sql);
+                        if (!ExecutingSQL(sql)) return false;
                         RefreshContents();
                         RefreshFeaturepartition();
                         RefreshUsers();
@@ -68,7 +72,7 @@ namespace Nature.DAL
                     case CODE_DB_VERSION_1_0_5:
                     case CODE_DB_VERSION_1_0_7:
                         sql = DALResource.upgrade2010;
-                        ExecutingSQL(sql);
+                        if (!ExecutingSQL(sql)) return false;
                         DeleteUserTextSetting();
                         ModigradeDatabase();
                         break;
@@ -131,17 +135,24 @@ namespace Nature.DAL
                 string strSQL;
                 foreach (USERINFO user in users)
                 {
-                    strSQL = "select PWD from Userinfo where UserID =@userid";
-                    object obj1 = dbHelper.ExecuteScalar(strSQL, dbHelper.MakeInParam("userid",user.UserID));
-                    // A null PWD makes obj1.ToString() throw, which aborts the loop for all
-                    // remaining users.
-                    user.Password = UnEncrypt(obj1.ToString());
-                    user.UserCode = user.Name;
-                    USERService.ModifyUser(user);
+                    // A user whose PWD can't be decoded or whose Role is NULL is logged and left as
+                    // it is; the other users are still moved.
+                    try
+                    {
+                        strSQL = "select PWD from Userinfo where UserID =@userid";
+                        object obj1 = dbHelper.ExecuteScalar(strSQL, dbHelper.MakeInParam("userid",user.UserID));
+                        user.Password = UnEncrypt(obj1.ToString());
+                        user.UserCode = user.Name;
+                        USERService.ModifyUser(user);
 
-                    strSQL = "select Role from UserInfo where UserID=@userid";
-                    object obj2 = dbHelper.ExecuteScalar(strSQL, dbHelper.MakeInParam("userid", user.UserID));
-                    USERROLEService.AddUserRole(user.UserID, Convert.ToInt32(obj2));
+                        strSQL = "select Role from UserInfo where UserID=@userid";
+                        object obj2 = dbHelper.ExecuteScalar(strSQL, dbHelper.MakeInParam("userid", user.UserID));
+                        USERROLEService.AddUserRole(user.UserID, Convert.ToInt32(obj2));
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.getInstance().WriteLog(Logger.LEVEL._ERROR, "DBUpdater", user.Name + ": " + ex.Message);
+                    }
                 }
 
                 strSQL = "insert into CoursesUsers(Courseid,userid,role) select courseid,userid,role from CoursePermission";
@@ -202,9 +213,9 @@ namespace Nature.DAL
             string sqlUpdate = string.Empty;
             StringBuilder sb = new StringBuilder();
             IDBHelper dbHelper = DBUtil.GetInstance();
-            // An offset of 1e-15 is smaller than a double can resolve next to values of about 10
-            // or more, so for those values the minimum can end up equal to the maximum below it.
-            sb.AppendLine("update featurepartition set minimum =fp2.maximum+0.000000000000001");
+            // An offset of 1e-6 stays above the maximum below for any bound a double holds to that
+            // precision, up to about a billion.
+            sb.AppendLine("update featurepartition set minimum =fp2.maximum+0.000001");
             sb.AppendLine("from featurepartition fp1,");
             sb.AppendLine("(select fp1.featurepartitionid,max(fp2.maximum) as maximum from featurepartition fp1,featurepartition fp2,feature f");
             sb.AppendLine(" where fp1.featureid=fp2.featureid and fp1.featureid=f.featureid and f.type=1 and fp1.minimum-fp2.maximum>=0 and fp1.featurepartitionid<>fp2.featurepartitionid ");
@@ -277,9 +288,7 @@ namespace Nature.DAL
         }
 
         /// <summary>
-        /// Inserts the DBVersion row. An INSERT run through ExecuteScalar normally returns null,
-        /// which Convert.ToInt32 turns into 0, so this usually returns false even when the insert
-        /// succeeds.
+        /// Inserts the DBVersion row; true when the row is added.
         /// </summary>
         private static bool AddgradeDatabase()
         {
@@ -291,7 +300,7 @@ namespace Nature.DAL
                
                 DbParameter[] parameters = { dbHelper.MakeInParam("itemname","DBVersion"),
                                              dbHelper.MakeInParam("value",CODE_DB_VERSION)};
-                int res = Convert.ToInt32(dbHelper.ExecuteScalar(strSql,parameters));
+                int res = dbHelper.ExecuteNonQuery(strSql,parameters);
                 if (res > 0)
                 {
                     blnResult = true;
@@ -384,8 +393,7 @@ namespace Nature.DAL
                         sb.AppendLine(str);
                     }
                 }
-                // blnResult is never set to true, so the method returns false even when every
-                // batch succeeds.
+                blnResult = true;
                 return blnResult;
             }
             catch (Exception ex)

@@ -690,8 +690,8 @@ namespace Nature.DAL
                     }
                 }
             }
-            // A null, empty or fully unparsable input gives an empty string.
-            return string.Join(",", parts);
+            // A null, empty or fully unparsable input gives DALUtil.NoIDs, a list that matches nothing.
+            return parts.Count > 0 ? string.Join(",", parts) : DALUtil.NoIDs;
         }
     }
 }

@@ -151,10 +151,8 @@ namespace Nature.DAL
 					feature.FeatureNumber = Convert.ToInt32(myReader[1]);
 					feature.Type = Convert.ToInt32(myReader[2]);
 					feature.SubjectSensitive = Convert.ToInt32(myReader[3]);
-					// Convert.ToInt32 rounds to the nearest whole number, so a stored 2.7 comes
-					// back as 3. The list methods that use float.Parse keep the fraction.
-					feature.Minimum = Convert.ToInt32(myReader[4]);
-					feature.Maximum = Convert.ToInt32(myReader[5]);
+					feature.Minimum = Convert.ToSingle(myReader[4]);
+					feature.Maximum = Convert.ToSingle(myReader[5]);
 					feature.ValueIncrement = float.Parse(myReader[6].ToString());
 					feature.DefaultValue = float.Parse(myReader[7].ToString());
 					feature.System = Convert.ToInt32(myReader[8]);
@@ -364,9 +362,8 @@ namespace Nature.DAL
 				feature.FeatureNumber = Convert.ToInt32(row[1]);
 				feature.Type = Convert.ToInt32(row[2]);
 				feature.SubjectSensitive = Convert.ToInt32(row[3]);
-				// Convert.ToInt32 rounds Minimum and Maximum to whole numbers here.
-				feature.Minimum = Convert.ToInt32(row[4]);
-				feature.Maximum =Convert.ToInt32(row[5]);
+				feature.Minimum = Convert.ToSingle(row[4]);
+				feature.Maximum =Convert.ToSingle(row[5]);
 				feature.ValueIncrement = float.Parse(row[6].ToString());
 				feature.DefaultValue = float.Parse(row[7].ToString());
 				feature.System = Convert.ToInt32(row[8]);
@@ -383,8 +380,7 @@ namespace Nature.DAL
 		}
 
 		/// <summary>
-		/// Lists every feature that uses the given display format. Minimum and Maximum are rounded
-		/// to whole numbers.
+		/// Lists every feature that uses the given display format.
 		/// </summary>
 		public static List<FEATURE> GetFeatureByFeatureformatID(int featureformatID)
 		{
@@ -401,8 +397,8 @@ namespace Nature.DAL
 				feature.FeatureNumber = Convert.ToInt32(row[1]);
 				feature.Type = Convert.ToInt32(row[2]);
 				feature.SubjectSensitive = Convert.ToInt32(row[3]);
-                feature.Minimum = Convert.ToInt32(row[4]);
-                feature.Maximum = Convert.ToInt32(row[5]);
+                feature.Minimum = Convert.ToSingle(row[4]);
+                feature.Maximum = Convert.ToSingle(row[5]);
 				feature.ValueIncrement = float.Parse(row[6].ToString());
 				feature.DefaultValue = float.Parse(row[7].ToString());
 				feature.System = Convert.ToInt32(row[8]);
@@ -483,7 +479,8 @@ namespace Nature.DAL
 			// same number.
 			string sql = "select max(FEATUREID)+1 from FEATURE";
 			IDBHelper helper = DBUtil.GetInstance();
-			int FeatureNumber = Convert.ToInt32(helper.ExecuteScalar(sql));
+			// With no feature at all, max() is NULL and the first number is 1.
+			int FeatureNumber = Convert.ToInt32(DBUtil.DB2Value(helper.ExecuteScalar(sql), 1));
 			return FeatureNumber;
 		}
 		/// <summary>

@@ -129,7 +129,7 @@ namespace Nature.DAL
         public static List<int> GetCommonGroupIDbyRoleID(string roleID)
         {
             // The incoming string is rebuilt by ToIdList so that only parsed integers reach the
-            // SQL text; an empty or wholly invalid list leaves "in ()" with nothing inside.
+            // SQL text; an empty or wholly invalid list matches no role.
             string sql = "select distinct GroupID from GroupRole where RoleID in (" + ToIdList(roleID) + ")";
             IDBHelper db = DBUtil.GetInstance();
             List<int> result = new List<int>();
@@ -167,11 +167,10 @@ namespace Nature.DAL
             // Each comma-separated part is trimmed of spaces and single quotes, then kept only if
             // it parses as an integer; for example " '3', x ,7" becomes "3,7".
             List<string> list = new List<string>();
-            // A null input yields an empty string rather than an exception, which callers then
-            // place inside "in ()".
+            // A null input, or one with no integer, yields DALUtil.NoIDs, a list that matches nothing.
             if (ids == null)
             {
-                return string.Empty;
+                return DALUtil.NoIDs;
             }
             foreach (string part in ids.Split(','))
             {
@@ -183,7 +182,7 @@ namespace Nature.DAL
                     list.Add(id.ToString(CultureInfo.InvariantCulture));
                 }
             }
-            return string.Join(",", list.ToArray());
+            return list.Count > 0 ? string.Join(",", list.ToArray()) : DALUtil.NoIDs;
         }
 
         /// <summary>

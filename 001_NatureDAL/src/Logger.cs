@@ -16,11 +16,15 @@ namespace Nature.DAL
         /// Created lazily on the first getInstance call and reused afterwards.
         /// </summary>
         public static Logger m_instance = null;
+        private static readonly object m_lock = new object();
         public static Logger getInstance()
         {
-            if (m_instance == null)
+            lock (m_lock)
             {
-                m_instance = new Logger();
+                if (m_instance == null)
+                {
+                    m_instance = new Logger();
+                }
             }
             return m_instance;
         }
@@ -32,10 +36,15 @@ namespace Nature.DAL
 
         /// <summary>
         /// _ERROR is 1, _INFO 2 and _DEBUG 3; the name, not the number, is written to the log.
+        /// _DEBUG lines are written only after SetDebug(true).
         /// </summary>
         public enum LEVEL { _ERROR = 1, _INFO, _DEBUG };
         public void WriteLog(LEVEL level, object src, string errText)
         {
+            if (level == LEVEL._DEBUG && !boolDebug)
+            {
+                return;
+            }
             try
             {
                 string logfile = "c:\\naturelog.txt";
@@ -44,11 +53,13 @@ namespace Nature.DAL
                     FileStream fs = File.Create(logfile);
                     fs.Close();
                 }
-                StreamWriter sw = File.AppendText(logfile);
-                // Example line: [2024-01-05
-                // 09:30:12.004][_ERROR][SubjectService.DelSubject]message text.
-                sw.WriteLine("[" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "][" + level.ToString() + "][" + src.ToString() + "]"+ errText );
-                sw.Close();
+                using (StreamWriter sw = File.AppendText(logfile))
+                {
+                    // Example line: [2024-01-05
+                    // 09:30:12.004][_ERROR][SubjectService.DelSubject]message text.
+                    sw.WriteLine("[" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "][" + level.ToString() + "][" + src.ToString() + "]"+ errText );
+                    sw.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -293,17 +293,17 @@ namespace Nature.DAL
                 {
                     PAPERDESIGN retrievedpaperdesign = new PAPERDESIGN();
                     retrievedpaperdesign.PaperDesignID = Convert.ToInt32(dr[0]);
-                    retrievedpaperdesign.PaperType = Convert.ToInt32(dr[1]);
-                    retrievedpaperdesign.Weight = float.Parse(dr[2].ToString());
-                    retrievedpaperdesign.Score = float.Parse(dr[3].ToString());
-                    retrievedpaperdesign.TimeAllocated = Convert.ToInt32(dr[4]);
-                    retrievedpaperdesign.PassingScore = float.Parse(dr[5].ToString());
+                    retrievedpaperdesign.PaperType = Convert.ToInt32(DBUtil.DB2Value(dr[1], 0));
+                    retrievedpaperdesign.Weight = float.Parse(DBUtil.DB2Value(dr[2], 0).ToString());
+                    retrievedpaperdesign.Score = float.Parse(DBUtil.DB2Value(dr[3], 0).ToString());
+                    retrievedpaperdesign.TimeAllocated = Convert.ToInt32(DBUtil.DB2Value(dr[4], 0));
+                    retrievedpaperdesign.PassingScore = float.Parse(DBUtil.DB2Value(dr[5], 0).ToString());
                     retrievedpaperdesign.ContentsUsed = dr[6].ToString();
                     retrievedpaperdesign.RulesUsed = dr[7].ToString();
                     retrievedpaperdesign.Name = dr[8].ToString();
                     retrievedpaperdesign.Description = dr[9].ToString();
                     retrievedpaperdesign.DatePublish =DBUtil.DBDateTime2Null(dr[10]);
-                    subjectid = Convert.ToInt32(dr[11]);
+                    subjectid = Convert.ToInt32(DBUtil.DB2Value(dr[11], 0));
                     dr.Close();
                     dr.Dispose();
                     retrievedpaperdesign.Subject = SUBJECTService.GetSubject(subjectid);

@@ -26,15 +26,16 @@ namespace Nature.DAL
                 if (read.Read())
                 {
                     PAPER c = new PAPER();
-                    // Reading LASTUPDATED, FixedTime or AutoChange as NULL throws here, because
-                    // these columns have no default, unlike the text columns.
+                    // Reading FixedTime or AutoChange as NULL throws here, because these columns have
+                    // no default, unlike the text columns. A NULL LASTUPDATED, as on a paper never
+                    // modified, reads as DateTime.MinValue.
                     c.PaperID = Convert.ToInt32(read["PAPERID"]);
                     c.Problems = DBUtil.DB2Value(read["PROBLEMS"], "").ToString();
                     c.DateUsed = DBUtil.DBDateTime2Null(read["DATEUSED"]);
                     c.Name = DBUtil.DB2Value(read["NAME"], "").ToString();
                     c.Description = DBUtil.DB2Value(read["DESCRIPTION"], "").ToString();
                     c.Pwd = DBUtil.DB2Value(read["PWD"], "").ToString();
-                    c.LastUpdated = Convert.ToDateTime(read["LASTUPDATED"]);
+                    c.LastUpdated = Convert.ToDateTime(DBUtil.DB2Value(read["LASTUPDATED"], DateTime.MinValue));
                     c.FixedTime = Convert.ToBoolean(read["FixedTime"]);
                     c.AutoChange = Convert.ToBoolean(read["AutoChange"]);
                     PaperDesignID=Convert.ToInt32( read["PAPERDESIGNID"]);
@@ -318,7 +319,7 @@ namespace Nature.DAL
                     c.Name = DBUtil.DB2Value(read[3], "").ToString();
                     c.Description = DBUtil.DB2Value(read[4], "").ToString();
                     c.Pwd = DBUtil.DB2Value(read[5], "").ToString();
-                    c.LastUpdated = Convert.ToDateTime(read[6]);
+                    c.LastUpdated = Convert.ToDateTime(DBUtil.DB2Value(read[6], DateTime.MinValue));
                     c.MultiTeacher = Convert.ToBoolean(DBUtil.DB2Value(read[7], false));
                     c.FixedTime = Convert.ToBoolean(DBUtil.DB2Value(read[8], false));
                     c.TeacherUserID = Convert.ToInt32(DBUtil.DB2Value(read[9], 0));

@@ -350,7 +350,8 @@ namespace Nature.DAL
             sql += " inner join featurepartition fp on fp.featureid=pfType.featureid and fp.minimum=pfType.value";
             // The skip subquery takes the top `start` ids of the same joins, filters and order as
             // the outer query, so a page begins after the first `start` rows.
-            sql += " inner join UserProblem ua on ua.problemid = p.problemid where 1=1 ";
+            // A problem is read once however many UserProblem rows match it.
+            sql += " where p.problemid in (select ua.problemid from UserProblem ua where 1=1 ";
             if (favoriteID != 0)
             {
                 sql += " and ua.FavoriteID = @favoriteID ";
@@ -361,6 +362,7 @@ namespace Nature.DAL
                 // numeric, i.e. any bookmark.
                 sql += " and ISNUMERIC(ua.FavoriteID)>0 ";
             }
+            sql += ")";
             // The section and partition filters are added only when both lists are given. If only
             // one of them is supplied, neither filter applies.
             if (!string.IsNullOrEmpty(partitionIDs) && !string.IsNullOrEmpty(contentIDs))
@@ -1165,7 +1167,7 @@ namespace Nature.DAL
                 #region Copy Problem Features
                 // The key subject of the source problem's course is the fallback when a
                 // subject-specific value is missing.
-                sql = "select keysubjectid from course where courseid =(select distinct courseid from content where contentid in (select contentid from problemscontents where problemid=@problemid))";
+                sql = "select keysubjectid from course where courseid in (select distinct courseid from content where contentid in (select contentid from problemscontents where problemid=@problemid))";
                 int keySubjectID = Convert.ToInt32(dbHelper.ExecuteScalar(sql, dbHelper.MakeInParam("problemid", sourceProblemID)));
                 sql = "select subjectid,featureid,problemid,value from problemsfeatures where problemid=@problemid";
                 DataTable dt = new DataTable();
@@ -1293,7 +1295,7 @@ namespace Nature.DAL
                 // the content link is added.
                 if (targetCourseID != courseID1)
                 {
-                    sql = "select keysubjectid from course where courseid =(select distinct courseid from content where contentid in (select contentid from problemscontents where problemid=@problemid))";
+                    sql = "select keysubjectid from course where courseid in (select distinct courseid from content where contentid in (select contentid from problemscontents where problemid=@problemid))";
                     int keySubjectID = Convert.ToInt32(dbHelper.ExecuteScalar(sql, dbHelper.MakeInParam("problemid", problemID1)));
                     sql = "select subjectid,featureid,problemid,value from problemsfeatures where problemid=@problemid";
                     DataTable dt = new DataTable();

@@ -172,8 +172,9 @@ namespace Nature.DAL
             // becomes division, with max picking the single value of each.
             string strSql = "select PROBLEMID,difficulty=max(case when FEATUREID=3 then VALUE end),division=max(case when FEATUREID=4 then VALUE end)";
                    strSql +="from PROBLEMSFEATURES ";
-                   // Only integers that passed TryParse are joined into the IN list.
-                   strSql +="where PROBLEMID in("+string.Join(",", ids.ToArray())+")"; 
+                   // Only integers that passed TryParse are joined into the IN list; with none, it
+                   // matches nothing.
+                   strSql +="where PROBLEMID in("+(ids.Count > 0 ? string.Join(",", ids.ToArray()) : DALUtil.NoIDs)+")"; 
                    strSql+="group by PROBLEMID ";
 
             List<PROBLEMSFEATURES> list = new List <PROBLEMSFEATURES>();
@@ -185,9 +186,9 @@ namespace Nature.DAL
                 PROBLEMSFEATURES proFeatures=new PROBLEMSFEATURES ();
                 proFeatures.ProblemID =Convert .ToInt32 (row ["PROBLEMID"]);
                 // difficulty and division are parsed from their text with float.Parse, so the text
-                // must be a number the current culture accepts.
-                proFeatures.Difficulty = float.Parse(row["difficulty"].ToString());
-                proFeatures.Division =float.Parse( row["division"].ToString());
+                // must be a number the current culture accepts; a missing one reads as 0.
+                proFeatures.Difficulty = float.Parse(DBUtil.DB2Value(row["difficulty"], 0).ToString());
+                proFeatures.Division =float.Parse(DBUtil.DB2Value(row["division"], 0).ToString());
                 list.Add(proFeatures);
             }
             return list;

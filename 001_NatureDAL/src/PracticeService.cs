@@ -319,8 +319,7 @@ namespace Nature.DAL
         /// <param name="problemIDs">题目ID列表</param>
         public static void InitPracticeProblems(int practiceID, List<int> problemIDs)
         {
-            // The IDs are joined as "a,b,c" for the IN list. An empty list produces "in ()" and
-            // the statement fails.
+            // The IDs are joined as "a,b,c" for the IN list. An empty list inserts nothing.
             string problems = "";
             for (int i = 0; i < problemIDs.Count; i++)
             {
@@ -331,7 +330,7 @@ namespace Nature.DAL
 
             //将题目复制到练习结果表里
             string sql = @"insert into PracticeResult(PracticeID,ProblemID,Result,Scored,Score,[Right],Timespend)
-select @PracticeID,problemid,NULL,0,0,0,0 from problem where problemid in (" + problems + ")";
+select @PracticeID,problemid,NULL,0,0,0,0 from problem where problemid in (" + (problems == "" ? DALUtil.NoIDs : problems) + ")";
 
             db.ExecuteNonQuery(sql, db.MakeInParam("PracticeID", practiceID));
         }
@@ -578,9 +577,8 @@ select @PracticeID,problemid,NULL,0,0,0,0 from problem where problemid in (" + p
                 sql = "select sum(During) from practice where 1=1 and practiceType = @practiceType";
                 parms.Add(db.MakeInParam("practiceType", type));
             }
-            // SUM over no rows is NULL; that would make Convert.ToInt32 return 0 on DBNull only if
-            // the helper maps it, otherwise this throws.
-            int total = Convert.ToInt32(db.ExecuteScalar(sql, parms.ToArray()));
+            // SUM over no rows is NULL, which counts as 0.
+            int total = Convert.ToInt32(DBUtil.DB2Value(db.ExecuteScalar(sql, parms.ToArray()), 0));
 
             return total;
         }
@@ -589,7 +587,7 @@ select @PracticeID,problemid,NULL,0,0,0,0 from problem where problemid in (" + p
         {
             IDBHelper db = DBUtil.GetInstance();
             string sql = "select sum(During) from practice";
-            int total = Convert.ToInt32(db.ExecuteScalar(sql));
+            int total = Convert.ToInt32(DBUtil.DB2Value(db.ExecuteScalar(sql), 0));
             return total;
         }
 

@@ -93,7 +93,7 @@ namespace Nature.DAL
             IDBHelper instance = DBUtil.GetInstance();
             string cmdText = "select count(distinct problemid) from problemscontents where contentid in ";
             // The id string is rebuilt by ToIdList, so only whole numbers reach the SQL text. If
-            // no ids survive, the list is empty, the statement fails, and the catch returns 0.
+            // no ids survive, no course matches and the count is 0.
             cmdText = cmdText + "(select contentid from content where courseid in ( " + ToIdList(courseIDs) + " ))";
             try
             {
@@ -269,7 +269,7 @@ namespace Nature.DAL
         /// <summary>
         /// Keeps each comma-separated piece that parses as a long after spaces and single quotes
         /// are trimmed from it. Other pieces are dropped without an error. For example, "3, '7',x"
-        /// becomes "3,7". Null or empty input gives "".
+        /// becomes "3,7". Input with no id, null or empty included, gives DALUtil.NoIDs.
         /// </summary>
         private static string ToIdList(string ids)
         {
@@ -285,7 +285,7 @@ namespace Nature.DAL
                     }
                 }
             }
-            return string.Join(",", list);
+            return list.Count > 0 ? string.Join(",", list) : DALUtil.NoIDs;
         }
     }
 

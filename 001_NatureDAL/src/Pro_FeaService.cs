@@ -48,18 +48,17 @@ namespace Nature.DAL
             if(subid<=0)
             {
                 // When no subject is given, it is derived from the problem: first linked content,
-                // then that content's course, then the course's keysubjectid. The (int) cast below
-                // throws if the problem has no content link, because ExecuteScalar then returns
-                // null.
+                // then that content's course, then the course's keysubjectid. A problem with no
+                // content link gets subject 0, so only its subjectid -1 rows are read.
                 strSql = "select keysubjectid from course where courseid=" +
                     "(select distinct courseid from content where contentid =" +
                     "(select top 1 contentid from problemscontents where problemid=@problemid))";
-                subid = (int)dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("problemid", problemID) });
+                subid = Convert.ToInt32(DBUtil.DB2Value(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("problemid", problemID) }), 0));
             }
-             // Both the subject's own rows and the subjectid -1 rows are returned. If a feature
-             // has both kinds of row, Dictionary.Add below throws on the duplicate featureid.
+             // Both the subject's own rows and the subjectid -1 rows are read. If a feature has
+             // both kinds of row, the subject's own row comes last and its value is kept.
              strSql = "select featureid,value  from PROBLEMSFEATURES where PROBLEMID=@problemid and (subjectid=-1 or subjectid=@subjectid)";
-            strSql += " order by featureid";
+            strSql += " order by featureid,subjectid";
             DataTable dataResult = new DataTable();
             dbHelper.Fill(dataResult, strSql, new DbParameter[] { 
                 dbHelper.MakeInParam("problemid",problemID),
@@ -68,7 +67,7 @@ namespace Nature.DAL
             Dictionary<int, double> problemFeatures = new Dictionary<int, double>();
             foreach (DataRow row in dataResult.Rows)
             {
-                problemFeatures.Add(Convert.ToInt32(row["featureid"]), Convert.ToDouble(row["value"]));
+                problemFeatures[Convert.ToInt32(row["featureid"])] = Convert.ToDouble(row["value"]);
             }
             return problemFeatures;
         }
@@ -252,9 +251,11 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
         /// <returns></returns>
         public static DataTable GetTotalByFeatureID(int featureid, string conIDs, int subID)
         {
-            // Each problem is counted once per partition whose closed range [minimum, maximum]
-            // holds its value. A value that sits on a shared boundary is counted in both
-            // partitions. Example: with partitions 0-60 and 60-80, the value 60 is counted twice.
+            // Each problem is counted in the partition that holds its value by the rule of
+            // GetValuesByFeaID: a list feature's partition holds its one value, the partition
+            // whose minimum is the feature's minimum is closed [min, max] and every other
+            // partition is half-open (min, max]. Example: with partitions 0-60 and 60-80, the
+            // value 60 is counted only in the first.
             string strSql = "select fp.featurepartitionid,fp.[name],count(pf.problemid) as TotalCount";
             strSql += " ,sum(pfMark.value) as TotalSum from problemsfeatures as pf";
             // The inner join drops problems that have no featureid 2 row. If a problem has several
@@ -262,11 +263,13 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             // TotalSum.
             strSql += " inner join problemsfeatures as pfMark on pfMark.featureid = 2 and pfMark.problemid = pf.problemid";
             strSql += " inner join featurepartition as fp on pf.featureid = fp.featureid";
+            strSql += " inner join feature as f on f.featureid = fp.featureid";
             strSql += " where pf.featureid = @featureid ";
             strSql += " and pf.value>=fp.minimum and pf.value <=fp.maximum";
+            strSql += " and (pf.value > fp.minimum or fp.minimum = f.minimum or f.[type] = 0)";
             strSql += " and (pf.subjectid =-1 or pf.subjectid = @subjectid)";
             // ToIdList leaves only integers, so this concatenation can only add digits and commas.
-            // An empty list produces "in()", which the database rejects.
+            // An empty list matches no content.
             strSql += " and pf.problemid in (select problemid from problemscontents where contentid in(" + ToIdList(conIDs) + "))";
             strSql += " group by fp.featurepartitionid,fp.[name] order by fp.featurepartitionid";
 
@@ -323,7 +326,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             {
                 double result;
                 // When nothing matches, sum() gives DBNull and Convert throws, so this returns 0.
-                // An empty ID list or a database error returns 0 in the same way.
+                // A database error returns 0 in the same way.
                 result = Convert.ToDouble(dbHelper.ExecuteScalar(strSql, pars));
                 return result;
             }
@@ -344,11 +347,10 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             ///           2.元素不完整或者多余一个元素
             ///不处于区间:2.以上不符合条件或者不存在属性值
             conIDs = ToIdList(conIDs);
-            // This uses the same three-way partition rule as GetValuesByFeaID, but counts join
-            // rows. A problem linked to several listed contents is therefore counted more than
-            // once.
+            // This uses the same three-way partition rule as GetValuesByFeaID, but counts
+            // problems; count(distinct) counts a problem linked to several listed contents once.
             string strSql = "if (select type from feature where featureid = @featureid)=0";//离散型
-            strSql += " select count(*) from problemsfeatures as pfs ";//取离散值
+            strSql += " select count(distinct pfs.problemid) from problemsfeatures as pfs ";//取离散值
             strSql += " inner join problemscontents as pc on pc.problemid = pfs.problemid";
             // The join on featureid 2 leaves out problems that have no such row, even though only
             // the count is returned.
@@ -360,7 +362,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             strSql += " else";
             //处理 多个区间取同样数值时，即measure= 3
             strSql += " if exists(select * from feature as f inner join featurepartition as fp on f.minimum = fp.minimum and fp.featureid = f.featureid  and fp.featurepartitionid = @featurepartitionid)";
-            strSql += " select count(*) from problemsfeatures as pfs ";//取连续值
+            strSql += " select count(distinct pfs.problemid) from problemsfeatures as pfs ";//取连续值
             strSql += " inner join problemscontents as pc on pc.problemid = pfs.problemid";
             strSql += " inner join problemsfeatures as pfs2 on pfs2.featureid = 2 and pfs2.problemid = pfs.problemid";
             strSql += " inner join featurepartition as fp";
@@ -368,7 +370,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             strSql += " pfs.value>=fp.minimum and pfs.value <=fp.maximum and fp.featurepartitionid = @featurepartitionid ";
             strSql += " and pc.contentid in(" + conIDs + ") and (pfs.subjectid =-1 or pfs.subjectid = @subjectid)";
             strSql += " else";
-            strSql += " select count(*) from problemsfeatures as pfs";//取连续值
+            strSql += " select count(distinct pfs.problemid) from problemsfeatures as pfs";//取连续值
             strSql += " inner join problemscontents as pc on pc.problemid = pfs.problemid";
             strSql += " inner join problemsfeatures as pfs2 on pfs2.featureid = 2 and pfs2.problemid = pfs.problemid";
             strSql += " inner join featurepartition as fp";
@@ -380,8 +382,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             try
             {
                 int result;
-                // A failed query, including one built from an empty ID list, returns 0, the same
-                // as no matches.
+                // A failed query returns 0, the same as no matches.
                 result = Convert.ToInt32(dbHelper.ExecuteScalar(strSql, pars));
                 return result;
             }
@@ -703,8 +704,8 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 // problem with ID 0.
                 problemIDs = "0";
             }
-            // If problemIDs holds no integer at all, ToIdList returns an empty string and the
-            // statement fails with "in ()".
+            // If problemIDs holds no integer at all, ToIdList returns DALUtil.NoIDs and no row
+            // is updated.
             strSql += " and problemid in (" + ToIdList(problemIDs) + ")";
             int result = dbHelper.ExecuteNonQuery(strSql, pars.ToArray());
             // True is returned even when no row was updated. A row that does not exist yet is not
@@ -736,9 +737,10 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 strSql += " inner join PROBLEMSCONTENTS pc on pc.CONTENTID=ct.CONTENTID";
                 strSql += " inner join PROBLEMSFEATURES pf on pf.problemid=pc.problemid";
                 strSql += " inner join FEATUREPARTITION fp on pf.FEATUREID=fp.FEATUREID inner join Feature f on f.FEATUREID= fp.FEATUREID ";
-                // Partitions are matched as closed ranges here, unlike the half-open rule in the
-                // count methods. A value on a shared boundary is counted in both partitions.
+                // Partitions are matched by the rule of the count methods: a value on a boundary
+                // that two partitions share is counted only in the lower one.
                 strSql += " Where pf.Value >= fp.MINIMUM And pf.Value <= fp.MAXIMUM"; 
+                strSql += " and (pf.Value > fp.MINIMUM or fp.MINIMUM = f.MINIMUM or f.[TYPE] = 0)";
                 strSql += " and c.courseid in (" + courseIDs + ")";
                 strSql += " and (pf.SUBJECTID= @subID OR pf.SUBJECTID=-1) "; 
                 // Sorting by feature, then partition, then course keeps all courses of one
@@ -754,6 +756,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 strSql += " inner join PROBLEMSFEATURES pf on pf.problemid=pc.problemid";
                 strSql += " inner join FEATUREPARTITION fp on pf.FEATUREID=fp.FEATUREID inner join Feature f on f.FEATUREID= fp.FEATUREID ";
                 strSql += " Where pf.Value >= fp.MINIMUM And pf.Value <= fp.MAXIMUM";
+                strSql += " and (pf.Value > fp.MINIMUM or fp.MINIMUM = f.MINIMUM or f.[TYPE] = 0)";
                 strSql += " and c.courseid in (" + courseIDs + ")";
                 strSql += " and (pf.SUBJECTID=c.keysubjectid OR pf.SUBJECTID=-1) ";
                 strSql += " GROUP BY c.CourseID,f.featureid,fp.FEATUREPARTITIONID  order by f.featureid,fp.FEATUREPARTITIONID,c.courseid";
@@ -790,6 +793,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 strSql += " inner join PROBLEMSFEATURES pf on pf.problemid=pc.problemid";
                 strSql += " inner join FEATUREPARTITION fp on pf.FEATUREID=fp.FEATUREID inner join Feature f on f.FEATUREID= fp.FEATUREID ";
                 strSql += " Where pf.Value >= fp.MINIMUM And pf.Value <= fp.MAXIMUM";
+                strSql += " and (pf.Value > fp.MINIMUM or fp.MINIMUM = f.MINIMUM or f.[TYPE] = 0)";
                 strSql += " and c.courseid in (" + courseIDs + ")";
                 strSql += " and (pf.SUBJECTID= @subID OR pf.SUBJECTID=-1) ";
                 strSql += " GROUP BY f.featureid,fp.FEATUREPARTITIONID  order by f.featureid,fp.FEATUREPARTITIONID";
@@ -803,6 +807,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 strSql += " inner join PROBLEMSFEATURES pf on pf.problemid=pc.problemid";
                 strSql += " inner join FEATUREPARTITION fp on pf.FEATUREID=fp.FEATUREID inner join Feature f on f.FEATUREID= fp.FEATUREID ";
                 strSql += " Where pf.Value >= fp.MINIMUM And pf.Value <= fp.MAXIMUM";
+                strSql += " and (pf.Value > fp.MINIMUM or fp.MINIMUM = f.MINIMUM or f.[TYPE] = 0)";
                 strSql += " and c.courseid in (" + courseIDs + ")";
                 strSql += " and (pf.SUBJECTID= c.KeySubjectID OR pf.SUBJECTID=-1) ";
                 strSql += " GROUP BY f.featureid,fp.FEATUREPARTITIONID  order by f.featureid,fp.FEATUREPARTITIONID";
@@ -822,12 +827,12 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
         /// <returns></returns>
         private static string ToIdList(string ids)
         {
-            // Null or empty input is returned unchanged, and callers that concatenate it produce
-            // "in ()". Tokens that are not integers are dropped. Example: " 5, x,07" becomes
-            // "5,7".
+            // Input with no integer, null or empty included, gives DALUtil.NoIDs, a list that
+            // matches nothing. Tokens that are not integers are dropped. Example: " 5, x,07"
+            // becomes "5,7".
             if (string.IsNullOrEmpty(ids))
             {
-                return ids;
+                return DALUtil.NoIDs;
             }
             List<string> parts = new List<string>();
             foreach (string part in ids.Split(','))
@@ -838,7 +843,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                     parts.Add(id.ToString());
                 }
             }
-            return string.Join(",", parts.ToArray());
+            return parts.Count > 0 ? string.Join(",", parts.ToArray()) : DALUtil.NoIDs;
         }
 
     }

@@ -173,12 +173,12 @@ namespace Nature.DAL
         }
 
         /// <summary>
-        /// Neither query orders its rows, so when both a subject row and a general row exist,
-        /// either weight may be returned. Returns null when neither row matches.
+        /// Prefers the subject-specific row over the general one, as GetSyllabus does. Returns null
+        /// when neither row matches.
         /// </summary>
         public static string GetTime(int subid, int conid)
         {
-            string strSql = "select DEFAULTWEIGHT from SYLLABUS where CONTENTID=@CONTENTID and (SUBJECTID=@SUBJECTID or SUBJECTID=-1)";
+            string strSql = "select DEFAULTWEIGHT from SYLLABUS where CONTENTID=@CONTENTID and (SUBJECTID=@SUBJECTID or SUBJECTID=-1) order by SUBJECTID DESC";
 
             IDBHelper db = DBUtil.GetInstance();
 

@@ -18,11 +18,10 @@ namespace Nature.DAL
         /// <returns></returns>
         public List<TestArrange> GetTestArrange(int paperid)
         {
-            // The inner join drops any session whose AdminUserID has no userinfo row, and a null
-            // name makes the whole AdminUserName null. GetTestArrangeByID uses a left join with
-            // isnull on both name parts for this reason.
-            string strsql = "SELECT [TestArrangeID], [PaperID], isnull(userinfo.chinesename,'')+ '(' + userinfo.name + ')' as AdminUserName,AdminUserID,[TestArrangeName], [TestBeginTime], [TestEndTime], [BeginTestFlag], [AlreadyTest], [IsFreeTimeStart], [IsInRandomGroup],(select count(*) from teststudent where teststudent.TestArrangeid=testArrange.testarrangeid) as StudentCount FROM [TESTARRANGE]";
-            strsql += " inner join userinfo on testarrange.adminuserid=userinfo.userid where PaperID=@PaperID";
+            // The left join keeps a session whose AdminUserID has no userinfo row, and isnull on
+            // both name parts keeps the display name, as in GetTestArrangeByID.
+            string strsql = "SELECT [TestArrangeID], [PaperID], isnull(userinfo.chinesename,'')+ '(' + isnull(userinfo.name,'') + ')' as AdminUserName,AdminUserID,[TestArrangeName], [TestBeginTime], [TestEndTime], [BeginTestFlag], [AlreadyTest], [IsFreeTimeStart], [IsInRandomGroup],(select count(*) from teststudent where teststudent.TestArrangeid=testArrange.testarrangeid) as StudentCount FROM [TESTARRANGE]";
+            strsql += " left join userinfo on testarrange.adminuserid=userinfo.userid where PaperID=@PaperID";
             List<TestArrange> testarrange = new List<TestArrange>();
             System.Data.DataTable table = new System.Data.DataTable();
             IDBHelper helper = DBUtil.GetInstance();
@@ -33,7 +32,7 @@ namespace Nature.DAL
                 t.TestArrangeID = Convert.ToInt32(ro[0]);
                 t.PaperID = Convert.ToInt32(ro[1]);
                 t.AdminUserName = ro[2].ToString();
-                t.AdminUserID = Convert.ToInt32(ro[3]); 
+                t.AdminUserID = Convert.ToInt32(DBUtil.DB2Value(ro[3], 0)); 
                 t.TestArrangeName = ro[4].ToString();
                 t.TestBeginTime = Convert.ToDateTime(ro[5]);
                 t.TestEndTime = Convert.ToDateTime(ro[6]);
@@ -70,9 +69,9 @@ namespace Nature.DAL
                     t.TestArrangeID = Convert.ToInt32(dr["TestArrangeID"]);
                     t.PaperID = Convert.ToInt32(dr["PaperID"]);
                     t.AdminUserName = dr["AdminUserName"].ToString();
-                    // Under the left join the session row still appears without a matching user.
-                    // AdminUserID itself must be non-null, or Convert.ToInt32 throws.
-                    t.AdminUserID = Convert.ToInt32(dr["AdminUserID"]);
+                    // Under the left join the session row still appears without a matching user; an
+                    // unset AdminUserID reads as 0.
+                    t.AdminUserID = Convert.ToInt32(DBUtil.DB2Value(dr["AdminUserID"], 0));
                     t.TestArrangeName = dr["TestArrangeName"].ToString();
                     t.TestBeginTime = Convert.ToDateTime(dr["TestBeginTime"]);
                     t.TestEndTime = Convert.ToDateTime(dr["TestEndTime"]);
@@ -151,10 +150,9 @@ namespace Nature.DAL
         /// <returns></returns>
         public static PAPERDESIGN GetPaperTotalTime(int paperid)
         {
-            // The paper is linked to its design by name here, while GetTimellocated links through
-            // paperdesignid, so the two methods can disagree if names are not unique.
+            // The paper is linked to its design through paperdesignid, as in GetTimellocated.
             string sql = "select timeallocated,paper.dateused,paper.datestarted,paper.dateended from paperdesign pd"
-                            + " inner join paper on pd.name = paper.name where paper.paperid=@paperid";
+                            + " inner join paper on pd.paperdesignid = paper.paperdesignid where paper.paperid=@paperid";
             IDBHelper helper = DBUtil.GetInstance();
             DbParameter[] parms = new DbParameter[]{
                 helper.MakeInParam("PaperID",paperid)

@@ -654,8 +654,7 @@ order by userid
                 ts.TestArrangeID = Convert.ToInt32(dr[0]);
                 ts.StudentUserID = Convert.ToInt32(dr[1]);
                 ts.PaperID = Convert.ToInt32(dr[2]);
-                // The value is turned into a string before DB2Value sees it.
-                ts.Position = DBUtil.DB2Value(dr[3].ToString(), "000.000.000.000").ToString();
+                ts.Position = DBUtil.DB2Value(dr[3], "000.000.000.000").ToString();
                 tsList.Add(ts);
             }
             return tsList;

@@ -160,7 +160,7 @@ namespace Nature.DAL
                 }
             }
             string sql = "update UserProblem set FavoriteID =@FavoriteID "
-                        + " where UserID = @UserID and ProblemID in (" + string.Join(",", ids) + ")";
+                        + " where UserID = @UserID and ProblemID in (" + (ids.Count > 0 ? string.Join(",", ids) : DALUtil.NoIDs) + ")";
             IDBHelper helper = DBUtil.GetInstance();
             DbParameter[] parms = new DbParameter[]{
                 helper.MakeInParam("UserID",userID),

@@ -182,7 +182,7 @@ namespace Nature.DAL
         {
             List<USERINFO> usersNameList = new List<USERINFO>();
             IDBHelper dbUtil = DBUtil.GetInstance();
-            groupIDs = SafeIDs(groupIDs);
+            groupIDs = string.IsNullOrEmpty(groupIDs) ? groupIDs : SafeIDs(groupIDs);
 
             string strSql = string.Empty;
             //查询总数
@@ -662,12 +662,12 @@ namespace Nature.DAL
         /// 只保留ID列表中的数字、负号、逗号和空格
         /// </summary>
         /// <param name="ids">以逗号分隔的ID列表</param>
-        /// <returns>过滤后的ID列表</returns>
+        /// <returns>过滤后的ID列表；空列表为DALUtil.NoIDs</returns>
         private static string SafeIDs(string ids)
         {
             if (string.IsNullOrEmpty(ids))
             {
-                return ids;
+                return DALUtil.NoIDs;
             }
             StringBuilder sb = new StringBuilder();
             foreach (char ch in ids)

@@ -60,6 +60,8 @@ namespace System.Data.OracleClient
 
     public sealed class OracleParameter : BridgeParameter
     {
+        public OracleParameter() { }
+
         public OracleParameter(string name, OracleType oracleType)
         {
             ParameterName = name;

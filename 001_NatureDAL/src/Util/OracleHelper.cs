@@ -28,14 +28,16 @@ namespace Nature.DAL.Util
 
         #region 构造
 
-        public OracleHelper() { }
+        public OracleHelper()
+        {
+            command = new OracleCommand(string.Empty, connection);
+            dataAdapter = new OracleDataAdapter(string.Empty, connection);
+        }
 
         public OracleHelper(string connectionString)
             : this()
         {
             connection.ConnectionString = connectionString;
-            command = new OracleCommand(string.Empty, connection);
-            dataAdapter = new OracleDataAdapter(string.Empty, connection);
         }
 
         #endregion
@@ -160,10 +162,9 @@ namespace Nature.DAL.Util
         /// <returns></returns>
         public DbParameter MakeInParam(string targetFiled, object targetValue)
         {
-            // A null value returns a null parameter. The Execute and Fill methods skip null
-            // entries, so the placeholder goes unbound and the database rejects the statement.
+            // A null value is sent as database NULL.
             OracleParameter targetParameter = null;
-            if (targetValue == null) return targetParameter;
+            if (targetValue == null) targetValue = DBNull.Value;
             if (targetValue is string)
             {
                 // The name gets an Oracle ':' prefix, so callers pass a bare name such as
@@ -259,8 +260,6 @@ namespace Nature.DAL.Util
         /// <param name="commandParameters">SQL参数数组</param>
         public void AttachAdapterParameters(IDataParameter[] commandParameters)
         {
-            // After the parameterless constructor the adapter's SelectCommand is null until
-            // Open(string) builds a new adapter, and the cast in AttachParameters then throws.
             this.AttachParameters(this.dataAdapter.SelectCommand, commandParameters);
         }
 
@@ -292,17 +291,13 @@ namespace Nature.DAL.Util
         /// <returns></returns>
         public DbParameter MakeParam(string paramName, DbType DbType, int Size, ParameterDirection Direction, object Value)
         {
-            OracleParameter param;
+            OracleParameter param = new OracleParameter();
+            param.ParameterName = paramName;
+            // Setting DbType gives the parameter the OracleType that matches it.
+            param.DbType = DbType;
             if (Size > 0)
             {
-                // The DbType value is cast straight to OracleType, so the number is reused under a
-                // different enum rather than mapped; callers must pass a value whose number is the
-                // intended OracleType.
-                param = new OracleParameter(paramName, (OracleType)DbType, Size);
-            }
-            else
-            {
-                param = new OracleParameter(paramName, (OracleType)DbType);
+                param.Size = Size;
             }
             param.Direction = Direction;
             // An output parameter without a value keeps no Value, so it is not sent as an input.
@@ -356,6 +351,7 @@ namespace Nature.DAL.Util
         /// <returns>返回读取器</returns>
         public IDataReader ExecuteReader(string sqlQuery)
         {
+            Open();
             command.CommandType = CommandType.Text;
             command.CommandText = sqlQuery;
             if (InTransaction)
@@ -363,8 +359,7 @@ namespace Nature.DAL.Util
                 command.Transaction = transaction;
             }
             // Outside a transaction, closing the reader closes the connection; inside one, the
-            // connection stays open for the transaction. This overload does not open the
-            // connection, so it needs a prior Open.
+            // connection stays open for the transaction.
             OracleDataReader returnReader = command.ExecuteReader(InTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             WriteLog(sqlQuery);
             return returnReader;
@@ -471,13 +466,20 @@ namespace Nature.DAL.Util
                     }
                 }
             }
-            int rowsAffected = command.ExecuteNonQuery();
-            command.Parameters.Clear();
-            // The connection stays open while a transaction is active, because closing it would
-            // end the transaction.
-            if (!this.inTransaction)
+            int rowsAffected;
+            try
             {
-                connection.Close();
+                rowsAffected = command.ExecuteNonQuery();
+            }
+            finally
+            {
+                command.Parameters.Clear();
+                // The connection stays open while a transaction is active, because closing it
+                // would end the transaction.
+                if (!this.inTransaction)
+                {
+                    connection.Close();
+                }
             }
             WriteLog(sqlQuery);
             return rowsAffected;
@@ -529,11 +531,18 @@ namespace Nature.DAL.Util
                 }
             }
 
-            object returnValue = command.ExecuteScalar();
-            command.Parameters.Clear();
-            if (!this.inTransaction)
+            object returnValue;
+            try
             {
-                connection.Close();
+                returnValue = command.ExecuteScalar();
+            }
+            finally
+            {
+                command.Parameters.Clear();
+                if (!this.inTransaction)
+                {
+                    connection.Close();
+                }
             }
             WriteLog(sqlQuery);
             return returnValue;
@@ -562,9 +571,7 @@ namespace Nature.DAL.Util
             }
             if (dbParameters != null)
             {
-                // This clears the parameters on the shared command, not on the adapter's select
-                // command; the adapter's parameters are only cleared after Fill.
-                command.Parameters.Clear();
+                dataAdapter.SelectCommand.Parameters.Clear();
                 for (int i = 0; i < dbParameters.Length; i++)
                 {
                     if (dbParameters[i] != null)
@@ -573,11 +580,17 @@ namespace Nature.DAL.Util
                     }
                 }
             }
-            dataAdapter.Fill(dataTable);
-            dataAdapter.SelectCommand.Parameters.Clear();
-            if (!this.inTransaction)
+            try
             {
-                connection.Close();
+                dataAdapter.Fill(dataTable);
+            }
+            finally
+            {
+                dataAdapter.SelectCommand.Parameters.Clear();
+                if (!this.inTransaction)
+                {
+                    connection.Close();
+                }
             }
             WriteLog(sqlQuery);
             return dataTable;
@@ -605,7 +618,7 @@ namespace Nature.DAL.Util
             }
             if (dbParameters != null)
             {
-                command.Parameters.Clear();
+                dataAdapter.SelectCommand.Parameters.Clear();
                 for (int i = 0; i < dbParameters.Length; i++)
                 {
                     if (dbParameters[i] != null)
@@ -668,14 +681,12 @@ namespace Nature.DAL.Util
         {
             if (!InTransaction)
             {
-                InTransaction = true;
                 Open();
                 transaction = connection.BeginTransaction();
                 command.Transaction = transaction;
-                // Throws when the adapter's SelectCommand is null, as it is after the parameterless
-                // constructor until Open(string) runs, and InTransaction is already true by then,
-                // so later calls run without a valid transaction.
                 dataAdapter.SelectCommand.Transaction = transaction;
+                // Set only once the transaction has begun, so a failure leaves the helper outside one.
+                InTransaction = true;
             }
             return transaction;
         }
@@ -684,10 +695,10 @@ namespace Nature.DAL.Util
         {
             if (InTransaction)
             {
-                // The flag is cleared before Commit, so if Commit throws, RollbackTransaction does
-                // nothing; the connection also stays open for the next call to close.
-                InTransaction = false;
+                // The flag is cleared after Commit, so if Commit throws, RollbackTransaction still
+                // rolls back; the connection stays open for the next call to close.
                 transaction.Commit();
+                InTransaction = false;
             }
         }
 

@@ -421,9 +421,10 @@ namespace Nature.Tests
             Pro_FeaService.SaveProblemFeature(100, 3, -1, 0.5);
             Pro_FeaService.SaveProblemFeature(100, 4, -1, 0.25);
             Pro_FeaService.SaveProblemFeature(200, 3, -1, 0.75);
+            Pro_FeaService.SaveProblemFeature(200, 4, -1, 0);
             Pro_FeaService.SaveProblemFeature(300, 3, -1, 0.75);
-            List<PROBLEMSFEATURES> features = PaperAnalyseService.GetFeaturebyProblemids("100, x,300");
-            Assert.Equal(new[] { (100, 0.5f, 0.25f), (300, 0.75f, 0f) }, features.Select(f => (f.ProblemID, f.Difficulty, f.Division)));
+            List<PROBLEMSFEATURES> features = PaperAnalyseService.GetFeaturebyProblemids("100, x,200,300");
+            Assert.Equal(new[] { (100, 0.5f, 0.25f), (200, 0.75f, 0f), (300, 0.75f, 0f) }, features.Select(f => (f.ProblemID, f.Difficulty, f.Division)));
             Assert.Empty(PaperAnalyseService.GetFeaturebyProblemids(""));
         }
     }

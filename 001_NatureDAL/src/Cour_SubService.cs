@@ -21,23 +21,23 @@ namespace Nature.DAL
             string sql = "select LASTUPDATED,COURSEID, SUBJECTID from COURSESSUBJECTS where COURSEID=@COURSEID";
 
             IDBHelper db = DBUtil.GetInstance();
-            List<COURSESSUBJECTS> liSchool = new List<COURSESSUBJECTS>();
-            DataTable dtSchool = new DataTable();
-            db.Fill(dtSchool, sql,new DbParameter[]{
+            List<COURSESSUBJECTS> courseSubjects = new List<COURSESSUBJECTS>();
+            DataTable dt = new DataTable();
+            db.Fill(dt, sql,new DbParameter[]{
                     db.MakeInParam("COURSEID",courseid)
              });
-            COURSESSUBJECTS school;
-            foreach (DataRow row in dtSchool.Rows)
+            COURSESSUBJECTS courseSubject;
+            foreach (DataRow row in dt.Rows)
             {
-                school = new COURSESSUBJECTS();
+                courseSubject = new COURSESSUBJECTS();
                 // Columns are read by position, so the select list order LASTUPDATED, COURSEID,
                 // SUBJECTID must stay in step with these indexes.
-                school.Lastupdated = Convert.ToDateTime(row[0]);
-                school.CourseID = Convert.ToInt32(row[1]);
-                school.SubjectID = Convert.ToInt32(row[2]);
-                liSchool.Add(school);
+                courseSubject.Lastupdated = Convert.ToDateTime(row[0]);
+                courseSubject.CourseID = Convert.ToInt32(row[1]);
+                courseSubject.SubjectID = Convert.ToInt32(row[2]);
+                courseSubjects.Add(courseSubject);
             }
-            return liSchool;
+            return courseSubjects;
         }
         /// <summary>
         /// 根据科目ID查询课本ID信息
@@ -47,23 +47,23 @@ namespace Nature.DAL
             string sql = "select LASTUPDATED,COURSEID,SUBJECTID from COURSESSUBJECTS where SUBJECTID=@SUBJECTID";
 
             IDBHelper db = DBUtil.GetInstance();
-            List<COURSESSUBJECTS> liSchool = new List<COURSESSUBJECTS>();
-            DataTable dtSchool = new DataTable();
-            db.Fill(dtSchool, sql, new DbParameter[]{
+            List<COURSESSUBJECTS> courseSubjects = new List<COURSESSUBJECTS>();
+            DataTable dt = new DataTable();
+            db.Fill(dt, sql, new DbParameter[]{
                     db.MakeInParam("SUBJECTID",subjectid)
              });
-            COURSESSUBJECTS school;
-            foreach (DataRow row in dtSchool.Rows)
+            COURSESSUBJECTS courseSubject;
+            foreach (DataRow row in dt.Rows)
             {
-                school = new COURSESSUBJECTS();
+                courseSubject = new COURSESSUBJECTS();
                 // Same positional mapping as the course lookup; keep the column order in both
                 // queries identical.
-                school.Lastupdated = Convert.ToDateTime(row[0]);
-                school.CourseID = Convert.ToInt32(row[1]);
-                school.SubjectID = Convert.ToInt32(row[2]);
-                liSchool.Add(school);
+                courseSubject.Lastupdated = Convert.ToDateTime(row[0]);
+                courseSubject.CourseID = Convert.ToInt32(row[1]);
+                courseSubject.SubjectID = Convert.ToInt32(row[2]);
+                courseSubjects.Add(courseSubject);
             }
-            return liSchool;
+            return courseSubjects;
         }
 
         /// <summary>
@@ -74,16 +74,16 @@ namespace Nature.DAL
             string sql = "select SUBJECTID from COURSESSUBJECTS where COURSEID=@courid";
 
             IDBHelper db = DBUtil.GetInstance();
-            List<int> liUserSch = new List<int>();
-            DataTable dtPaper = new DataTable();
-            db.Fill(dtPaper, sql,new DbParameter[]{
+            List<int> subjectIDs = new List<int>();
+            DataTable dt = new DataTable();
+            db.Fill(dt, sql,new DbParameter[]{
                     db.MakeInParam("courid",courseid)
              });
-            foreach (DataRow row in dtPaper.Rows)
+            foreach (DataRow row in dt.Rows)
             {
-                liUserSch.Add(Convert.ToInt32(row[0]));
+                subjectIDs.Add(Convert.ToInt32(row[0]));
             }
-            return liUserSch;
+            return subjectIDs;
 
         }
 

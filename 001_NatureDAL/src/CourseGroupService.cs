@@ -74,7 +74,7 @@ namespace Nature.DAL
         public static List<COURSE> GetCourseByGroupID(int groupID)
         {
             string cmdText = "";
-            List<COURSE> courseIDs = new List<COURSE>();
+            List<COURSE> courses = new List<COURSE>();
             DataTable dt = new DataTable();
             IDBHelper dBHelper = DBUtil.GetInstance();
            
@@ -94,9 +94,9 @@ namespace Nature.DAL
                 course.Name = dr[2].ToString();
                 course.Description = dr[3].ToString();
                 course.KeySubjectID = Convert.ToInt32(dr[4]);               
-                courseIDs.Add(course);
+                courses.Add(course);
             }
-            return courseIDs;
+            return courses;
         }
 
         /// <summary>

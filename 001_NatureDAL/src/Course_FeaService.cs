@@ -64,14 +64,14 @@ namespace Nature.DAL
             sql += "WHERE a.FEATUREID=b.FEATUREID AND b.FeaturePartitionID=c.Featurepartitionid ";
             sql += "AND c.CourseID=@courseid";
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<int> dic = new List<int>();
+            List<int> featureIDs = new List<int>();
             DataTable dt = new DataTable();
             dbHelper.Fill(dt, sql, dbHelper.MakeInParam("courseid", courseid));
             foreach (DataRow dr in dt.Rows)
             {
-                dic.Add((int)dr[0]);
+                featureIDs.Add((int)dr[0]);
             }
-            return dic;
+            return featureIDs;
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Nature.DAL
             sql += "WHERE a.FEATUREID=b.FEATUREID AND b.FeaturePartitionID=c.Featurepartitionid ";
             sql += "AND a.FeatureID = @featureID";
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<int> dic = new List<int>();
+            List<int> courseIDs = new List<int>();
             DataTable dt = new DataTable();
             DbParameter[] paras = { dbHelper.MakeInParam("featureID", featureID) };
             dbHelper.Fill(dt,sql,paras);
@@ -93,9 +93,9 @@ namespace Nature.DAL
             {
                 // Convert.ToInt32 accepts any numeric column type here, unlike the direct casts
                 // used in the other ID lists.
-                dic.Add(Convert.ToInt32(dr[0]));
+                courseIDs.Add(Convert.ToInt32(dr[0]));
             }
-            return dic;
+            return courseIDs;
         }
 
         public static List<FEATURE> GetFeaturesByCouID(int couid)
@@ -108,28 +108,28 @@ namespace Nature.DAL
             sql += "AND c.CourseID=@courseid order by a.type asc";
             int featureFormatID = 0;
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<FEATURE> fdc = new List<FEATURE>();
+            List<FEATURE> features = new List<FEATURE>();
             DataTable dt = new DataTable();
             dbHelper.Fill(dt, sql, dbHelper.MakeInParam("courseid", couid));
-            FEATURE fdcPartition;
+            FEATURE feature;
             foreach (DataRow dr in dt.Rows)
             {
-                fdcPartition = new FEATURE();
-                fdcPartition.FeatureID = Convert.ToInt32(dr[0]);
-                fdcPartition.Name = dr[1].ToString();
-                fdcPartition.Type = Convert.ToInt32(dr[2]);
-                fdcPartition.Minimum = float.Parse(dr[4].ToString());
-                fdcPartition.Maximum = float.Parse(dr[5].ToString());
-                fdcPartition.DefaultValue = float.Parse(dr[6].ToString());
+                feature = new FEATURE();
+                feature.FeatureID = Convert.ToInt32(dr[0]);
+                feature.Name = dr[1].ToString();
+                feature.Type = Convert.ToInt32(dr[2]);
+                feature.Minimum = float.Parse(dr[4].ToString());
+                feature.Maximum = float.Parse(dr[5].ToString());
+                feature.DefaultValue = float.Parse(dr[6].ToString());
                 // The format ID is read as column 3 even though it is assigned after columns 4 to
                 // 6. Its position in the select list must not change.
                 featureFormatID = int.Parse(dr[3].ToString());
                 // This issues one extra lookup per returned feature, so the number of database
                 // calls grows with the number of rows.
-                fdcPartition.Featureformat = FEATUREFORMATService.GetFeatureformat(featureFormatID);
-                fdc.Add(fdcPartition);
+                feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureFormatID);
+                features.Add(feature);
             }
-            return fdc;  
+            return features;  
         }
 
         public static List<int> GetFeaturePartitionIDsByCouID(int courseid, int featureID)
@@ -143,7 +143,7 @@ namespace Nature.DAL
             sql += "(SELECT FEATUREPARTITIONID FROM COURSESFEATUREPARTITIONS WHERE COURSEID = @courseid) ";
             sql += "AND FEATUREID = @featureID";
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<int> dic = new List<int>();
+            List<int> partitionIDs = new List<int>();
             DataTable dt = new DataTable();
             DbParameter[] paras = { dbHelper.MakeInParam("courseid", courseid), dbHelper.MakeInParam("featureID", featureID) };
             dbHelper.Fill(dt,sql,paras);
@@ -154,9 +154,9 @@ namespace Nature.DAL
                     // A direct unboxing cast only works while the column comes back as a 32-bit
                     // int. A bigint or decimal column would throw InvalidCastException, where
                     // Convert.ToInt32 would not.
-                    dic.Add((int)dr[0]);
+                    partitionIDs.Add((int)dr[0]);
                 }
-                return dic;
+                return partitionIDs;
             }
             return null;
         }
@@ -236,7 +236,7 @@ namespace Nature.DAL
             // string, DALUtil.NoIDs leaves out no partition.
             string sql = "select featurepartitionid from COURSESFEATUREPARTITIONS where featurepartitionid not in (" + (ids.Count > 0 ? string.Join(",", ids) : DALUtil.NoIDs) + ") and courseid = @courseid and featurepartitionid not in (select featurepartitionid from featurepartition";
             sql +=" where featureid in (select featureid from feature where [system]=1 and type = 1))";
-            List<int> dic = new List<int>();
+            List<int> partitionIDs = new List<int>();
             IDBHelper dbHelper = DBUtil.GetInstance();
             DataTable dt = new DataTable();
             dbHelper.Fill(dt, sql, dbHelper.MakeInParam("courseid", courseid));
@@ -244,9 +244,9 @@ namespace Nature.DAL
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    dic.Add((int)dr[0]);
+                    partitionIDs.Add((int)dr[0]);
                 }
-                return dic;
+                return partitionIDs;
             }
             return null;
         }
@@ -255,7 +255,7 @@ namespace Nature.DAL
         {
             // The embedded line breaks are only whitespace to SQL and do not change the query.
             string sql = "select cfp.FeaturePartitionID from CoursesFeaturePartitions cfp \n\r inner join FeaturePartition fp on cfp.FeaturePartitionID=fp.FeaturePartitionID inner join Feature f on f.FeatureID=fp.FeatureID \n\r where cfp.CourseID=@courseid and f.Type=@featuretype";
-            List<int> dic = new List<int>();
+            List<int> partitionIDs = new List<int>();
             IDBHelper dbHelper = DBUtil.GetInstance();
             DataTable dt = new DataTable();
             dbHelper.Fill(dt, sql, dbHelper.MakeInParam("courseid", courseid), dbHelper.MakeInParam("featuretype", featureType));
@@ -263,9 +263,9 @@ namespace Nature.DAL
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    dic.Add((int)dr[0]);
+                    partitionIDs.Add((int)dr[0]);
                 }
-                return dic;
+                return partitionIDs;
             }
             return null;
         }
@@ -346,12 +346,12 @@ namespace Nature.DAL
             // positive check here means that delete will remove exactly these rows. A link
             // survives if its partition belongs to a system type-1 feature or to any feature of
             // the given type.
-            string sql3= "select count(*) from coursesfeaturepartitions where featurepartitionid not in";
-            sql3 += " (select featurepartitionid from featurepartition where featureid in (select featureid from feature where";
-            sql3 += " [system]=1 and type = 1)  or featureid in (select featureid from feature where type = @type)) and courseid =@courseID";
+            string sql= "select count(*) from coursesfeaturepartitions where featurepartitionid not in";
+            sql += " (select featurepartitionid from featurepartition where featureid in (select featureid from feature where";
+            sql += " [system]=1 and type = 1)  or featureid in (select featureid from feature where type = @type)) and courseid =@courseID";
             IDBHelper dbHelper = DBUtil.GetInstance();
             DbParameter[] paras = { dbHelper.MakeInParam("type", type), dbHelper.MakeInParam("courseID",courseID) };
-            int a = Convert.ToInt32(dbHelper.ExecuteScalar(sql3, paras));
+            int a = Convert.ToInt32(dbHelper.ExecuteScalar(sql, paras));
             if (a>0)
             {
                 return true;
@@ -370,13 +370,13 @@ namespace Nature.DAL
             // Keep this predicate in step with checkPartitionByCouID. Every link of the course
             // outside system type-1 features and outside features of the given type is removed, in
             // a single statement.
-            string sql3 = "delete from coursesfeaturepartitions where featurepartitionid not in ";
-            sql3 += " (select featurepartitionid from featurepartition where featureid in (select featureid from feature ";
-            sql3 += " where [system]=1 and type = 1) or featureid in (select featureid from feature where type = @type)";
-            sql3 += " )and courseid =@courseID";    
+            string sql = "delete from coursesfeaturepartitions where featurepartitionid not in ";
+            sql += " (select featurepartitionid from featurepartition where featureid in (select featureid from feature ";
+            sql += " where [system]=1 and type = 1) or featureid in (select featureid from feature where type = @type)";
+            sql += " )and courseid =@courseID";    
             IDBHelper dbHelper = DBUtil.GetInstance();
             DbParameter[] paras = { dbHelper.MakeInParam("type", type), dbHelper.MakeInParam("courseID", courseID) };
-            int a = dbHelper.ExecuteNonQuery(sql3,paras);     
+            int a = dbHelper.ExecuteNonQuery(sql,paras);     
             if (a > 0)
                 return true;
             return false;
@@ -391,8 +391,8 @@ namespace Nature.DAL
         public static bool DelProblemsFeaturesByFP(int courseid, int featurePartionID)
         {
             IDBHelper dbHelper = DBUtil.GetInstance();
-            string sql3 = "sp_drop_course_featurepartition";
-            dbHelper.ExecuteProcedure(sql3, dbHelper.MakeInParam("courseid", courseid), dbHelper.MakeInParam("featurepartitionid", featurePartionID));
+            string sql = "sp_drop_course_featurepartition";
+            dbHelper.ExecuteProcedure(sql, dbHelper.MakeInParam("courseid", courseid), dbHelper.MakeInParam("featurepartitionid", featurePartionID));
             return true;       
         }
     }

@@ -22,13 +22,13 @@ namespace Nature.DAL
             dbh.Fill(dt, sql);
             foreach (DataRow dr in dt.Rows)
             {
-                CoursesUsers addUser = new CoursesUsers();
-                addUser.UserID = Convert.ToInt32(dr[0]);
-                addUser.CourseID = Convert.ToInt32(dr[1]);
+                CoursesUsers courseUser = new CoursesUsers();
+                courseUser.UserID = Convert.ToInt32(dr[0]);
+                courseUser.CourseID = Convert.ToInt32(dr[1]);
                 // The Role column is mapped onto RoleID and must not be NULL, or the conversion
                 // throws.
-                addUser.RoleID = Convert.ToInt32(dr[2]);
-                CoursesUsersList.Add(addUser);
+                courseUser.RoleID = Convert.ToInt32(dr[2]);
+                CoursesUsersList.Add(courseUser);
             }
             return CoursesUsersList;
         }

@@ -30,16 +30,16 @@ namespace Nature.DAL
         {
             try
             {
-                string vesion = string.Empty;
+                string version = string.Empty;
                 
                 string sql_Version = "select value from SystemConfig where ItemName=@itemname";
-                // A missing SystemConfig table or DBVersion row leaves vesion empty, which is then
+                // A missing SystemConfig table or DBVersion row leaves version empty, which is then
                 // handled as the oldest schema. Any other failure reading the version ends the
                 // upgrade with false.
                 IDBHelper dbHelper = DBUtil.GetInstance();
                 try
                 {
-                    vesion = Convert.ToString(dbHelper.ExecuteScalar(sql_Version, dbHelper.MakeInParam("itemname","DBVersion")));
+                    version = Convert.ToString(dbHelper.ExecuteScalar(sql_Version, dbHelper.MakeInParam("itemname","DBVersion")));
                 }
                 catch (Exception)
                 {
@@ -47,7 +47,7 @@ namespace Nature.DAL
                 }
                 // A version not listed here, including any newer than CODE_DB_VERSION, falls
                 // through with no action and the method still returns true.
-                switch(vesion)
+                switch(version)
                 {
                     case CODE_DB_VERSION:
                         break;
@@ -63,7 +63,7 @@ namespace Nature.DAL
                         RefreshCourseCode();
                         RefreshProblemCode();
                         RefreshFeatureCode();
-                        AddgradeDatabase();
+                        AddDBVersion();
                         break;
                     // These known older versions only rerun the schema script, clear text settings
                     // and update the existing DBVersion row instead of inserting one.
@@ -74,7 +74,7 @@ namespace Nature.DAL
                         sql = DALResource.upgrade2010;
                         if (!ExecutingSQL(sql)) return false;
                         DeleteUserTextSetting();
-                        ModigradeDatabase();
+                        ModifyDBVersion();
                         break;
                 }
 
@@ -176,14 +176,13 @@ namespace Nature.DAL
         private static string UnEncrypt(string password)
         {
             string s = null;
-            int len = 0;
-            string ReturnStr = null;
-            ReturnStr = "";
+            int asciiValue = 0;
+            string ReturnStr = "";
             for (int i = 0; i < password.Length; i += 2)
             {
                 s = password.Substring(i, 2);
-                len = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
-                ReturnStr = ReturnStr + Convert.ToChar(len);
+                asciiValue = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
+                ReturnStr = ReturnStr + Convert.ToChar(asciiValue);
             }
             return ReturnStr;
         }
@@ -210,7 +209,6 @@ namespace Nature.DAL
         private static bool RefreshFeaturepartition()
         {
             bool bResult = true;
-            string sqlUpdate = string.Empty;
             StringBuilder sb = new StringBuilder();
             IDBHelper dbHelper = DBUtil.GetInstance();
             // An offset of 1e-6 stays above the maximum below for any bound a double holds to that
@@ -290,7 +288,7 @@ namespace Nature.DAL
         /// <summary>
         /// Inserts the DBVersion row; true when the row is added.
         /// </summary>
-        private static bool AddgradeDatabase()
+        private static bool AddDBVersion()
         {
             bool blnResult = false;
             string strSql = "insert into SystemConfig (ItemName,value) values (@itemname,@value)";
@@ -321,7 +319,7 @@ namespace Nature.DAL
         /// <summary>
         /// Returns false when no DBVersion row exists, because an UPDATE adds no row.
         /// </summary>
-        private static bool ModigradeDatabase()
+        private static bool ModifyDBVersion()
         {
             bool blnResult = false;
             string strSql = "update SystemConfig set value = @value where ItemName = 'DBVersion'";
@@ -357,16 +355,13 @@ namespace Nature.DAL
             try
             {
                 
-                bool blnResult = false;
                 IDBHelper dbHelper = DBUtil.GetInstance();
                 StringReader reader = new StringReader(tableSQL);
                 string str;
-                int lineNumber = 0;
                 StringBuilder sb = new StringBuilder();
                 while (true)
                 {
                     str = reader.ReadLine();
-                    lineNumber += 1;
                     if (str == null)
                     {
                         if (sb.Length > 0)
@@ -393,8 +388,7 @@ namespace Nature.DAL
                         sb.AppendLine(str);
                     }
                 }
-                blnResult = true;
-                return blnResult;
+                return true;
             }
             catch (Exception ex)
             {

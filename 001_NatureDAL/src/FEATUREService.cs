@@ -19,15 +19,14 @@ namespace Nature.DAL
 
 
 		/// <summary>
-		/// Returns every feature with its display format. Column 9 is FEATUREFORMATID, so the
-		/// format lookup is keyed by it even though the local is named featureID. A NULL in a
-		/// numeric column other than CreateID makes the conversion throw.
+		/// Returns every feature with its display format, looked up by column 9, FEATUREFORMATID.
+		/// A NULL in a numeric column other than CreateID makes the conversion throw.
 		/// </summary>
 		public static List<FEATURE> GetAllFeatures()
 		{
 			string sql = SQL_QUERY;
 			List<FEATURE> dalList = new List<FEATURE>();
-			int featureID = 0;
+			int featureformatid = 0;
 			IDBHelper helper = DBUtil.GetInstance();
 			DataTable myTable = new DataTable();
 			helper.Fill(myTable, sql);
@@ -44,12 +43,11 @@ namespace Nature.DAL
 				feature.DefaultValue = float.Parse(row[6].ToString());
 				feature.System =Convert.ToInt32(row[7]);
 				feature.Name =   DBUtil.DB2Value(row[8], "").ToString();
-				// Column 9 is FEATUREFORMATID, not the feature's own ID.
-				featureID = Convert.ToInt32(row[9]);
+				featureformatid = Convert.ToInt32(row[9]);
 				// CreateID may be NULL in the database, and is then read as 0.
 				feature.CreateID = Convert.ToInt32(DBUtil.DB2Value(row[10], 0));
 				// Runs one format query per row, so loading N features issues N extra lookups.
-				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureID);
+				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureformatid);
 				dalList.Add(feature);
 			}
 			return dalList;
@@ -63,7 +61,7 @@ namespace Nature.DAL
 
 			string sql = SQL_QUERY +" order by SYSTEM,TYPE";
 			List<FEATURE> dalList = new List<FEATURE>();
-			int featureID = 0;
+			int featureformatid = 0;
 			IDBHelper helper = DBUtil.GetInstance();
 			DataTable myTable = new DataTable();
 			helper.Fill(myTable, sql);
@@ -79,9 +77,9 @@ namespace Nature.DAL
 				feature.DefaultValue = float.Parse(row[6].ToString());
 				feature.System = Convert.ToInt32(row[7]);
 				feature.Name =   DBUtil.DB2Value(row[8], "").ToString();
-				featureID = Convert.ToInt32(row[9]);
+				featureformatid = Convert.ToInt32(row[9]);
 				feature.CreateID = Convert.ToInt32(DBUtil.DB2Value(row[10], 0));
-				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureID);
+				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureformatid);
 				dalList.Add(feature);
 			}
 			return dalList;
@@ -184,7 +182,7 @@ namespace Nature.DAL
 		{
             string sql = "select FEATUREID,TYPE,SUBJECTSENSITIVE,MINIMUM,MAXIMUM,VALUEINCREMENT,DEFAULTVALUE,[SYSTEM],[NAME],FEATUREFORMATID from FEATURE where type = @type";
 			List<FEATURE> dalList = new List<FEATURE>();
-			int featureID = 0;
+			int featureformatid = 0;
 			IDBHelper helper = DBUtil.GetInstance();
 			DataTable myTable = new DataTable();
 			helper.Fill(myTable, sql, helper.MakeInParam("type", type));
@@ -200,8 +198,8 @@ namespace Nature.DAL
 				feature.DefaultValue = float.Parse(row[6].ToString());
 				feature.System = Convert.ToInt32(row[7]);
 				feature.Name = DBUtil.DB2Value(row[8], "").ToString(); 
-                featureID = Convert.ToInt32(row[9]);
-				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureID);
+                featureformatid = Convert.ToInt32(row[9]);
+				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureformatid);
 				dalList.Add(feature);
 			}
 			return dalList;
@@ -216,7 +214,7 @@ namespace Nature.DAL
             string sql = "select FEATUREID,TYPE,SUBJECTSENSITIVE,MINIMUM,MAXIMUM,VALUEINCREMENT,DEFAULTVALUE,[SYSTEM],[NAME],FEATUREFORMATID from feature where type = @typeID and featureid in (select distinct featureid from featurepartition where featurepartitionid in ";
             sql += " (select featurepartitionid from COURSESFEATUREPARTITIONS where courseid = @courseID) )";
 			List<FEATURE> dalList = new List<FEATURE>();
-			int featureID = 0;
+			int featureformatid = 0;
 			IDBHelper helper = DBUtil.GetInstance();
 			DataTable myTable = new DataTable();
             helper.Fill(myTable, sql, helper.MakeInParam("typeID", typeID), helper.MakeInParam("courseID", courseID));
@@ -232,8 +230,8 @@ namespace Nature.DAL
 				feature.DefaultValue = float.Parse(row[6].ToString());
 				feature.System = Convert.ToInt32(row[7]);
 				feature.Name =  DBUtil.DB2Value(row[8], "").ToString();
-                featureID = Convert.ToInt32(row[9]);
-				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureID);
+                featureformatid = Convert.ToInt32(row[9]);
+				feature.Featureformat = FEATUREFORMATService.GetFeatureformat(featureformatid);
 				dalList.Add(feature);
 			}
 			return dalList;
@@ -248,8 +246,8 @@ namespace Nature.DAL
 			string sql = "select count(*) from feature where SYSTEM = 1 and featureid in (select distinct featureid from featurepartition where featurepartitionid in ";
 			sql += " (select featurepartitionid from COURSESFEATUREPARTITIONS where courseid = @courseID) )";
 			IDBHelper helper = DBUtil.GetInstance();
-			int featureID = Convert.ToInt32(helper.ExecuteScalar(sql, helper.MakeInParam("courseID", courseID)));
-			if (featureID > 0)
+			int count = Convert.ToInt32(helper.ExecuteScalar(sql, helper.MakeInParam("courseID", courseID)));
+			if (count > 0)
 			{
 				return true;
 			}
@@ -266,8 +264,8 @@ namespace Nature.DAL
 		{
 			string sql = "select count(*) from feature where system=1 and type =1 and featureid = @featureid";
 			IDBHelper helper = DBUtil.GetInstance();
-			int featureID = Convert.ToInt32(helper.ExecuteScalar(sql, helper.MakeInParam("featureid", featureid)));
-			if (featureID > 0)
+			int count = Convert.ToInt32(helper.ExecuteScalar(sql, helper.MakeInParam("featureid", featureid)));
+			if (count > 0)
 			{
 				return true;
 			}
@@ -536,7 +534,7 @@ namespace Nature.DAL
 			IDBHelper helper = DBUtil.GetInstance();
 			if (string.IsNullOrEmpty(feature.Minimum.ToString()) && string.IsNullOrEmpty(feature.Maximum.ToString()) && string.IsNullOrEmpty(feature.ValueIncrement.ToString()) && string.IsNullOrEmpty(feature.DefaultValue.ToString()) )
 			{
-                sql = sql = "update FEATURE set SUBJECTSENSITIVE=@SUBJECTSENSITIVE,SYSTEM=@SYSTEM,NAME=@NAME,LASTUPDATED=getdate() where FEATUREID=@FEATUREID";
+                sql = "update FEATURE set SUBJECTSENSITIVE=@SUBJECTSENSITIVE,SYSTEM=@SYSTEM,NAME=@NAME,LASTUPDATED=getdate() where FEATUREID=@FEATUREID";
 				pars = new DbParameter[] { helper.MakeInParam("FEATUREID", feature.FeatureID), helper.MakeInParam("SUBJECTSENSITIVE", feature.SubjectSensitive),  
 					helper.MakeInParam("SYSTEM", feature.System), helper.MakeInParam("NAME", DBUtil.Null2DB(feature.Name))};
 			}

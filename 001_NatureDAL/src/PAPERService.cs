@@ -19,7 +19,7 @@ namespace Nature.DAL
         public static PAPER GetPaper(int paperid)
         {
             string sql = "select PAPERID, PROBLEMS, DATEUSED, NAME, DESCRIPTION, PWD, LASTUPDATED,PAPERDESIGNID,FixedTime,AutoChange from PAPER where PAPERID=@PAPERID";
-            int PaperDesignID = 0;
+            int designID = 0;
             IDBHelper dbh = DBUtil.GetInstance();
             using (IDataReader read = dbh.ExecuteReader(sql, dbh.MakeInParam("PAPERID", paperid)))
             {
@@ -38,12 +38,12 @@ namespace Nature.DAL
                     c.LastUpdated = Convert.ToDateTime(DBUtil.DB2Value(read["LASTUPDATED"], DateTime.MinValue));
                     c.FixedTime = Convert.ToBoolean(read["FixedTime"]);
                     c.AutoChange = Convert.ToBoolean(read["AutoChange"]);
-                    PaperDesignID=Convert.ToInt32( read["PAPERDESIGNID"]);
+                    designID=Convert.ToInt32( read["PAPERDESIGNID"]);
                     // The reader is closed before the design lookup, so that nested query does not
                     // run while this reader is still open on the helper.
                     read.Close();
                     read.Dispose();
-                    c.PaperDesign = PAPERDESIGNService.GetPaperDesign(PaperDesignID);
+                    c.PaperDesign = PAPERDESIGNService.GetPaperDesign(designID);
                     return c;
                 }
                 else
@@ -306,7 +306,7 @@ namespace Nature.DAL
             // Columns are read by position, so this depends on the column order of PAPER from
             // select *. Adding or reordering columns shifts every field below.
             string sql = "select * from paper where paperdesignid = @designid";
-            int PaperDesignID = 0;
+            int designID = 0;
             IDBHelper dbh = DBUtil.GetInstance();
             using (IDataReader read = dbh.ExecuteReader(sql, dbh.MakeInParam("designid", paperDesignID)))
             {
@@ -326,10 +326,10 @@ namespace Nature.DAL
                     c.GradeType = Convert.ToInt32(DBUtil.DB2Value(read[10], 0));
                     c.AnswerType = Convert.ToInt32(DBUtil.DB2Value(read[11], 0));
                     c.AutoChange = Convert.ToBoolean(DBUtil.DB2Value(read[12], false));
-                    PaperDesignID = Convert.ToInt32(read[13]);
+                    designID = Convert.ToInt32(read[13]);
                     read.Close();
                     read.Dispose();
-                    c.PaperDesign = PAPERDESIGNService.GetPaperDesign(PaperDesignID);
+                    c.PaperDesign = PAPERDESIGNService.GetPaperDesign(designID);
                     return c;
                 }
                 else

@@ -26,17 +26,17 @@ namespace Nature.DAL
 
             List<PROBLEMGROUP> result = new List<PROBLEMGROUP>();
 
-            DataTable folders = new DataTable();
-            db.Fill(folders, strSql);
+            DataTable dt = new DataTable();
+            db.Fill(dt, strSql);
 
-            foreach (DataRow folderRow in folders.Rows)
+            foreach (DataRow row in dt.Rows)
             {
                 PROBLEMGROUP problemgroup = new PROBLEMGROUP();
                 // The id column is read without a NULL fallback, so it must always hold a value.
-                problemgroup.Problemid = Convert.ToInt32(folderRow[0]);
-                problemgroup.Preamble = DBUtil.DB2Value(folderRow[1], "").ToString();
-                problemgroup.Problemhierarchy = DBUtil.DB2Value(folderRow[2],"").ToString();
-                problemgroup.Scripts = DBUtil.DB2Value(folderRow[3], "").ToString();
+                problemgroup.Problemid = Convert.ToInt32(row[0]);
+                problemgroup.Preamble = DBUtil.DB2Value(row[1], "").ToString();
+                problemgroup.Problemhierarchy = DBUtil.DB2Value(row[2],"").ToString();
+                problemgroup.Scripts = DBUtil.DB2Value(row[3], "").ToString();
 
                 result.Add(problemgroup);
             }

@@ -783,9 +783,9 @@ namespace Nature.DAL
             order2 = " order by p2.problemid asc";
             // The leading ")" closes the "not in (" opened in problems3. The order by p2 must come
             // before it, inside the subquery.
-            string problemid = ")order by p.problemid asc";
+            string outerOrder = ")order by p.problemid asc";
 
-            sql = problems1 + problems2 + where + problems3 + problems4 + problemwhere + order2 + problemid;
+            sql = problems1 + problems2 + where + problems3 + problems4 + problemwhere + order2 + outerOrder;
 
 
 
@@ -1278,22 +1278,22 @@ namespace Nature.DAL
 
             Dictionary<int, int> problemIDMap = new Dictionary<int, int>();
 
-            int courseID1 = CONTENTService.GetCourseID(contentID);
-            List<FEATURE> features = FEATUREService.GetFeaturesByCouID(courseID1.ToString());
-            List<int> subjectIDs = Cour_SubService.GetSubjectIDs(courseID1);
-            bool subjectSensitive = Convert.ToBoolean(COURSEService.GetCourseById(courseID1).Subjectsensitive);
+            int courseID = CONTENTService.GetCourseID(contentID);
+            List<FEATURE> features = FEATUREService.GetFeaturesByCouID(courseID.ToString());
+            List<int> subjectIDs = Cour_SubService.GetSubjectIDs(courseID);
+            bool subjectSensitive = Convert.ToBoolean(COURSEService.GetCourseById(courseID).Subjectsensitive);
 
             string[] ps = problemIDs.Split(',');
-            int targetCourseID;
+            int sourceCourseID;
             int problemID1 = 0;
 
             foreach (string problemID in ps)
             {
                 problemID1 = Convert.ToInt32(problemID);
-                targetCourseID = GetCourseByProblemID(problemID1);
+                sourceCourseID = GetCourseByProblemID(problemID1);
                 // Problems already in the target course keep their feature rows unchanged. Only
                 // the content link is added.
-                if (targetCourseID != courseID1)
+                if (sourceCourseID != courseID)
                 {
                     sql = "select keysubjectid from course where courseid in (select distinct courseid from content where contentid in (select contentid from problemscontents where problemid=@problemid))";
                     int keySubjectID = Convert.ToInt32(dbHelper.ExecuteScalar(sql, dbHelper.MakeInParam("problemid", problemID1)));
@@ -1330,10 +1330,10 @@ namespace Nature.DAL
                                     {
                                         FEATUREPARTITION fp = FEATUREPARTITIONService.GetFeaturePartitonByValue(f.FeatureID, val);
                                         int partitionID = fp.FeaturepartitionID;
-                                        bool exist = Course_FeaService.CheckCourseFeaturePartitionExist(courseID1, partitionID);
+                                        bool exist = Course_FeaService.CheckCourseFeaturePartitionExist(courseID, partitionID);
                                         if (!exist)
                                         {
-                                            Course_FeaService.AddCourseFeaturePartitions(courseID1, partitionID, 0);
+                                            Course_FeaService.AddCourseFeaturePartitions(courseID, partitionID, 0);
                                         }
                                     }
                                     Pro_FeaService.SaveProblemFeature(problemID1, f.FeatureID, subjectID, val);

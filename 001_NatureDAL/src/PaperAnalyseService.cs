@@ -32,13 +32,13 @@ namespace Nature.DAL
             helper.Fill(dt, strSql, helper.MakeInParam("testArrangeid",testArrangeid));
             foreach (DataRow row in dt.Rows)
             {
-                TestStudent students = new TestStudent();
-                students.PaperID = Convert.ToInt32(row["paperid"]);
-                students.StudentUserID = Convert.ToInt32(row["studentuserid"]);
-                students.TestArrangeID = Convert.ToInt32(row["testArrangeid"]);
-                students.UserName = Convert.ToString(row["name"]);
-                students.ChineseName = Convert.ToString(row["chinesename"]);
-                list.Add(students);
+                TestStudent student = new TestStudent();
+                student.PaperID = Convert.ToInt32(row["paperid"]);
+                student.StudentUserID = Convert.ToInt32(row["studentuserid"]);
+                student.TestArrangeID = Convert.ToInt32(row["testArrangeid"]);
+                student.UserName = Convert.ToString(row["name"]);
+                student.ChineseName = Convert.ToString(row["chinesename"]);
+                list.Add(student);
             }
             return list;
 

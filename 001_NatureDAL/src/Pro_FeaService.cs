@@ -82,7 +82,7 @@ namespace Nature.DAL
             // and its SubjectID is reported so the caller can see which one it was.
             string strSql = "select value ,SUBJECTID from PROBLEMSFEATURES where PROBLEMID=@proid and FEATUREID=@feaid";
             IDBHelper dbHelp = DBUtil.GetInstance();
-            PROBLEMSFEATURES reaFearures = new PROBLEMSFEATURES();
+            PROBLEMSFEATURES problemFeature = new PROBLEMSFEATURES();
             using (IDataReader dataRead = dbHelp.ExecuteReader
             (strSql, new DbParameter[]{
                 dbHelp.MakeInParam("proid",proid),dbHelp.MakeInParam("feaid",feaid)}))
@@ -91,11 +91,11 @@ namespace Nature.DAL
                 {
                     // The value is parsed from its string form, so parsing depends on the current
                     // culture's decimal separator.
-                    reaFearures.Value = float.Parse(dataRead[0].ToString());
-                    reaFearures.SubjectID = int.Parse(dataRead[1].ToString());
+                    problemFeature.Value = float.Parse(dataRead[0].ToString());
+                    problemFeature.SubjectID = int.Parse(dataRead[1].ToString());
                     dataRead.Close();
                     dataRead.Dispose();
-                    return reaFearures;
+                    return problemFeature;
                 }
                 else
                 {

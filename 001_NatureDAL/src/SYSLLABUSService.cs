@@ -29,18 +29,18 @@ namespace Nature.DAL
 
             IDBHelper db = DBUtil.GetInstance();
 
-            DataTable folders = new DataTable();
-            db.Fill(folders, strSql);
+            DataTable dt = new DataTable();
+            db.Fill(dt, strSql);
 
-            foreach (DataRow folderRow in folders.Rows)
+            foreach (DataRow row in dt.Rows)
             {
                 SYSLLABUS sys = new SYSLLABUS();
                 // DEFAULTWEIGHT has no NULL fallback, while REQUIREMENT falls back to 0. A NULL
                 // weight fails to parse.
-                sys.Defaultweight = float.Parse(folderRow[0].ToString());
-                sys.Requirement = float.Parse(DBUtil.DB2Value(folderRow[1], 0).ToString());
-                contentid = int.Parse(folderRow[2].ToString());
-                subjectid = int.Parse(folderRow[3].ToString());
+                sys.Defaultweight = float.Parse(row[0].ToString());
+                sys.Requirement = float.Parse(DBUtil.DB2Value(row[1], 0).ToString());
+                contentid = int.Parse(row[2].ToString());
+                subjectid = int.Parse(row[3].ToString());
 
                 // Each row makes two further lookups, one for content and one for subject, so a
                 // table of n rows costs 2n extra queries.
@@ -69,17 +69,17 @@ namespace Nature.DAL
 
             IDBHelper db = DBUtil.GetInstance();
 
-            DataTable folders = new DataTable();
-            db.Fill(folders, strSql,
+            DataTable dt = new DataTable();
+            db.Fill(dt, strSql,
                 db.MakeParameters("CONTENTID", conid));
 
-            foreach (DataRow folderRow in folders.Rows)
+            foreach (DataRow row in dt.Rows)
             {
                 SYSLLABUS sys = new SYSLLABUS();
-                sys.Defaultweight = float.Parse(folderRow[0].ToString());
-                sys.Requirement = float.Parse(DBUtil.DB2Value(folderRow[1], 0).ToString());
-                contentid = int.Parse(folderRow[2].ToString());
-                subjectid = int.Parse(folderRow[3].ToString());
+                sys.Defaultweight = float.Parse(row[0].ToString());
+                sys.Requirement = float.Parse(DBUtil.DB2Value(row[1], 0).ToString());
+                contentid = int.Parse(row[2].ToString());
+                subjectid = int.Parse(row[3].ToString());
 
                 sys.Content = CONTENTService.GetContentByID(contentid);
                 sys.Subject = SUBJECTService.GetSubject(subjectid);
@@ -106,17 +106,17 @@ namespace Nature.DAL
 
             IDBHelper db = DBUtil.GetInstance();
 
-            DataTable folders = new DataTable();
-            db.Fill(folders, strSql,
+            DataTable dt = new DataTable();
+            db.Fill(dt, strSql,
                 db.MakeParameters("SUBJECTID", subid));
 
-            foreach (DataRow folderRow in folders.Rows)
+            foreach (DataRow row in dt.Rows)
             {
                 SYSLLABUS sys = new SYSLLABUS();
-                sys.Defaultweight = float.Parse(folderRow[0].ToString());
-                sys.Requirement = float.Parse(DBUtil.DB2Value(folderRow[1], 0).ToString());
-                contentid = int.Parse(folderRow[2].ToString());
-                subjectid = int.Parse(folderRow[3].ToString());
+                sys.Defaultweight = float.Parse(row[0].ToString());
+                sys.Requirement = float.Parse(DBUtil.DB2Value(row[1], 0).ToString());
+                contentid = int.Parse(row[2].ToString());
+                subjectid = int.Parse(row[3].ToString());
 
                 sys.Content = CONTENTService.GetContentByID(contentid);
                 sys.Subject = SUBJECTService.GetSubject(subjectid);

@@ -161,16 +161,16 @@ namespace Nature.DAL
             {
                 if (dr.Read())
                 {
-                    PAPERDESIGN paper = new PAPERDESIGN();
-                    paper.TimeAllocated = int.Parse(dr[0].ToString());
-                    paper.DateUsed = Convert.ToDateTime(dr[1]);
+                    PAPERDESIGN design = new PAPERDESIGN();
+                    design.TimeAllocated = int.Parse(dr[0].ToString());
+                    design.DateUsed = Convert.ToDateTime(dr[1]);
                     // A null start or end date falls back to the current time at the moment of
                     // reading.
-                    paper.DateStarted = Convert.ToDateTime(DBUtil.DB2Value(dr[2], DateTime.Now));
-                    paper.Dateended = Convert.ToDateTime(DBUtil.DB2Value(dr[3], DateTime.Now));
+                    design.DateStarted = Convert.ToDateTime(DBUtil.DB2Value(dr[2], DateTime.Now));
+                    design.Dateended = Convert.ToDateTime(DBUtil.DB2Value(dr[3], DateTime.Now));
                     dr.Close();
                     dr.Dispose();
-                    return paper;
+                    return design;
                 }
                 dr.Close();
                 dr.Dispose();
@@ -325,8 +325,8 @@ namespace Nature.DAL
                 helper.MakeInParam("adminuserid",adminuserid)
             };
             // The new arrangement's ID.
-            int count = Convert.ToInt32(helper.ExecuteScalar(sql, parms));
-            return count;
+            int newid = Convert.ToInt32(helper.ExecuteScalar(sql, parms));
+            return newid;
         }
 
         /// <summary>

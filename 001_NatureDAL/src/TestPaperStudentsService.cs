@@ -29,7 +29,7 @@ namespace Nature.DAL
             // 12 columns ahead of it. Adding or reordering columns in userinfo shifts every index.
             string sql = "select userinfo.*,teststudent.position from teststudent inner join userinfo on teststudent.studentuserid=userinfo.userid "
                            + " where testarrangeid=@testarrangeid";
-            List<UserStudentsInfo> Studentslists = new List<UserStudentsInfo>();
+            List<UserStudentsInfo> Studentslist = new List<UserStudentsInfo>();
             DataTable dt = new DataTable();
             IDBHelper dbhelp = DBUtil.GetInstance();
             DbParameter[] para =
@@ -39,21 +39,21 @@ namespace Nature.DAL
             dbhelp.Fill(dt, sql, para);
             foreach (DataRow dr in dt.Rows)
             {
-                UserStudentsInfo Studentslist = new UserStudentsInfo();
-                Studentslist.USERID = Convert.ToInt32(dr[0]);
-                Studentslist.COURSEID = Convert.ToInt32(DBUtil.DB2Value(dr[1], 0));
-                Studentslist.NAME = dr[2].ToString();
-                Studentslist.CHINESENAME = dr[5].ToString();
-                Studentslist.LASTUPDATED = Convert.ToDateTime(dr[6].ToString());
-                Studentslist.UserCode = dr[7].ToString();
+                UserStudentsInfo Studentsinfo = new UserStudentsInfo();
+                Studentsinfo.USERID = Convert.ToInt32(dr[0]);
+                Studentsinfo.COURSEID = Convert.ToInt32(DBUtil.DB2Value(dr[1], 0));
+                Studentsinfo.NAME = dr[2].ToString();
+                Studentsinfo.CHINESENAME = dr[5].ToString();
+                Studentsinfo.LASTUPDATED = Convert.ToDateTime(dr[6].ToString());
+                Studentsinfo.UserCode = dr[7].ToString();
                 // Created is read by name. When it is DBNull, the current time is used.
-                Studentslist.Created = Convert.ToDateTime(DBUtil.DB2Value(dr["created"], DateTime.Now));
+                Studentsinfo.Created = Convert.ToDateTime(DBUtil.DB2Value(dr["created"], DateTime.Now));
                 // A missing position becomes an empty string, the same state that GetStudentCount
                 // counts as unseated.
-                Studentslist.Position = DBUtil.DB2Value(dr[12], "").ToString();
-                Studentslists.Add(Studentslist);
+                Studentsinfo.Position = DBUtil.DB2Value(dr[12], "").ToString();
+                Studentslist.Add(Studentsinfo);
             }
-            return Studentslists;
+            return Studentslist;
         }
 
         /// <summary>
@@ -494,7 +494,7 @@ order by userid
             string sql = @"insert into teststudent(TestArrangeID,StudentUserID,PaperID) values(@TestArrangeID,@StudentUserID,@PaperID)";
 
             IDBHelper dbhelp = DBUtil.GetInstance();
-            DbParameter[] para0 =
+            DbParameter[] para =
             {
                  dbhelp.MakeInParam("TestArrangeID", TestArrangeID),
                  dbhelp.MakeInParam("StudentUserID", StudentUserID),
@@ -502,7 +502,7 @@ order by userid
              };
 
             // True only when a row was written.
-            int row = dbhelp.ExecuteNonQuery(sql, para0);
+            int row = dbhelp.ExecuteNonQuery(sql, para);
             if (row > 0)
             {
                 return true;

@@ -30,17 +30,17 @@ namespace Nature.DAL
             string sqlStr = "select SettingID,UserID,Name,Settings from UserTextSettings where UserID=@UserID";
 
             IDBHelper helper = DBUtil.GetInstance();
-            UserTextSetting SettingModule = new UserTextSetting();
+            UserTextSetting setting = new UserTextSetting();
             using (System.Data.IDataReader reader = helper.ExecuteReader(sqlStr, helper.MakeInParam("UserID", Userid)))
             {
                 if (reader.Read())
                 {
-                    SettingModule.Settingid = Convert.ToInt32 ( reader ["SettingID"]);
-                    SettingModule.Userid =Convert.ToInt32( reader ["UserID"]);
-                    SettingModule.Name = Convert.ToString (reader["Name"]);
-                    SettingModule.Settings = Convert.ToString(reader["Settings"]);
+                    setting.Settingid = Convert.ToInt32 ( reader ["SettingID"]);
+                    setting.Userid =Convert.ToInt32( reader ["UserID"]);
+                    setting.Name = Convert.ToString (reader["Name"]);
+                    setting.Settings = Convert.ToString(reader["Settings"]);
                     // Returns a filled setting, or null when the user has no row.
-                    return SettingModule;
+                    return setting;
                 }
                 reader.Close();
                 reader.Dispose();

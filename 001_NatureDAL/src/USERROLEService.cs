@@ -20,19 +20,19 @@ namespace Nature.DAL
         public static List<USERROLE> GetAllGroupUsers()
         {
             string sql = "select UserID,RoleID from USERROLE";
-            List<USERROLE> GroupUserList = new List<USERROLE>();
+            List<USERROLE> userRoleList = new List<USERROLE>();
             IDBHelper db = DBUtil.GetInstance();
             DataTable dt = new DataTable();
             // Loads the whole table into memory with no filter.
             db.Fill(dt, sql);
             foreach (DataRow row in dt.Rows)
             {
-                USERROLE GroupUserInfo = new USERROLE();
-                GroupUserInfo.UserID = Convert.ToInt32(row[0]);
-                GroupUserInfo.RoleID = Convert.ToInt32(row[1]);
-                GroupUserList.Add(GroupUserInfo);
+                USERROLE userRole = new USERROLE();
+                userRole.UserID = Convert.ToInt32(row[0]);
+                userRole.RoleID = Convert.ToInt32(row[1]);
+                userRoleList.Add(userRole);
             }
-            return GroupUserList;
+            return userRoleList;
         }
 
         /// <summary>  
@@ -55,10 +55,10 @@ namespace Nature.DAL
             {
                 if (reader.Read())
                 {
-                    var ug = new USERROLE() { UserID = Convert.ToInt32(reader[0]), RoleID = Convert.ToInt32(reader[1]) };
+                    var userRole = new USERROLE() { UserID = Convert.ToInt32(reader[0]), RoleID = Convert.ToInt32(reader[1]) };
                     reader.Close();
                     reader.Dispose();
-                    return ug;
+                    return userRole;
                 }
                 reader.Close();
                 reader.Dispose();
@@ -75,14 +75,14 @@ namespace Nature.DAL
             // Direct roles only; roles held through groups are not included.
             string sql = "select RoleID from USERROLE where UserID = @userID";
             IDBHelper db = DBUtil.GetInstance();
-            List<int> groupList = new List<int>();
-            DataTable ds = new DataTable();
-            db.Fill(ds, sql, db.MakeParameters("userID", userID));
-            foreach (DataRow row in ds.Rows)
+            List<int> roleList = new List<int>();
+            DataTable dt = new DataTable();
+            db.Fill(dt, sql, db.MakeParameters("userID", userID));
+            foreach (DataRow row in dt.Rows)
             {
-                groupList.Add(Convert.ToInt32(row[0]));
+                roleList.Add(Convert.ToInt32(row[0]));
             }
-            return groupList;
+            return roleList;
         }
 
         /// <summary>

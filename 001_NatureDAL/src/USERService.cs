@@ -27,18 +27,18 @@ namespace Nature.DAL
             dbUtil.Fill(dt, strSql);
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr["UserID"]);
-                users.Name = dr["Name"].ToString();
-                users.Password = dr["Password"].ToString();
-                users.Pwd = dr["PWD"].ToString();
-                users.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();//临时人员不需要真实姓名
-                users.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
-                users.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
-                users.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
-                users.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
-                users.UserCode = dr["UserCode"].ToString();
-                usersList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr["UserID"]);
+                user.Name = dr["Name"].ToString();
+                user.Password = dr["Password"].ToString();
+                user.Pwd = dr["PWD"].ToString();
+                user.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();//临时人员不需要真实姓名
+                user.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
+                user.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
+                user.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
+                user.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
+                user.UserCode = dr["UserCode"].ToString();
+                usersList.Add(user);
             }
             return usersList;
 
@@ -84,20 +84,20 @@ namespace Nature.DAL
 
                 if (dr.Read())//游标下移
                 {
-                    USERINFO users = new USERINFO();
-                    users.UserID = Convert.ToInt32(dr["UserID"]);
-                    users.Name = dr["Name"].ToString();
-                    users.Password = dr["Password"].ToString();
-                    users.Pwd = dr["PWD"].ToString();
-                    users.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
-                    users.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
-                    users.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
-                    users.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
-                    users.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
-                    users.UserCode = dr["UserCode"].ToString();
+                    USERINFO user = new USERINFO();
+                    user.UserID = Convert.ToInt32(dr["UserID"]);
+                    user.Name = dr["Name"].ToString();
+                    user.Password = dr["Password"].ToString();
+                    user.Pwd = dr["PWD"].ToString();
+                    user.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
+                    user.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
+                    user.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
+                    user.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
+                    user.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
+                    user.UserCode = dr["UserCode"].ToString();
                     dr.Close();
                     dr.Dispose();
-                    return users;
+                    return user;
                 }
                 else
                 {
@@ -169,11 +169,11 @@ namespace Nature.DAL
 
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr["userid"]);
-                users.Name = dr["name"].ToString();
-                users.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
-                usersNameList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr["userid"]);
+                user.Name = dr["name"].ToString();
+                user.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
+                usersNameList.Add(user);
             }
             return usersNameList;
         }
@@ -196,8 +196,7 @@ namespace Nature.DAL
                 strSql += " and ([NAME] like '%'+@userName+'%' or CHINESENAME like '%'+@userName+'%')";
             }
             DbParameter[] countParams = string.IsNullOrEmpty(userName) ? new DbParameter[0] : new DbParameter[] { dbUtil.MakeInParam("userName", userName) };
-            Object goroupUserCountobject = dbUtil.ExecuteScalar(strSql, countParams);
-            userCount = Convert.ToInt32(goroupUserCountobject);
+            userCount = Convert.ToInt32(dbUtil.ExecuteScalar(strSql, countParams));
 
 
 
@@ -242,18 +241,18 @@ namespace Nature.DAL
             dbUtil.Fill(dt, strSql, listParams);
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr["UserID"]);
-                users.Name = dr["Name"].ToString();
-                users.Password = dr["Password"].ToString();
-                users.Pwd = dr["PWD"].ToString();
-                users.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
-                users.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
-                users.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
-                users.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
-                users.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
-                users.UserCode = dr["UserCode"].ToString();
-                usersNameList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr["UserID"]);
+                user.Name = dr["Name"].ToString();
+                user.Password = dr["Password"].ToString();
+                user.Pwd = dr["PWD"].ToString();
+                user.ChineseName = DBUtil.DB2Value(dr["ChineseName"], "").ToString();
+                user.DefaultSubjectID = Convert.ToInt32(DBUtil.DB2Value(dr["DefaultSubjectID"], 0));
+                user.DefaultCourseID = Convert.ToInt32(DBUtil.DB2Value(dr["COURSEID"], 0));
+                user.Lastupdated = Convert.ToDateTime(dr["LastUpdated"]);
+                user.CreateID = Convert.ToInt32(DBUtil.DB2Value(dr["CreateID"], 0));
+                user.UserCode = dr["UserCode"].ToString();
+                usersNameList.Add(user);
             }
             return usersNameList;
         }
@@ -530,10 +529,10 @@ namespace Nature.DAL
             dbUtil.Fill(dt, strSql, dbUtil.MakeInParam("courseID",courseID));
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr[0]);
-                users.Name = dr[1].ToString();
-                usersList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr[0]);
+                user.Name = dr[1].ToString();
+                usersList.Add(user);
             }
             return usersList;
         }
@@ -554,10 +553,10 @@ namespace Nature.DAL
             dbUtil.Fill(dt, strSql);
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr[0]);
-                users.Name = dr[1].ToString();
-                usersList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr[0]);
+                user.Name = dr[1].ToString();
+                usersList.Add(user);
             }
             return usersList;
         
@@ -598,10 +597,10 @@ namespace Nature.DAL
             }
             foreach (DataRow dr in dt.Rows)
             {
-                USERINFO users = new USERINFO();
-                users.UserID = Convert.ToInt32(dr[0]);
-                users.Name = dr[1].ToString();
-                usersList.Add(users);
+                USERINFO user = new USERINFO();
+                user.UserID = Convert.ToInt32(dr[0]);
+                user.Name = dr[1].ToString();
+                usersList.Add(user);
             }
             return usersList;
         }
@@ -616,9 +615,7 @@ namespace Nature.DAL
         {
             string temp = null;
             int asciiValue = 0;
-            string strPWD = null;
-
-            strPWD = "";
+            string strPWD = "";
             for (int i = 0; i < password.Length; i += 2)
             {
                 temp = password.Substring(i, 2);
@@ -646,16 +643,15 @@ namespace Nature.DAL
         }
         private static string GetMD5Hash(string input)
         {
-            System.Security.Cryptography.MD5CryptoServiceProvider x = new System.Security.Cryptography.MD5CryptoServiceProvider();
+            System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
             byte[] bs = System.Text.Encoding.UTF8.GetBytes(input);
-            bs = x.ComputeHash(bs);
+            bs = md5.ComputeHash(bs);
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             foreach (byte b in bs)
             {
                 sb.Append(b.ToString("x2").ToLower());
             }
-            string s = sb.ToString();
-            return s;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -684,7 +680,6 @@ namespace Nature.DAL
         {
             string strSql = "select u.userid,u.[name],u.chinesename,u.lastupdated from userinfo as u ";
             strSql += " inner join groupuser as gu on u.userid = gu.userid where gu.groupid = @groupID ";
-            List<USERINFO> usersList = new List<USERINFO>();
             IDBHelper dbUtil = DBUtil.GetInstance();
             DataTable dt = new DataTable();
             dbUtil.Fill(dt, strSql,dbUtil.MakeInParam("groupID",groupID));

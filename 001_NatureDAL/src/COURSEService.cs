@@ -108,7 +108,6 @@ namespace Nature.DAL
             List<COURSE> list = new List<COURSE>();
             DataTable dt = new DataTable();
             IDBHelper db = DBUtil.GetInstance();
-            int count = 0;
             string sql = "";
             // subID 0 means any subject. Otherwise a course matches if it is linked to that
             // subject or to subject -1.
@@ -191,7 +190,6 @@ namespace Nature.DAL
                 sql = "Select COURSEID,SUBJECTSENSITIVE,NAME,DESCRIPTION,KEYSUBJECTID,CreateID from Course where CourseID IN (Select CourseID From CoursesSubjects where SubjectID =@subid or SubjectID=-1)";
                 db.Fill(dt, sql, db.MakeInParam("subid", subID));
             }
-            int count = 0;
             List<COURSE> list = new List<COURSE>();
             foreach (DataRow row in dt.Rows)
             {
@@ -237,7 +235,6 @@ namespace Nature.DAL
                 }
                 db.Fill(dt, sql, db.MakeInParam("subid", subID));
             }
-            int count = 0;
             List<COURSE> list = new List<COURSE>();
             foreach (DataRow row in dt.Rows)
             {
@@ -269,7 +266,6 @@ namespace Nature.DAL
                 sql += " and CourseID not in (select CourseID from CoursesGroups where GroupID = @groupID)";
                 db.Fill(dt, sql, db.MakeInParam("subid", subID),db.MakeInParam("groupID",groupID));
             }
-            int count = 0;
             List<COURSE> list = new List<COURSE>();
             foreach (DataRow row in dt.Rows)
             {
@@ -318,7 +314,6 @@ namespace Nature.DAL
         public static COURSE GetCourseById(int courseid)
         {
             String sql = "select COURSEID,SUBJECTSENSITIVE, CONTENTHIERARCHY,NAME,DESCRIPTION,LASTUPDATED,KEYSUBJECTID from COURSE where COURSEID=@COURSEID";
-            int count = 0;
             IDBHelper db = DBUtil.GetInstance();
             System.Data.IDataReader dr = db.ExecuteReader(sql, db.MakeInParam("COURSEID", courseid));
             try

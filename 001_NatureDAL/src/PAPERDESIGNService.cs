@@ -211,7 +211,7 @@ namespace Nature.DAL
             string sqlCmd = "delete from PAPERDESIGN where PAPERDESIGNID = @paperdesignid";
             IDBHelper dbhelper = DBUtil.GetInstance();
             // False means no row had that id; rows that reference the design are not touched here.
-            int result = dbhelper.ExecuteNonQuery(sqlCmd, dbhelper.MakeInParam("paperdesignid", (object)paperDesignId));
+            int result = dbhelper.ExecuteNonQuery(sqlCmd, dbhelper.MakeInParam("paperdesignid", paperDesignId));
             if (result > 0)
             {
                 return true;

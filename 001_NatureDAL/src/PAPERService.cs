@@ -67,11 +67,10 @@ namespace Nature.DAL
             {
                 if (read.Read())
                 {
-                    PAPER c = new PAPER();
-                    c.Description = read[0].ToString();
+                    string description = read[0].ToString();
                     read.Close();
                     read.Dispose();
-                    return c.Description;
+                    return description;
                 }
                 else
                 {

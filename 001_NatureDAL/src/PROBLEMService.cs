@@ -634,9 +634,9 @@ namespace Nature.DAL
                     // Each triple must have at least three comma parts. Fewer throws
                     // IndexOutOfRange, and a bound that is not a float throws in float.Parse.
                     string[] str2 = str1[i].Split(',');
-                    id = str2[0].ToString();
-                    min = str2[1].ToString();
-                    max = str2[2].ToString();
+                    id = str2[0];
+                    min = str2[1];
+                    max = str2[2];
                     // The loop index makes each join alias and parameter name unique (pf0/@feaid0,
                     // pf1/@feaid1, …). This lets the same feature id appear in more than one
                     // triple.
@@ -752,9 +752,9 @@ namespace Nature.DAL
                 for (int i = 0; i < str1.Length; i++)
                 {
                     string[] str2 = str1[i].Split(',');
-                    id = str2[0].ToString();
-                    min = str2[1].ToString();
-                    max = str2[2].ToString();
+                    id = str2[0];
+                    min = str2[1];
+                    max = str2[2];
                     // A triple with min and max both "0" adds no join, so it places no restriction
                     // on that feature. Its parameters are still added, but nothing references
                     // them.
@@ -853,9 +853,9 @@ namespace Nature.DAL
                 for (int i = 0; i < str1.Length; i++)
                 {
                     string[] str2 = str1[i].Split(',');
-                    id = str2[0].ToString();
-                    min = str2[1].ToString();
-                    max = str2[2].ToString();
+                    id = str2[0];
+                    min = str2[1];
+                    max = str2[2];
                     problems2 += " and p.problemid in (select problemid from problemsfeatures pf where";
                     // A "0,0" range means only that the problem has some row for this feature,
                     // with no bound on the value and no filter on subject.
@@ -1192,10 +1192,10 @@ namespace Nature.DAL
                         // Lookup order: first a row for this subject or -1, then a row for -1 or
                         // the source course's key subject. For example, with target subject 7 and
                         // no row for 7 or -1, the value for the key subject is used.
-                        drs = dt.Select("problemid=" + Convert.ToInt32(sourceProblemID) + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + Convert.ToInt32(subjectID) + " )");
+                        drs = dt.Select("problemid=" + sourceProblemID + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + subjectID + " )");
                         if (drs.Length == 0)
                         {
-                            drs = dt.Select("problemid=" + Convert.ToInt32(sourceProblemID) + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + keySubjectID + " )");
+                            drs = dt.Select("problemid=" + sourceProblemID + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + keySubjectID + " )");
                         }
                         if (drs.Length > 0)
                         {
@@ -1319,10 +1319,10 @@ namespace Nature.DAL
                             // Here an exact subject match is tried first. Only when there is none
                             // does it fall back to -1 or the key subject and write a row. An exact
                             // match is left as it is.
-                            drs = dt.Select("problemid=" + Convert.ToInt32(problemID1) + " and featureid=" + f.FeatureID + " and (subjectid=" + Convert.ToInt32(subjectID) + " )");
+                            drs = dt.Select("problemid=" + problemID1 + " and featureid=" + f.FeatureID + " and (subjectid=" + subjectID + " )");
                             if (drs.Length == 0)
                             {
-                                drs = dt.Select("problemid=" + Convert.ToInt32(problemID1) + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + keySubjectID + " )");
+                                drs = dt.Select("problemid=" + problemID1 + " and featureid=" + f.FeatureID + " and (subjectid=-1 or subjectid=" + keySubjectID + " )");
                                 if (drs.Length > 0)
                                 {
                                     val = Convert.ToDouble(drs[0]["value"]);

@@ -223,7 +223,7 @@ namespace Nature.DAL
 				       db.MakeInParam("TimeSpend",result.TimeSpend)
            };
 
-            return Convert.ToInt32(db.ExecuteNonQuery(commandText, paramList));
+            return db.ExecuteNonQuery(commandText, paramList);
 
         }
         /// <summary>
@@ -245,7 +245,7 @@ namespace Nature.DAL
                        db.MakeInParam("Result",DBUtil.Null2DB(result))
            };
 
-            return Convert.ToInt32(db.ExecuteNonQuery(commandText, paramList));
+            return db.ExecuteNonQuery(commandText, paramList);
 
         }
 
@@ -274,7 +274,7 @@ namespace Nature.DAL
 				       db.MakeInParam("TimeSpend",timeSpend)
            };
 
-            return Convert.ToInt32(db.ExecuteNonQuery(commandText, paramList));
+            return db.ExecuteNonQuery(commandText, paramList);
 
         }
 
@@ -324,8 +324,7 @@ namespace Nature.DAL
                 // An answer counts as missing when Result is null or matches the empty pattern, so
                 // both ways of storing "not answered" are found.
                 commandText = @"select PracticeID,ProblemID,Result,Scored,Score,[Right],TimeSpend from PracticeResult  where (Result like '' or result is null) and PracticeID=@PracticeID";          
-                DbParameter[] paramList1 = { db.MakeInParam("PracticeID", practiceID) };
-                paramList = paramList1;
+                paramList = new DbParameter[] { db.MakeInParam("PracticeID", practiceID) };
             }
             else if (markID == 0)
             {
@@ -336,8 +335,7 @@ namespace Nature.DAL
                              inner join Practice p on p.PracticeID=pr.PracticeID 
                              inner join UserProblem up on up.UserID=p.UserID and pr.ProblemID=up.ProblemID 
                              where pr.practiceID=@PracticeID";
-                DbParameter[] paramList1 = { db.MakeInParam("PracticeID", practiceID) };
-                paramList = paramList1;
+                paramList = new DbParameter[] { db.MakeInParam("PracticeID", practiceID) };
             }
             else
             {
@@ -347,8 +345,7 @@ namespace Nature.DAL
                              inner join Practice p on p.PracticeID=pr.PracticeID 
                              inner join UserProblem up on up.UserID=p.UserID and pr.ProblemID=up.ProblemID 
                              where pr.practiceID=@PracticeID and FavoriteID=@FavoriteID";
-                DbParameter[] paramList1 = { db.MakeInParam("PracticeID", practiceID),db.MakeInParam("FavoriteID", markID) };
-                paramList = paramList1;
+                paramList = new DbParameter[] { db.MakeInParam("PracticeID", practiceID),db.MakeInParam("FavoriteID", markID) };
             }
 
             DataTable tb = new DataTable();

@@ -269,7 +269,7 @@ namespace Nature.DAL
 
             sql += " where PracticeID = @PracticeID";
             parms.Add(db.MakeInParam("PracticeID", practiceID));
-            int result = Convert.ToInt32(db.ExecuteNonQuery(sql, parms.ToArray()));
+            int result = db.ExecuteNonQuery(sql, parms.ToArray());
 
             return result;
         }

@@ -121,9 +121,7 @@ namespace Nature.DAL
             IDBHelper dbHelper = DBUtil.GetInstance();
             try
             {
-                double result;
-                result = Convert.ToDouble(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("contentid", contentid) }));
-                return result;
+                return Convert.ToDouble(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("contentid", contentid) }));
             }
             catch
             {
@@ -146,9 +144,7 @@ namespace Nature.DAL
             IDBHelper dbHelper = DBUtil.GetInstance();
             try
             {
-                double result;
-                result = Convert.ToDouble(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("courseid", courseid) }));
-                return result;
+                return Convert.ToDouble(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("courseid", courseid) }));
             }
             catch
             {
@@ -324,11 +320,9 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             DbParameter[] pars = new DbParameter[] { dbHelper.MakeInParam("featureid", featureid), dbHelper.MakeInParam("featurepartitionid", featurepartitionid), dbHelper.MakeInParam("subjectid", subID) };
             try
             {
-                double result;
                 // When nothing matches, sum() gives DBNull and Convert throws, so this returns 0.
                 // A database error returns 0 in the same way.
-                result = Convert.ToDouble(dbHelper.ExecuteScalar(strSql, pars));
-                return result;
+                return Convert.ToDouble(dbHelper.ExecuteScalar(strSql, pars));
             }
             catch
             {
@@ -381,10 +375,8 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             DbParameter[] pars = new DbParameter[] { dbHelper.MakeInParam("featureid", featureid), dbHelper.MakeInParam("featurepartitionid", featurepartitionid), dbHelper.MakeInParam("subjectid", subID) };
             try
             {
-                int result;
                 // A failed query returns 0, the same as no matches.
-                result = Convert.ToInt32(dbHelper.ExecuteScalar(strSql, pars));
-                return result;
+                return Convert.ToInt32(dbHelper.ExecuteScalar(strSql, pars));
             }
             catch
             {
@@ -449,9 +441,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
                 dbHelper.MakeInParam("featurepartitionid", featurepartitionid)};
             try
             {
-                int result;
-                result = Convert.ToInt32(dbHelper.ExecuteScalar(strSql, pars));
-                return result;
+                return Convert.ToInt32(dbHelper.ExecuteScalar(strSql, pars));
             }
             catch
             {
@@ -613,11 +603,9 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             IDBHelper dbHelper = DBUtil.GetInstance();
             try
             {
-                float result;
                 // DBNull gives an empty string, which float.Parse rejects, so the result becomes 0
                 // and an error is logged.
-                result = float.Parse(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }).ToString());
-                return result;
+                return float.Parse(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }).ToString());
             }
             catch (Exception exp)
             {
@@ -638,9 +626,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             IDBHelper dbHelper = DBUtil.GetInstance();
             try
             {
-                float result;
-                result = float.Parse(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }).ToString());
-                return result;
+                return float.Parse(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }).ToString());
             }
             catch (Exception exp)
             {
@@ -663,9 +649,7 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
             IDBHelper dbHelper = DBUtil.GetInstance();
             try
             {
-                int result;
-                result = Convert.ToInt32(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }));
-                return result;
+                return Convert.ToInt32(dbHelper.ExecuteScalar(strSql, new DbParameter[] { dbHelper.MakeInParam("featureID", featureID) }));
             }
             catch (Exception exp)
             {
@@ -724,7 +708,6 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
         public static DataTable StatProblemCountByCourseIDs(string courseIDs, int subID)
         {
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<DbParameter> pars = new List<DbParameter>();
             string strSql = string.Empty;
             courseIDs = ToIdList(courseIDs);
             // With a subject given, rows for that subject and for -1 are counted. Without one,
@@ -779,7 +762,6 @@ insert into problemsfeatures (problemid,featureid,subjectid,value) values(@probl
         public static DataTable StatFPProblemCountByCourseIDs(string courseIDs, int subjectID)
         {
             IDBHelper dbHelper = DBUtil.GetInstance();
-            List<DbParameter> pars = new List<DbParameter>();
             string strSql = string.Empty;
             courseIDs = ToIdList(courseIDs);
             // This is the same as StatProblemCountByCourseIDs, but grouped for the whole paper. A

@@ -86,12 +86,10 @@ namespace Nature.DAL
                 helper.MakeInParam("Permission", role.Permission),
             helper.MakeInParam("Description", DBUtil.Null2DB(role.Description)),
             helper.MakeInParam("createID",DBUtil.Null2DB(role.CreateID))};
-            helper = DBUtil.GetInstance();
             helper.ExecuteNonQuery(strSql, param);
             // The id handed back is the one computed above, not a value read back from the
             // database.
-            int id = roleID;
-            return id;
+            return roleID;
 
         }
 

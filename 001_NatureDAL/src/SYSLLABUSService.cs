@@ -192,14 +192,13 @@ namespace Nature.DAL
             {
                 if (dr.Read())
                 {
-                    SYSLLABUS sys = new SYSLLABUS();
-                    sys.Defaultweight = float.Parse(dr[0].ToString());
+                    float weight = float.Parse(dr[0].ToString());
 
                     dr.Close();
                     dr.Dispose();
 
                     // The weight is returned as text in the current culture's number format.
-                    return sys.Defaultweight.ToString();
+                    return weight.ToString();
                 }
                 dr.Close();
                 dr.Dispose();
@@ -222,13 +221,12 @@ namespace Nature.DAL
             {
                 if (dr.Read())
                 {
-                    SYSLLABUS sys = new SYSLLABUS();
-                    sys.Defaultweight = float.Parse(dr[0].ToString());
+                    float weight = float.Parse(dr[0].ToString());
 
                     dr.Close();
                     dr.Dispose();
 
-                    return sys.Defaultweight.ToString();
+                    return weight.ToString();
                 }
                 dr.Close();
                 dr.Dispose();

@@ -41,8 +41,7 @@ namespace Nature.DAL
         /// </summary>
         public static List<USERLOG> GetUserLogsByIDs(int[] logIDs)
         {
-            string strLogIDs=string.Empty;
-            strLogIDs = DALUtil.Join(logIDs);
+            string strLogIDs = DALUtil.Join(logIDs);
             return GetUserLogsByIDs(strLogIDs);
         }
         /// <summary>

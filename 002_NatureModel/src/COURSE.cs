@@ -45,8 +45,8 @@ namespace Nature.Model
 		/// </summary>
 		public string Contenthieyarchy
 		{
-			get { return contenthieyarchy;  }
-			set { contenthieyarchy = value; }
+			get { return contentHierarchy;  }
+			set { contentHierarchy = value; }
 		}
 		public string Name
 		{
@@ -83,7 +83,7 @@ namespace Nature.Model
 		private int keySubjectID;
 		private int subjectsensitive;
 		private int multisubject;
-		private string contenthieyarchy = string.Empty;
+		private string contentHierarchy = string.Empty;
 		private string name = string.Empty;
 		private string description = string.Empty;
 		private DateTime lastupdated;

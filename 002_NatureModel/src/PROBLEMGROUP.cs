@@ -17,13 +17,10 @@ namespace Nature.Model
 			get { return problemid;  }
 			set { problemid = value; }
 		}
-		/// <summary>
-		/// The public name is Preamble, but the backing field is spelled preamle.
-		/// </summary>
 		public string Preamble
 		{
-			get { return preamle;  }
-			set { preamle = value; }
+			get { return preamble;  }
+			set { preamble = value; }
 		}
 		public string Problemhierarchy
 		{
@@ -42,7 +39,7 @@ namespace Nature.Model
 		}
 
 		private int problemid ;
-		private string preamle = string.Empty;
+		private string preamble = string.Empty;
 		private string problemhierarchy = string.Empty;
 		private string scripts = string.Empty;
 		private DateTime lastupdated;

@@ -85,9 +85,9 @@ namespace Nature.Model
         }
 		private int userID;
 		/// <summary>
-		/// The field userame is not exposed by any property.
+		/// The field userName is not exposed by any property.
 		/// </summary>
-		private string userame = string.Empty;
+		private string userName = string.Empty;
 		private string name = string.Empty;
 		private string pwd = string.Empty;
 		private string password = string.Empty;
